@@ -1,0 +1,72 @@
+using System.IO;
+using System.Security.Cryptography;
+
+/// <summary>
+/// Wraps one RijndaelManaged instance in CBC mode with PKCS7 padding; block and key sizes come from
+/// the array lengths, so a 16 byte IV gives a 128 bit block.
+/// </summary>
+public class Encryptor
+{
+    private RijndaelManaged CryptoProvider;
+
+    public Encryptor(byte[] key, byte[] iv)
+    {
+        this.CryptoProvider = new RijndaelManaged
+        {
+            BlockSize = (iv.Length * 8),
+            KeySize = (key.Length * 8),
+            Key = key,
+            IV = iv,
+            Mode = CipherMode.CBC,
+            Padding = PaddingMode.PKCS7
+        };
+    }
+
+    /// <summary>
+    /// Serializes the value to XML, then encrypts it; any failure returns null rather than
+    /// throwing.
+    /// </summary>
+    public byte[] Encrypt<TSource>(TSource encryptThis)
+    {
+        try
+        {
+            using (MemoryStream msEncrypt = new MemoryStream())
+            using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, CryptoProvider.CreateEncryptor(), CryptoStreamMode.Write))
+            {
+                byte[] processThis = Serializer<TSource>.Serialize(encryptThis);
+                csEncrypt.Write(processThis, 0, processThis.Length);
+                // FlushFinalBlock writes the padded last block, and must run before ToArray or the
+                // output is truncated.
+                csEncrypt.FlushFinalBlock();
+                return msEncrypt.ToArray();
+            }
+        }
+        catch
+        {
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// Returns default(TSource) on any failure, so callers cannot tell a bad key or corrupt data
+    /// from a stored default.
+    /// </summary>
+    public TSource Decrypt<TSource>(byte[] decryptThis)
+    {
+        try
+        {
+            using (MemoryStream msDecrypt = new MemoryStream(decryptThis))
+            using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, CryptoProvider.CreateDecryptor(), CryptoStreamMode.Read))
+            {
+                byte[] processThis = new byte[msDecrypt.Length];
+                csDecrypt.Read(processThis, 0, decryptThis.Length);
+                csDecrypt.Flush();
+                return Serializer<TSource>.Deserialize(processThis);
+            }
+        }
+        catch
+        {
+            return default(TSource);
+        }
+    }
+}
