@@ -59,7 +59,7 @@ public class Encryptor
             using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, CryptoProvider.CreateDecryptor(), CryptoStreamMode.Read))
             {
                 byte[] processThis = new byte[msDecrypt.Length];
-                csDecrypt.Read(processThis, 0, decryptThis.Length);
+                System.Array.Resize(ref processThis, csDecrypt.ReadAtLeast(processThis, processThis.Length, false));
                 csDecrypt.Flush();
                 return Serializer<TSource>.Deserialize(processThis);
             }

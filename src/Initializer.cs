@@ -76,7 +76,7 @@ public class Initializer : MonoBehaviour
     {
         get
         {
-            if (_box == null)
+            if (_header == null)
             {
                 _header = new GUIStyle("box");
                 _header.fontSize = Fitted(18);
@@ -308,9 +308,7 @@ public class Initializer : MonoBehaviour
         login_custom = GUI.TextField(ResizeGUI(700, 60, 300, 20), login_custom, style_box);
         disabled.alignment = TextAnchor.MiddleCenter;
 
-        if (login_email.Length > 2 &&
-            login_email.Contains("@") &&
-            login_password.Length > 3)
+        if (login_custom.Length > 0)
         {
             if (GUI.Button(ResizeGUI(700, 90, 300, 40), "Custom - Create", style_button))
             {

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// Per-level settings; FirstTimeDisplay defaults to null and SpeedyTime to 0 when not supplied.
 /// </summary>
-public class LevelData
+public partial class LevelData
 {
 	public int Index;
 	public string Name;

@@ -50,7 +50,7 @@ public class LocalizedText : MonoBehaviour {
     public List<FormatOverride> FormatOverrides;
 
     [SerializeField]
-    public List<FontSizeOverride> SizeOverrides;
+    public List<FontSizeOverride> SizeOverrides = new List<FontSizeOverride>();
 
     private Text _cachedText;
     /// <summary>

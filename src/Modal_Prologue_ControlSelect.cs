@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
+using Norvelia.Core.Client.Extensions;
 
 /// <summary>
 /// Pop-up that lets the player pick a control scheme; one instance at a time, created from a
@@ -95,7 +96,7 @@ public class Modal_Prologue_ControlSelect : MonoBehaviour {
 
 	public void OnButtonTapped_DPad()
 	{
-		Player.Data.ControlScheme = 1;
+		Player.ControlScheme = CritterEscape.ControlSchemes.Joystick;
 		Player.Save();
 		DPad_Selected.enabled = true;
 		Path_Selected.enabled = false;
@@ -105,7 +106,7 @@ public class Modal_Prologue_ControlSelect : MonoBehaviour {
 
 	public void OnButtonTapped_Path()
 	{
-		Player.Data.ControlScheme = 0;
+		Player.ControlScheme = CritterEscape.ControlSchemes.PathDrawing;
 		Player.Save();
 		DPad_Selected.enabled = false;
 		Path_Selected.enabled = true;		

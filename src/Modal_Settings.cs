@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections;
 using UnityEngine.UI;
 using Norvelia.Core.Shared.Models.Client;
+using Norvelia.Core.Client.Extensions;
 
 /// <summary>
 /// Settings popup for control scheme, sound, music and language; stays open after each change until
@@ -61,7 +62,7 @@ public class Modal_Settings : MonoBehaviour {
 		// The language list is filled inside the callback, so it stays empty until the current
 		// language's info arrives.
 		Norvelia.Localization.GetLanguageInfo(Norvelia.Localization.CurrentLanguage, delegate(LanguageModel info) {
-			this.Text_CurrentLanguage.text = info.LocalizedName;
+			if (info != null) this.Text_CurrentLanguage.text = info.LocalizedName;
 
 			// Languages are listed sorted by localized name, one cloned row each.
 			Norvelia.Localization.LanguageInfo.Values.OrderBy((LanguageModel m) => { return m.LocalizedName; })
@@ -134,7 +135,7 @@ public class Modal_Settings : MonoBehaviour {
 			Debug.LogFormat("Setting Language to [{0}] {1}!",((Languages)selected).ToString(), success ? "Succeeded" : "Failed");
 
 			Norvelia.Localization.GetLanguageInfo(Norvelia.Localization.CurrentLanguage, delegate(LanguageModel info) {
-				this.Text_CurrentLanguage.text = info.LocalizedName;
+				if (info != null) this.Text_CurrentLanguage.text = info.LocalizedName;
 				// The choice is stored even if SetLanguage reported failure, since the inner
 				// callback runs either way.
 				PlayerPrefs.SetInt("lang",selected);
@@ -166,7 +167,7 @@ public class Modal_Settings : MonoBehaviour {
 
 	public void OnButtonTapped_DPad()
 	{
-		Player.Data.ControlScheme = 1;
+		Player.ControlScheme = CritterEscape.ControlSchemes.Joystick;
 		Player.Save();
 
 		DPad_Selected.enabled = true;
@@ -175,7 +176,7 @@ public class Modal_Settings : MonoBehaviour {
 
 	public void OnButtonTapped_Path()
 	{
-		Player.Data.ControlScheme = 0;
+		Player.ControlScheme = CritterEscape.ControlSchemes.PathDrawing;
 		Player.Save();
 
 		DPad_Selected.enabled = false;

@@ -384,6 +384,11 @@ public static class Player
 			if (Data == null) return CritterEscape.ControlSchemes.PathDrawing;
 			return (CritterEscape.ControlSchemes)Data.ControlScheme;
 		}
+		set
+		{
+			Data.ControlScheme = (int)value;
+			_data_updated = true;
+		}
 	}
 
 	public static bool Muted

@@ -21,6 +21,7 @@ namespace Norvelia
         public enum ResponseTypes
         {
             SUCCESS = 0,
+            Success = SUCCESS,
             FAILED_SERVER_ERROR = 1,
             FAILED_BAD_DATA = 2,
             FAILED_INVALID_EMAIL = 3,
@@ -257,6 +258,10 @@ namespace Norvelia
             return Modules.Manager.activeSession;
         }
         
+        public static Core.Shared.Models.Platforms GetPlatform() { return Modules.Manager.GetPlatform(); }
+        public static float User_Location_Latitude { get { return Modules.Manager.User_Location_Latitude; } }
+        public static float User_Location_Longitude { get { return Modules.Manager.User_Location_Longitude; } }
+
         public static event Action OnClientConnected;
         public static event Action OnClientDisconnected;
         public static event Action OnClientUpdated;

@@ -25,8 +25,8 @@ namespace Norvelia.Core.Client
 
             try
             {
-                var ipv6Ping = new Ping("2001:4860:4860::8888");
-                var ipv4Ping = new Ping("8.8.8.8");
+                var ipv6Ping = new Ping(Modules.Manager.Settings.IPv6ProbeAddress);
+                var ipv4Ping = new Ping(Modules.Manager.Settings.IPv4ProbeAddress);
 
                 // Allows three seconds of game time for both pings before timing out.
                 var timeout = Time.time + 3;
@@ -50,16 +50,16 @@ namespace Norvelia.Core.Client
                             return false;
                         }
 
-                        // Ping.time is compared against 3 to sort the outcome; the branch picked
+                        // Ping.time is -1 for a ping that failed or is not done; the branch picked
                         // depends on the measured times.
-                        if (ipv6Ping.time > 3 && ipv4Ping.time > 3)
+                        if (ipv6Ping.time >= 0 && ipv4Ping.time >= 0)
                             Result = IPv6SupportType.IPv4and6;
-                        else if (ipv6Ping.time > 3 && ipv4Ping.time <= 3)
+                        else if (ipv6Ping.time >= 0 && ipv4Ping.time < 0)
                         {
                             Result = IPv6SupportType.IPv6;
                             Debug.Log("IPv4 test failed");
                         }
-                        else if (ipv4Ping.time > 3 && ipv6Ping.time <= 3)
+                        else if (ipv4Ping.time >= 0 && ipv6Ping.time < 0)
                         {
                             Result = IPv6SupportType.IPv4;
                             Debug.Log("IPv6 test failed");

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Norvelia;
-using Norvelia.Accounts;
+using static Norvelia.Accounts;
 using Norvelia.Core.Shared.Models;
 using Norvelia.Core.Shared.Models.Client;
 using Norvelia.Core.Client.Modules.Accounts;
@@ -50,7 +50,7 @@ namespace Norvelia.Core.Client.Modules.Accounts
                         Debug.LogFormat("Facebook Login Failed [User Cancelled]");
 
                         if (responseHandler != null) responseHandler(new AuthenticationResponseModel() {
-                            Status = Manager.ResponseTypes.FAILED_USER_CANCELLED
+                            Status = Norvelia.Manager.ResponseTypes.FAILED_USER_CANCELLED
                         });
 
                         return;
@@ -58,7 +58,7 @@ namespace Norvelia.Core.Client.Modules.Accounts
                         Debug.LogFormat("Facebook Login Failed (Error) [{0}]", result.Error);
 
                         if (responseHandler != null) responseHandler(new AuthenticationResponseModel() {
-                            Status = Manager.ResponseTypes.FAILED_SERVER_ERROR
+                            Status = Norvelia.Manager.ResponseTypes.FAILED_SERVER_ERROR
                         });
                         
                         return;
@@ -105,9 +105,9 @@ namespace Norvelia.Core.Client.Modules.Accounts
                     Debug.LogErrorFormat("Failed to create account. Error [{0}]", data);
                     // These are substring matches on the error text, and "500" is tested before
                     // "417". An error text containing both maps to FAILED_SERVER_ERROR.
-                    if (data.Contains("500")) response.Status = Manager.ResponseTypes.FAILED_SERVER_ERROR;
-                    else if (data.Contains("417")) response.Status = Manager.ResponseTypes.FAILED_USER_EXISTS;
-                    else response.Status = Manager.ResponseTypes.FAILED_BAD_DATA;
+                    if (data.Contains("500")) response.Status = Norvelia.Manager.ResponseTypes.FAILED_SERVER_ERROR;
+                    else if (data.Contains("417")) response.Status = Norvelia.Manager.ResponseTypes.FAILED_USER_EXISTS;
+                    else response.Status = Norvelia.Manager.ResponseTypes.FAILED_BAD_DATA;
                 } else {
                     var session = Manager.Deserialize<SessionModel>(data);
                     
@@ -115,13 +115,13 @@ namespace Norvelia.Core.Client.Modules.Accounts
                     // FAILED_BAD_DATA, and activeSession is left unchanged.
                     if (session == null) {
                         Debug.LogErrorFormat("Unable to create account. Session was null");
-                        response.Status = Manager.ResponseTypes.FAILED_BAD_DATA;
+                        response.Status = Norvelia.Manager.ResponseTypes.FAILED_BAD_DATA;
                     } else {
                         // The new session becomes the active one before the handler runs, so the
                         // handler can already rely on Manager.activeSession.
                         Manager.activeSession = session;
                         response.Session = session;
-                        response.Status = Manager.ResponseTypes.SUCCESS;
+                        response.Status = Norvelia.Manager.ResponseTypes.SUCCESS;
                     }
                 }
                 
@@ -163,7 +163,7 @@ namespace Norvelia.Core.Client.Modules.Accounts
                         
                         if (responseHandler != null) responseHandler(new AuthenticationResponseModel()
                         {
-                            Status = Manager.ResponseTypes.FAILED_USER_CANCELLED
+                            Status = Norvelia.Manager.ResponseTypes.FAILED_USER_CANCELLED
                         });
                         
                         return;
@@ -174,7 +174,7 @@ namespace Norvelia.Core.Client.Modules.Accounts
                         
                         if (responseHandler != null) responseHandler(new AuthenticationResponseModel()
                         {
-                            Status = Manager.ResponseTypes.FAILED_SERVER_ERROR
+                            Status = Norvelia.Manager.ResponseTypes.FAILED_SERVER_ERROR
                         });
                         
                         return;
@@ -217,18 +217,18 @@ namespace Norvelia.Core.Client.Modules.Accounts
                     Debug.LogErrorFormat("Failed to login with Facebook Id [{0}]. Error [{1}]", info.Id, data);
                     // Only "500" is told apart here. Every other failure text, including one
                     // containing "417", maps to FAILED_BAD_DATA.
-                    if (data.Contains("500")) response.Status = Manager.ResponseTypes.FAILED_SERVER_ERROR;
-                    else response.Status = Manager.ResponseTypes.FAILED_BAD_DATA;
+                    if (data.Contains("500")) response.Status = Norvelia.Manager.ResponseTypes.FAILED_SERVER_ERROR;
+                    else response.Status = Norvelia.Manager.ResponseTypes.FAILED_BAD_DATA;
                 } else {
                     var session = Manager.Deserialize<SessionModel>(data);
                     
                     if (session == null) {
                         Debug.LogErrorFormat("Unable to login with Facebook Id [{0}]. Session was null", info.Id);
-                        response.Status = Manager.ResponseTypes.FAILED_BAD_DATA;
+                        response.Status = Norvelia.Manager.ResponseTypes.FAILED_BAD_DATA;
                     } else {
                         Manager.activeSession = session;
                         response.Session = session;
-                        response.Status = Manager.ResponseTypes.SUCCESS;
+                        response.Status = Norvelia.Manager.ResponseTypes.SUCCESS;
                     }
                 }
                 
@@ -269,7 +269,7 @@ namespace Norvelia.Core.Client.Modules.Accounts
 
                         if (responseHandler != null) responseHandler(new AuthenticationResponseModel()
                         {
-                            Status = Manager.ResponseTypes.FAILED_USER_CANCELLED
+                            Status = Norvelia.Manager.ResponseTypes.FAILED_USER_CANCELLED
                         });
 
                         return;
@@ -282,7 +282,7 @@ namespace Norvelia.Core.Client.Modules.Accounts
 
                         if (responseHandler != null) responseHandler(new AuthenticationResponseModel()
                         {
-                            Status = Manager.ResponseTypes.FAILED_FACEBOOK_LOGIN
+                            Status = Norvelia.Manager.ResponseTypes.FAILED_FACEBOOK_LOGIN
                         });
 
                         return;
@@ -333,12 +333,12 @@ namespace Norvelia.Core.Client.Modules.Accounts
                     Debug.LogErrorFormat("Failed to bind account. Error [{0}]", data);
                     // "417" in the error text means the binding already exists. Every other
                     // failure is reported as a server error.
-                    if (data.Contains("417")) response.Status = Manager.ResponseTypes.FAILED_BINDING_EXISTS;
-                    else response.Status = Manager.ResponseTypes.FAILED_SERVER_ERROR;
+                    if (data.Contains("417")) response.Status = Norvelia.Manager.ResponseTypes.FAILED_BINDING_EXISTS;
+                    else response.Status = Norvelia.Manager.ResponseTypes.FAILED_SERVER_ERROR;
 
                     if (responseHandler != null) responseHandler(response);
                 } else {
-                    response.Status = Manager.ResponseTypes.SUCCESS;
+                    response.Status = Norvelia.Manager.ResponseTypes.SUCCESS;
                     // Bindings is updated on the live activeSession, read again at callback time
                     // rather than from the captured session.
                     Manager.activeSession.Bindings.Add((int)AuthenticationMethods.Facebook);
@@ -370,17 +370,17 @@ namespace Norvelia.Core.Client.Modules.Accounts
             Manager.SendWebOp(op, (success, data) => {
                 if (!success) {
                     Debug.LogErrorFormat("Failed to unbind account. Error [{0}]", data);
-                    if (responseHandler != null) responseHandler(new AuthenticationResponseModel() { Method = AuthenticationMethods.Facebook, Status = Manager.ResponseTypes.FAILED_BAD_DATA });
+                    if (responseHandler != null) responseHandler(new AuthenticationResponseModel() { Method = AuthenticationMethods.Facebook, Status = Norvelia.Manager.ResponseTypes.FAILED_BAD_DATA });
                 } else {
                     // The local binding is removed only once the server confirms, so a failed
                     // request leaves Bindings as it was.
                     Manager.activeSession.Bindings.Remove((int)AuthenticationMethods.Facebook);
-                    if (responseHandler != null) responseHandler(new AuthenticationResponseModel() { Method = AuthenticationMethods.Facebook, Status = Manager.ResponseTypes.SUCCESS });
+                    if (responseHandler != null) responseHandler(new AuthenticationResponseModel() { Method = AuthenticationMethods.Facebook, Status = Norvelia.Manager.ResponseTypes.SUCCESS });
                 }
             });
         }
         
-        public void Logout(Action<Manager.ResponseTypes> responseHandler)
+        public void Logout(Action<Norvelia.Manager.ResponseTypes> responseHandler)
         {
             OpModel op = new OpModel() {
                 Action = "User_Logout",
@@ -392,12 +392,12 @@ namespace Norvelia.Core.Client.Modules.Accounts
             
             // Starts as SUCCESS and changes only on failure. The callback reads it after SendWebOp
             // completes.
-            Manager.ResponseTypes status = Manager.ResponseTypes.SUCCESS;
+            Norvelia.Manager.ResponseTypes status = Norvelia.Manager.ResponseTypes.SUCCESS;
             
             Manager.SendWebOp(op, (success, data) => {
                 if (!success) {
                     Debug.LogErrorFormat("Failed to logout. Error [{0}]", data);
-                    status = Manager.ResponseTypes.FAILED_BAD_DATA;
+                    status = Norvelia.Manager.ResponseTypes.FAILED_BAD_DATA;
                 } else {
                     // The session is cleared only on success. On failure it stays active.
                     Manager.activeSession = null;

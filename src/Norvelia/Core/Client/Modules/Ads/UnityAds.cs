@@ -1,6 +1,6 @@
 using UnityEngine;
 using Norvelia;
-using Norvelia.Ads;
+using static Norvelia.Ads;
 using Norvelia.Core.Client.Modules.Ads;
 using System;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Norvelia;
-using Norvelia.Analytics;
+using static Norvelia.Analytics;
 using Norvelia.Core.Client.Modules.Analytics;
 using Norvelia.Core.Client.Modules.Analytics.Google;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Norvelia.Events;
+using static Norvelia.Events;
 using UTNotifications;
 
 namespace Norvelia.Core.Client.Modules.Events

@@ -1,0 +1,72 @@
+// Host example: the typed commands (frames, tap, key, gui, type, screen, quit).
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class Commands
+	{
+		/// <summary>Runs one command line; false ends the session.</summary>
+		public static bool Run(string line, TextWriter output)
+		{
+			string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0) return true;
+			string arg = parts.Length > 1 ? parts[1] : "";
+			switch (parts[0].ToLowerInvariant())
+			{
+				case "frames": Frames(arg.Length > 0 ? int.Parse(arg) : 1); break;
+				case "tap": EngineHost.Tap(arg); EngineHost.Frame(); break;
+				case "key": EngineHost.PressKey(arg); EngineHost.Frame(); break;
+				case "gui": EngineHost.ClickGuiButton(arg); EngineHost.Frame(); break;
+				case "type":
+					string[] field = arg.Split(new[] { ' ' }, 2);
+					EngineHost.TypeGuiField(int.Parse(field[0]), field.Length > 1 ? field[1] : "");
+					EngineHost.Frame();
+					break;
+				case "screen": Screen(output); break;
+				case "quit": return false;
+				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME, key NAME, gui LABEL, type N TEXT, screen, quit)"); break;
+			}
+			return !EngineHost.QuitRequested;
+		}
+
+		/// <summary>Runs frames, leaving the server stand-in a moment to answer between them.</summary>
+		public static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				EngineHost.Frame();
+				System.Threading.Thread.Sleep(2);
+			}
+		}
+
+		/// <summary>Prints the active objects with their text and state, and the labels the last OnGUI pass drew.</summary>
+		public static void Screen(TextWriter output)
+		{
+			output.WriteLine("== scene " + EngineHost.ActiveSceneName);
+			foreach (GameObject root in EngineHost.AllActiveObjects().Where(g => g.transform.parent == null))
+				Print(root.transform, 0, output);
+			foreach (string label in EngineHost.GuiLabels) output.WriteLine("gui: " + label);
+		}
+
+		static void Print(Transform t, int depth, TextWriter output)
+		{
+			if (!t.gameObject.activeInHierarchy) return;
+			Vector3 p = t.localPosition, s = t.localScale;
+			string line = new string(' ', depth * 2) + t.name + string.Format(" pos({0:0.#},{1:0.#}) scale {2:0.##}", p.x, p.y, s.x);
+			foreach (Component c in t.gameObject.GetComponents<Component>())
+			{
+				if (c is Text text) line += " text \"" + text.text + "\"";
+				else if (c is Slider slider) line += string.Format(" value {0:0.##}", slider.value);
+				else if (c is Button) line += " [button]";
+				else if (c is Graphic g) line += string.Format(" alpha {0:0.##}", g.canvasRenderer.GetAlpha());
+				else if (c is MonoBehaviour && !(c is Graphic) && !(c is Selectable)) line += " <" + c.GetType().Name + ">";
+			}
+			output.WriteLine(line);
+			foreach (Transform child in t) Print(child, depth + 1, output);
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Norvelia.Core.Client.Modules;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>Each test starts on a clean engine with its own data folder, against one server stand-in.</summary>
+	public abstract class Fixture : IDisposable
+	{
+		public static readonly global::Server.StandInServer Server = global::Server.StandInServer.Start(0, 0);
+		protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+		protected Fixture()
+		{
+			EngineHost.Reset();
+			Directory.CreateDirectory(DataPath);
+			EngineHost.PersistentDataPath = DataPath;
+			CoreSettings settings = (CoreSettings)Resources.Load("Settings/Core", typeof(CoreSettings));
+			settings.ServerAddress = "http://127.0.0.1:" + Server.HttpPort + "/";
+			settings.SocketPort = Server.TcpPort;
+			Host.Scenes.RegisterAll();
+		}
+
+		/// <summary>Runs frames, giving the server stand-in time to answer between them, until the condition holds.</summary>
+		protected static void RunUntil(Func<bool> condition, int maxFrames = 3000)
+		{
+			for (int i = 0; i < maxFrames && !condition(); i++)
+			{
+				EngineHost.Frame();
+				System.Threading.Thread.Sleep(2);
+			}
+			Assert.True(condition(), "condition not reached within " + maxFrames + " frames");
+		}
+
+		public void Dispose()
+		{
+			EngineHost.Reset();
+			try { Directory.Delete(DataPath, true); } catch (IOException) { }
+		}
+	}
+}
