@@ -48,7 +48,7 @@ public class Modal_Settings : MonoBehaviour {
 		this.Modal.color = new Color(0, 0, 0, 0);
 		this.Container.transform.localScale = Vector3.zero;
 
-		// Reads Player.ControlScheme here, while the tap handlers write Player.Data.ControlScheme
+		// Reads Player.ControlScheme here; the tap handlers write it back through the same property,
 		// as 0 or 1.
 		this.DPad_Selected.enabled = Player.ControlScheme == CritterEscape.ControlSchemes.PathDrawing ? false : true;
 		this.Path_Selected.enabled = Player.ControlScheme == CritterEscape.ControlSchemes.PathDrawing ? true : false;

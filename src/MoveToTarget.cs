@@ -15,6 +15,7 @@ public class MoveToTarget : MonoBehaviour
 
     void Start ()
     {
+        if (CachedTransform == null) CachedTransform = transform;
         OnInitialized();
     }
     

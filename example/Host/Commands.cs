@@ -62,7 +62,7 @@ namespace Host
 				if (c is Text text) line += " text \"" + text.text + "\"";
 				else if (c is Slider slider) line += string.Format(" value {0:0.##}", slider.value);
 				else if (c is Button) line += " [button]";
-				else if (c is Graphic g) line += string.Format(" alpha {0:0.##}", g.canvasRenderer.GetAlpha());
+				else if (c is Graphic g) line += string.Format(" alpha {0:0.##}", g.color.a * g.canvasRenderer.GetAlpha());
 				else if (c is MonoBehaviour && !(c is Graphic) && !(c is Selectable)) line += " <" + c.GetType().Name + ">";
 			}
 			output.WriteLine(line);

@@ -13,6 +13,7 @@ namespace Host
 
 		public static void RegisterAll()
 		{
+			Prefabs.RegisterAll();
 			EngineHost.RegisterScene(First, Loading);
 			EngineHost.RegisterScene("UI_Main", UIMain);
 			EngineHost.RegisterScene("SDK_Sample", () => new GameObject("Initializer").AddComponent<Initializer>());

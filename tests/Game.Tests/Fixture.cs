@@ -22,6 +22,7 @@ namespace Game.Tests
 			CoreSettings settings = (CoreSettings)Resources.Load("Settings/Core", typeof(CoreSettings));
 			settings.ServerAddress = "http://127.0.0.1:" + Server.HttpPort + "/";
 			settings.SocketPort = Server.TcpPort;
+			Norvelia.Localization.CurrentLanguage = Norvelia.Core.Shared.Models.Client.Languages.Default;
 			Host.Scenes.RegisterAll();
 		}
 

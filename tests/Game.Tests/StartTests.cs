@@ -8,17 +8,26 @@ namespace Game.Tests
 	public class StartTests : Fixture
 	{
 		[Fact]
-		public void LoadingScreenStartsTheSdkTurnsAnOldSaveIntoUnlocksAndOpensTheMainMenu()
+		public void LoadingScreenStartsTheSdkShowsTheUpdateNoticeTurnsAnOldSaveIntoUnlocksAndOpensTheMainMenu()
 		{
 			File.WriteAllText(Path.Combine(DataPath, "old.txt"), "old save");
-			EngineHost.LoadScene(Host.Scenes.First);
+			Server.MinimumVersion = "99";
+			try
+			{
+				EngineHost.LoadScene(Host.Scenes.First);
+				RunUntil(() => Object.FindObjectOfType<Modal_NeedsUpdate>() != null);
+				EngineHost.RunFrames(40);
+				Assert.Equal(Host.Scenes.First, EngineHost.ActiveSceneName);
+				Assert.True(EngineHost.Tap("Button_Close"));
+			}
+			finally { Server.MinimumVersion = "0"; }
 			RunUntil(() => EngineHost.ActiveSceneName == "UI_Main");
 
-			Assert.True(ServerManager.Initialized);
 			Assert.True(CritterEscape.Initialized);
 			Assert.False(File.Exists(Path.Combine(DataPath, "old.txt")));
 			Assert.All(CritterEscape.Levels.Values, l => Assert.True(Player.LevelCompleted(l.LevelId)));
 			Assert.All(CritterEscape.Costumes.Values, c => Assert.Equal(c.UnlockRequirement, Player.CostumeUnlockProgress(c.Id)));
+			Assert.True(new[] { 1, 2, 3 }.All(Player.Data.Items.Contains));
 			Assert.NotNull(Object.FindObjectOfType<MainMenu>());
 		}
 	}

@@ -1,0 +1,64 @@
+// Host example: builds the prefabs the code loads through Resources.Load, as the prefab files would
+// hold them: objects, components, field values and button wiring.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class Prefabs
+	{
+		public static void RegisterAll()
+		{
+			EngineHost.RegisterPrefab("UI/Modal_NeedsUpdate", NeedsUpdate);
+			EngineHost.RegisterPrefab("UI/Modal_Settings", Settings);
+		}
+
+		static GameObject NeedsUpdate()
+		{
+			GameObject root = new GameObject("Modal_NeedsUpdate");
+			Modal_NeedsUpdate modal = root.AddComponent<Modal_NeedsUpdate>();
+			modal.Modal = Scenes.Child<Image>(root, "Modal");
+			modal.MenuWhoosh = Scenes.Child<AudioSource>(root, "MenuWhoosh");
+			modal.Container = Scenes.Child<Transform>(root, "Container");
+			Scenes.Child<Text>(modal.Container.gameObject, "Text_Message").text = "A new version is available.";
+			Scenes.Button(modal.Container.gameObject, "Button_Close", modal.ClosePressed);
+			return root;
+		}
+
+		static GameObject Settings()
+		{
+			GameObject root = new GameObject("Modal_Settings");
+			Modal_Settings modal = root.AddComponent<Modal_Settings>();
+			modal.Modal = Scenes.Child<Image>(root, "Modal");
+			modal.MenuWhoosh = Scenes.Child<AudioSource>(root, "MenuWhoosh");
+			modal.Container = Scenes.Child<Transform>(root, "Container");
+			GameObject box = modal.Container.gameObject;
+			modal.Text_CurrentLanguage = Scenes.Child<Text>(box, "Text_CurrentLanguage");
+			Scenes.Button(box, "Button_DPad", modal.OnButtonTapped_DPad);
+			modal.DPad_Selected = Scenes.Child<Image>(box, "DPad_Selected");
+			Scenes.Button(box, "Button_Path", modal.OnButtonTapped_Path);
+			modal.Path_Selected = Scenes.Child<Image>(box, "Path_Selected");
+			Scenes.Button(box, "Button_Music", modal.OnButtonTapped_Music);
+			modal.Music_Disabled = Scenes.Child<Image>(box, "Music_Disabled");
+			Scenes.Button(box, "Button_Sound", modal.OnButtonTapped_Sound);
+			modal.Sound_Disabled = Scenes.Child<Image>(box, "Sound_Disabled");
+			Scenes.Button(box, "Button_Language", modal.ChangeLanguagePressed);
+			Scenes.Button(box, "Button_Close", modal.ClosePressed);
+			modal.Panel_SelectLanguage = Scenes.Child<Image>(root, "Panel_SelectLanguage").gameObject;
+			modal.Template_Language = Scenes.Child<Image>(modal.Panel_SelectLanguage, "Template_Language").gameObject;
+			Scenes.Child<Text>(modal.Template_Language, "Text");
+			LanguageRow row = modal.Template_Language.AddComponent<LanguageRow>();
+			row.Settings = modal;
+			modal.Template_Language.AddComponent<Button>().onClick.AddListener(row.Tapped);
+			modal.Panel_Modal = Scenes.Child<Image>(root, "Panel_Modal").gameObject;
+			return root;
+		}
+	}
+
+	/// <summary>The row's onClick as the prefab sets it: LanguageSelected with the row itself as argument.</summary>
+	public class LanguageRow : MonoBehaviour
+	{
+		public Modal_Settings Settings;
+		public void Tapped() { Settings.LanguageSelected(gameObject); }
+	}
+}
