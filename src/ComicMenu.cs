@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Norvelia.Core.Client.Extensions;
 using System.Collections;
 
 /// <summary>

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
+using Norvelia.Core.Client.Extensions;
 using Norvelia;
 using Norvelia.Core.Shared.Models;
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using UnityEngine.UI;
+using Norvelia.Core.Client.Extensions;
 
 /// <summary>
 /// Full-screen preview of a new game feature, shown once per preview id and then remembered in

@@ -26,9 +26,10 @@ namespace Host
 					EngineHost.TypeGuiField(int.Parse(field[0]), field.Length > 1 ? field[1] : "");
 					EngineHost.Frame();
 					break;
+				case "notification": UTNotifications.Manager.Instance.Click(int.Parse(arg)); EngineHost.Frame(); break;
 				case "screen": Screen(output); break;
 				case "quit": return false;
-				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME, key NAME, gui LABEL, type N TEXT, screen, quit)"); break;
+				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME, key NAME, gui LABEL, type N TEXT, notification ID, screen, quit)"); break;
 			}
 			return !EngineHost.QuitRequested;
 		}
@@ -50,6 +51,10 @@ namespace Host
 			foreach (GameObject root in EngineHost.AllActiveObjects().Where(g => g.transform.parent == null))
 				Print(root.transform, 0, output);
 			foreach (string label in EngineHost.GuiLabels) output.WriteLine("gui: " + label);
+			UTNotifications.Manager device = UnityEngine.Object.FindObjectOfType<UTNotifications.Manager>();
+			if (device != null)
+				foreach (UTNotifications.ReceivedNotification n in device.ShownNotifications)
+					output.WriteLine("notification " + n.id + ": " + n.title + " - " + n.text);
 		}
 
 		static void Print(Transform t, int depth, TextWriter output)

@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Owner of the media gallery screen (scene UI_Media); its tiles are MediaMenuItem children.
+/// </summary>
+public class MediaMenu : BaseMenu
+{
+    private static MediaMenu instance;
+
+    protected override void OnAwake()
+    {
+        instance = this;
+    }
+
+    /// <summary>
+    /// Called by a tile when its video or comic has finished (or its locked nudge is over):
+    /// every button of the gallery accepts taps again.
+    /// </summary>
+    public static void EnableTaps()
+    {
+        if (instance == null)
+            return;
+
+        foreach (Button button in instance.GetComponentsInChildren<Button>(true))
+            button.interactable = true;
+    }
+}
