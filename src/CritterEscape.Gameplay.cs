@@ -1,23 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The members of CritterEscape typed by gameplay classes (CEPlayer, LevelScript, LineDrawer,
-/// CameraController, InterLevelController); compiled once those classes are.
+/// The members of CritterEscape typed by gameplay classes (LevelScript, InterLevelController); compiled once those classes are.
 /// </summary>
 public static partial class CritterEscape
 {
-	/// <summary>The critter in the level; kept by Player.Object.</summary>
-	public static CEPlayer Player
-	{
-		get { return global::Player.Object; }
-		set { global::Player.Object = value; }
-	}
-
 	public static LevelScript ActiveLevelScript;
-
-	public static LineDrawer ActiveLineDrawer;
-
-	public static CameraController CameraController;
 
 	public static InterLevelController InterLevelControl;
 

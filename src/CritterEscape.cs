@@ -225,7 +225,7 @@ public static partial class CritterEscape
 	public static bool GameplayActive;
 	public static bool GameplayEnded;
 	public static bool Alarmed;
-	public static bool AlarmsCanceledByPickups;
+	public static int AlarmsCanceledByPickups;
 	public static bool ContinueMoving;
 	public static bool LevelFadeIn;
 	public static float LevelFadeAlpha;
