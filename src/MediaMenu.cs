@@ -14,6 +14,16 @@ public class MediaMenu : BaseMenu
     }
 
     /// <summary>
+    /// Wired before each tile's own handler: while a tile's video, comic or locked nudge runs, the
+    /// gallery takes no other tap.
+    /// </summary>
+    public void DisableTaps()
+    {
+        foreach (Button button in GetComponentsInChildren<Button>(true))
+            button.interactable = false;
+    }
+
+    /// <summary>
     /// Called by a tile when its video or comic has finished (or its locked nudge is over):
     /// every button of the gallery accepts taps again.
     /// </summary>

@@ -15,7 +15,6 @@ public class MoveToTarget : MonoBehaviour
 
     void Start ()
     {
-        if (CachedTransform == null) CachedTransform = transform;
         OnInitialized();
     }
     

@@ -26,10 +26,15 @@ namespace Host
 					EngineHost.TypeGuiField(int.Parse(field[0]), field.Length > 1 ? field[1] : "");
 					EngineHost.Frame();
 					break;
+				case "input":
+					string[] input = arg.Split(new[] { ' ' }, 2);
+					EngineHost.TypeInto(input[0], input.Length > 1 ? input[1] : "");
+					EngineHost.Frame();
+					break;
 				case "notification": UTNotifications.Manager.Instance.Click(int.Parse(arg)); EngineHost.Frame(); break;
 				case "screen": Screen(output); break;
 				case "quit": return false;
-				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME, key NAME, gui LABEL, type N TEXT, notification ID, screen, quit)"); break;
+				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME, key NAME, gui LABEL, type N TEXT, input NAME TEXT, notification ID, screen, quit)"); break;
 			}
 			return !EngineHost.QuitRequested;
 		}
@@ -67,7 +72,7 @@ namespace Host
 				if (c is Text text) line += " text \"" + text.text + "\"";
 				else if (c is Slider slider) line += string.Format(" value {0:0.##}", slider.value);
 				else if (c is Button) line += " [button]";
-				else if (c is Graphic g) line += string.Format(" alpha {0:0.##}", g.color.a * g.canvasRenderer.GetAlpha());
+				else if (c is Graphic g) line += g.enabled ? string.Format(" alpha {0:0.##}", g.color.a * g.canvasRenderer.GetAlpha()) : " (hidden)";
 				else if (c is MonoBehaviour && !(c is Graphic) && !(c is Selectable)) line += " <" + c.GetType().Name + ">";
 			}
 			output.WriteLine(line);

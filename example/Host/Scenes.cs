@@ -18,6 +18,11 @@ namespace Host
 			EngineHost.RegisterScene("UI_Main", UIMain);
 			EngineHost.RegisterScene("SDK_Sample", () => new GameObject("Initializer").AddComponent<Initializer>());
 			EngineHost.RegisterScene("JsonClient", () => new GameObject("JsonClientTest").AddComponent<JsonClientTest>());
+			AboutScenes.Register();
+			CostumeScenes.Register();
+			MediaScenes.Register();
+			SelectScenes.Register();
+			ModalPrefabs.Register();
 		}
 
 		static void Loading()

@@ -1,5 +1,5 @@
 // Part of the server stand-in (stubs/Server): console entry. Usage: Server [--http 5080] [--tcp 11500]
-// [--min-version 0] [--allow-transactions]. Runs until standard input closes or Ctrl+C.
+// [--min-version 0]. Runs until standard input closes or Ctrl+C.
 using System;
 using System.Threading;
 
@@ -11,7 +11,6 @@ namespace Server
         {
             int http = 5080, tcp = 11500;
             string minimumVersion = "0";
-            bool allowTransactions = false;
             for (int i = 0; i < args.Length; i++)
             {
                 string next = i + 1 < args.Length ? args[i + 1] : null;
@@ -20,16 +19,14 @@ namespace Server
                     case "--http" when int.TryParse(next, out http): i++; break;
                     case "--tcp" when int.TryParse(next, out tcp): i++; break;
                     case "--min-version" when next != null: minimumVersion = next; i++; break;
-                    case "--allow-transactions": allowTransactions = true; break;
                     default:
-                        Console.Error.WriteLine("usage: Server [--http <port>] [--tcp <port>] [--min-version <v>] [--allow-transactions]");
+                        Console.Error.WriteLine("usage: Server [--http <port>] [--tcp <port>] [--min-version <v>]");
                         return 2;
                 }
             }
 
             StandInServer server = StandInServer.Start(http, tcp);
             server.MinimumVersion = minimumVersion;
-            server.AllowTransactions = allowTransactions;
             Console.WriteLine("Server stand-in listening on http://127.0.0.1:{0}/ and tcp 127.0.0.1:{1}", server.HttpPort, server.TcpPort);
 
             var done = new ManualResetEventSlim();

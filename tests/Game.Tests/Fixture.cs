@@ -22,8 +22,17 @@ namespace Game.Tests
 			CoreSettings settings = (CoreSettings)Resources.Load("Settings/Core", typeof(CoreSettings));
 			settings.ServerAddress = "http://127.0.0.1:" + Server.HttpPort + "/";
 			settings.SocketPort = Server.TcpPort;
+			FreshPlayer();
 			Norvelia.Localization.CurrentLanguage = Norvelia.Core.Shared.Models.Client.Languages.Default;
 			Host.Scenes.RegisterAll();
+		}
+
+		/// <summary>Player is static: each test starts from a fresh player's defaults.</summary>
+		static void FreshPlayer()
+		{
+			Player.SetData(null);
+			Player.SetLevels(null);
+			Player.GenerateData();
 		}
 
 		/// <summary>Runs frames, giving the server stand-in time to answer between them, until the condition holds.</summary>
@@ -37,9 +46,10 @@ namespace Game.Tests
 			Assert.True(condition(), "condition not reached within " + maxFrames + " frames");
 		}
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			EngineHost.Reset();
+			FreshPlayer();
 			try { Directory.Delete(DataPath, true); } catch (IOException) { }
 		}
 	}

@@ -297,11 +297,7 @@ namespace Game.Tests
 				Assert.Equal(new[] { 42 }, cloud.Items);
 				Assert.Equal(2, cloud.Version);
 			}
-			finally
-			{
-				EngineHost.Logged -= onLog;
-				Player.SetData(null); // back to the defaults for the tests that follow
-			}
+			finally { EngineHost.Logged -= onLog; }
 		}
 
 		[Fact]
