@@ -1145,6 +1145,7 @@ public class ChapterSelect : MonoBehaviour {
         }
         else {
             CritterEscape.ShowAlert("Notice", "In-App Billing is not currently enabled on this device.", "Okay");
+            isTapped = false; LoadingBG.Alpha = 0F; // nothing else frees the screen: the alert handlers are never subscribed
         }
     }
 

@@ -1,13 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The members of CritterEscape typed by gameplay classes (LevelScript, InterLevelController); compiled once those classes are.
+/// The members of CritterEscape typed by gameplay classes (LevelScript; InterLevelControl is in CritterEscape.InterLevel.cs); compiled once LevelScript is.
 /// </summary>
 public static partial class CritterEscape
 {
 	public static LevelScript ActiveLevelScript;
-
-	public static InterLevelController InterLevelControl;
 
 	/// <summary>After the first control choice the level goes on as LevelScript does when it was already made.</summary>
 	static partial void OnControlSelectionDone()

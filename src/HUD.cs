@@ -575,9 +575,6 @@ public partial class HUD : MonoBehaviour {
 	void Awake () {
 		LastTouchPosition = new Vector2();
 		DTimer = 0;
-		StartCoroutine( CoroutineUpdate() );	
-		StartCoroutine( CoroutineRefresh() );
-		StartCoroutine( ReadyDelay() );
 	}
 	
 	void Start () {

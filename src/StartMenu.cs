@@ -118,15 +118,14 @@ public class StartMenu : MonoBehaviour
 		ButtonGearAnimate = false;
 		ButtonGearAnimateOut = false;
 		
-		if (UseIntroBG)
+		// Made whether or not it is shown: this call and Redraw both place it.
 		{
 			IntroBG = new Sprite (mat);
 			SpriteCollection.PushBack (layer, IntroBG);
 			IntroBG.TexturePosition = new Rect (GUIAtlas.TitleAtlas_GRAPHIC_WhiteSpace);
 		}
 		
-		// When UseIntroBG is false, IntroBG is never created in this call, so this branch and
-		// Redraw both need a Sprite left over from an earlier Setup that did create it.
+		// When UseIntroBG is false the background is kept, but hidden.
 		if (UseIntroBG)
 		{
 			IntroBG.Alpha = 1f;

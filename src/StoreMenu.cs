@@ -257,7 +257,7 @@ public class StoreMenu : MonoBehaviour {
         EtceteraAndroidManager.alertButtonClickedEvent += AlertButtonClicked;
     }
 
-    void Destroy() {
+    void OnDestroy() {
         Debug.Log("StoreMenu Instance was destroyed");
         EtceteraAndroidManager.alertButtonClickedEvent -= AlertButtonClicked;
     }

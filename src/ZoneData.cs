@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// One zone of the older screens' content tables (CritterEscape.Zones): its chapters, in chapter
@@ -18,4 +19,7 @@ public class ChapterData
 {
 	public int Index;
 	public List<LevelData> Levels = new List<LevelData>();
+	/// <summary>Where the chapter's name and logo art sit in the old GUI atlases (placeholders: the art is not here).</summary>
+	public Rect guiTextRect = new Rect(0f, 0f, 256f, 48f);
+	public Rect guiLogoRect = new Rect(0f, 0f, 64f, 64f);
 }

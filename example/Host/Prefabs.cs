@@ -45,7 +45,8 @@ namespace Host
 			Scenes.Button(box, "Button_Language", modal.ChangeLanguagePressed);
 			Scenes.Button(box, "Button_Close", modal.ClosePressed);
 			modal.Panel_SelectLanguage = Scenes.Child<Image>(root, "Panel_SelectLanguage").gameObject;
-			modal.Template_Language = Scenes.Child<Image>(modal.Panel_SelectLanguage, "Template_Language").gameObject;
+			// The rows sit in a list that stays active: the modal reads each row's text right after cloning it.
+			modal.Template_Language = Scenes.Child<Image>(Scenes.Child<Transform>(root, "LanguageList").gameObject, "Template_Language").gameObject;
 			Scenes.Child<Text>(modal.Template_Language, "Text");
 			LanguageRow row = modal.Template_Language.AddComponent<LanguageRow>();
 			row.Settings = modal;

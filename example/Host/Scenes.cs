@@ -23,6 +23,7 @@ namespace Host
 			MediaScenes.Register();
 			SelectScenes.Register();
 			ModalPrefabs.Register();
+			OldScenes.Register();
 		}
 
 		static void Loading()
