@@ -367,6 +367,7 @@ public static partial class CritterEscape
 		ChallengeCompleted = false;
 		HasFailedChallenge = false;
 		LastBonusCrystalCollected = false;
+		PickupsCollected = TotalPickups = BonusTacosCollected = BonusTacosTotal = PrologueTacos = Pickup_Present.scid = BonusTaco.scid = ProTaco.scid = 0;
 		SceneManager.LoadScene(LevelSceneName(levelId));
 	}
 

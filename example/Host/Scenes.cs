@@ -24,6 +24,8 @@ namespace Host
 			SelectScenes.Register();
 			ModalPrefabs.Register();
 			OldScenes.Register();
+			LevelScenes.Register();
+			PickupScenes.Register();
 		}
 
 		static void Loading()

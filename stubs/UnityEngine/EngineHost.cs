@@ -205,7 +205,7 @@ namespace UnityEngine
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb != null) DestroyBehaviour(mb);
 				c.isDestroyed = true;
-				if (c.gameObject != null) c.gameObject.components.Remove(c);
+				if (c.gameObject != null) c.gameObject.components.RemoveAll(x => ReferenceEquals(x, c));
 				return;
 			}
 			ScriptableObject so = obj as ScriptableObject;
@@ -478,14 +478,14 @@ namespace UnityEngine
 		}
 
 		// ---------------- reset ----------------
-		/// <summary>Destroys every object and clears time, input, coroutines, invokes, pending loads, the Resources
-		/// cache and PlayerPrefs cache; keeps the registered scene and prefab builders.</summary>
+		/// <summary>Destroys every scene object and clears time, input, coroutines, invokes, pending loads, the Resources
+		/// cache and PlayerPrefs cache; keeps the registered scene and prefab builders, and the prefab assets already
+		/// built (a game may hold them in its own caches, as assets outlive scenes).</summary>
 		public static void Reset()
 		{
 			inFrame = false;
 			foreach (GameObject g in LiveObjects()) if (g.transform.parent == null) DestroyGameObject(g, false);
 			live.Clear();
-			foreach (GameObject a in assets) a.isDestroyed = true;
 			assets.Clear();
 			pendingDestroy.Clear();
 			timedDestroy.Clear();

@@ -19,10 +19,8 @@ namespace Game.Tests
 				EngineHost.LoadScene("UI_Main");
 				EngineHost.Frame();
 				Assert.True(EngineHost.Tap("Button_Play"));
-				RunUntil(() => Array.Exists(logs.ToArray(), m => m.Contains("'Level_0' couldn't be loaded")), 60);
-				string[] seen = logs.ToArray();
-				int movie = Array.FindIndex(seen, m => m.StartsWith("[Movie] played \"intro.mp4\""));
-				Assert.InRange(movie, 0, Array.FindIndex(seen, m => m.Contains("'Level_0' couldn't be loaded")));
+				RunUntil(() => EngineHost.ActiveSceneName == "Level_0", 60);
+				Assert.Contains(logs, m => m.StartsWith("[Movie] played \"intro.mp4\""));
 				Assert.Equal(1, CritterEscape.CurrentPrologueLevel);
 				Assert.Equal(0, Player.CurrentChapter);
 				Assert.Equal(0, Player.CurrentLevel);

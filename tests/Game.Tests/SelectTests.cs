@@ -88,13 +88,15 @@ namespace Game.Tests
 			Assert.True(EngineHost.Tap("Button_Prologue"));
 			Assert.Equal(0, Player.CurrentLevel);
 			Assert.Equal(1, CritterEscape.CurrentPrologueLevel);
-			Assert.True(Logged("Scene 'Level_0' couldn't be loaded"));
+			EngineHost.Frame();
+			Assert.Equal("Level_0", EngineHost.ActiveSceneName);
 
 			EngineHost.LoadScene("UI_ChapterSelect");
 			EngineHost.Frame();
 			Assert.True(EngineHost.Tap("Button_GrassyHill"));
 			Assert.Equal(148, Player.CurrentLevel);
-			Assert.True(Logged("Scene 'Level_148' couldn't be loaded"));
+			EngineHost.Frame();
+			Assert.Equal("Level_148", EngineHost.ActiveSceneName);
 		}
 
 		[Fact]
@@ -150,7 +152,8 @@ namespace Game.Tests
 			SwipeToNextPage();
 			Assert.True(EngineHost.Tap("14"));
 			Assert.Equal(14, Player.CurrentLevel);
-			Assert.True(Logged("Scene 'Level_14' couldn't be loaded"));
+			EngineHost.Frame();
+			Assert.Equal("Level_14", EngineHost.ActiveSceneName);
 
 			EngineHost.LoadScene("UI_LevelSelect");
 			EngineHost.Frame();
