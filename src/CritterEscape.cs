@@ -368,6 +368,7 @@ public static partial class CritterEscape
 		HasFailedChallenge = false;
 		LastBonusCrystalCollected = false;
 		PickupsCollected = TotalPickups = BonusTacosCollected = BonusTacosTotal = PrologueTacos = Pickup_Present.scid = BonusTaco.scid = ProTaco.scid = 0;
+		EnemiesDefeated = TotalEnemies = TimesSeenByEnemies = 0;
 		SceneManager.LoadScene(LevelSceneName(levelId));
 	}
 

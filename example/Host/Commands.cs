@@ -26,6 +26,11 @@ namespace Host
 					EngineHost.TypeGuiField(int.Parse(field[0]), field.Length > 1 ? field[1] : "");
 					EngineHost.Frame();
 					break;
+				case "click":
+					string[] at = arg.Split(' ');
+					EngineHost.Click(float.Parse(at[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(at[1], System.Globalization.CultureInfo.InvariantCulture));
+					EngineHost.Frame();
+					break;
 				case "input":
 					string[] input = arg.Split(new[] { ' ' }, 2);
 					EngineHost.TypeInto(input[0], input.Length > 1 ? input[1] : "");
@@ -34,7 +39,7 @@ namespace Host
 				case "notification": UTNotifications.Manager.Instance.Click(int.Parse(arg)); EngineHost.Frame(); break;
 				case "screen": Screen(output); break;
 				case "quit": return false;
-				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME, key NAME, gui LABEL, type N TEXT, input NAME TEXT, notification ID, screen, quit)"); break;
+				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME, key NAME, gui LABEL, type N TEXT, input NAME TEXT, click X Y, notification ID, screen, quit)"); break;
 			}
 			return !EngineHost.QuitRequested;
 		}

@@ -1,21 +1,20 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>
-	/// A test that plays a level: the game's asset cache (ResourceManager keeps what it loaded for the life of the
-	/// app) is emptied with the engine, as a fresh start of the app would have it.
-	/// </summary>
+	/// <summary>A test that plays a level.</summary>
 	public abstract class LevelFixture : SdkFixture
 	{
-		protected LevelFixture()
+		/// <summary>The game's per-run flags, back to a first start for the tests that follow.</summary>
+		public override void Dispose()
 		{
-			foreach (FieldInfo cache in typeof(ResourceManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-				((System.Collections.IDictionary)cache.GetValue(null)).Clear();
+			CritterEscape.HasShownControlSelection = false;
+			CritterEscape.LevelFailCount = 0;
+			CritterEscape.HasDisplayedPromoAd = false;
+			base.Dispose();
 		}
 
 		/// <summary>Opens level id as the game does and runs its first frames (the critter spawns on the first).</summary>
@@ -29,7 +28,7 @@ namespace Game.Tests
 	public class LevelTests : LevelFixture
 	{
 		[Fact]
-		public void LoadLevelOpensItsSceneSpawnsTheCritterAtTheStartAndShowsTheHud()
+		public void LoadLevelSpawnsTheCritterAtTheStartAndShowsTheHudOrFirstThePrologueControlChoice()
 		{
 			Load(1);
 			Assert.Equal("Level_1", EngineHost.ActiveSceneName);
@@ -249,6 +248,7 @@ namespace Game.Tests
 				Assert.False(CritterEscape.Player.HasDied);
 				Assert.True(CritterEscape.GameplayActive);
 				Assert.Equal(new Vector3(0f, 1f, 0f), CritterEscape.Player.transform.position);
+				Assert.Equal(1, CritterEscape.TotalEnemies); // the level's one captor, counted afresh
 			}
 		}
 	}

@@ -45,8 +45,7 @@ namespace Game.Tests
 			present.poof = CritterEscape.PoofPrefab;
 			present.CrystalPrefab = Resources.Load<GameObject>("Prefabs/Pickup_TacoR");
 			EngineHost.Frame();
-			int total = CritterEscape.TotalPickups;
-			Assert.True(total >= 4);
+			Assert.Equal(4, CritterEscape.TotalPickups);
 
 			Touch(ghost);
 			Touch(gas);
@@ -62,16 +61,15 @@ namespace Game.Tests
 			// The present is remembered at once, shows its HUD icon and throws out five crystals.
 			int earned = CritterEscape.PlayerCrystalsEarned;
 			Touch(present);
-			string key = "PL1C" + Pickup_Present.scid;
-			Assert.Equal(1, PlayerPrefs.GetInt(key));
+			Assert.Equal(1, PlayerPrefs.GetInt("PL1C1"));
 			Assert.Equal(1f, HUD.Present.Alpha);
 			EngineHost.RunFrames(40);
 			Assert.True(Gone(present));
 			Pickup_TacoR[] crystals = Object.FindObjectsOfType<Pickup_TacoR>();
 			Assert.Equal(5, crystals.Length);
-			// Once they have landed the critter gathers them.
+			// They can be taken once their short wait is over: the critter steps away and comes back to them.
 			Vector3 at = Critter.transform.position;
-			foreach (Pickup_TacoR c in crystals) c.transform.position = at + new Vector3(0, 0, 20);
+			foreach (Pickup_TacoR c in crystals) c.transform.position = at + new Vector3(20, 0, 0);
 			EngineHost.RunFrames(30);
 			foreach (Pickup_TacoR c in crystals) c.transform.position = at;
 			EngineHost.Frame();
@@ -86,7 +84,7 @@ namespace Game.Tests
 
 			// Grassy Hill: a secret item is kept and held up, then goes.
 			Load(148);
-			SecretItemScript item = Place<SecretItemScript>("Item_Crayon");
+			SecretItemScript item = Place<SecretItemScript>("SecretItem");
 			item.ID = 2;
 			EngineHost.Frame();
 			Touch(item);
@@ -94,7 +92,7 @@ namespace Game.Tests
 			EngineHost.RunFrames(95);
 			Assert.True(Gone(item));
 		}
-	
+
 		[Fact]
 		public void TheLastBonusCrystalAndTheLastPrologueItemEndTheirLevels()
 		{
@@ -191,7 +189,7 @@ namespace Game.Tests
 			Assert.True(Critter.StealthMode && Critter.GaseousMode && Critter.DisguiseMode && Critter.MightyMuckActive);
 			Assert.Equal(17f, Critter.BonusSpeed);
 		}
-	
+
 		/// <summary>The HUD lays sprites out from the top left; the mouse counts from the bottom left.</summary>
 		static void MouseAt(Vector2 spritePoint) { EngineHost.SetMousePosition(new Vector3(spritePoint.x, Screen.height - spritePoint.y, 0f)); }
 
@@ -254,7 +252,7 @@ namespace Game.Tests
 			Assert.False(CritterEscape.GameplayActive);
 			Assert.True(Time.timeScale < 0.001f);
 		}
-	
+
 		[Fact]
 		public void ChangingTheHatUndoesTheOldHatsEffects()
 		{
