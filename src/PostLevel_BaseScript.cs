@@ -1,16 +1,14 @@
-using UnityEngine;
-
 /// <summary>
-/// Base of the animated intro objects shown behind the post-level panels (loaded from
-/// Resources "Intros/..."): the panel calls these as it opens and as its buttons are pressed.
-/// Each intro overrides the moves it animates.
+/// The animated intro shown behind the post-level panels (the prefabs in Resources "Intros/..."):
+/// the panel calls these as it opens and as its buttons are pressed. TallyIntro, the results
+/// critter, is the one intro in the code.
 /// </summary>
-public class PostLevel_BaseScript : MonoBehaviour
+public interface PostLevel_BaseScript
 {
-	public virtual void PlayIntro() { }
-	public virtual void SpinRight() { }
-	public virtual void SpinLeft() { }
-	public virtual void PlayReload() { }
-	public virtual void PlayNext() { }
-	public virtual void PlayMain() { }
+	void PlayIntro();
+	void SpinRight();
+	void SpinLeft();
+	void PlayReload();
+	void PlayNext();
+	void PlayMain();
 }

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// End-of-level character: plays a scoring animation by star count, then lets the player spin it by
 /// swiping.
 /// </summary>
-public class TallyIntro : MonoBehaviour 
+public class TallyIntro : MonoBehaviour, PostLevel_BaseScript
 {
 
 	public GameObject Critter;
