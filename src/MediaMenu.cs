@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -11,6 +12,11 @@ public class MediaMenu : BaseMenu
     protected override void OnAwake()
     {
         instance = this;
+    }
+
+    public void OnButtonTapped_Back()
+    {
+        SceneManager.LoadScene("UI_Main");
     }
 
     /// <summary>

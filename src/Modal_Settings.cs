@@ -62,7 +62,7 @@ public class Modal_Settings : MonoBehaviour {
 		// The language list is filled inside the callback, so it stays empty until the current
 		// language's info arrives.
 		Norvelia.Localization.GetLanguageInfo(Norvelia.Localization.CurrentLanguage, delegate(LanguageModel info) {
-			if (info != null) this.Text_CurrentLanguage.text = info.LocalizedName;
+			this.Text_CurrentLanguage.text = info.LocalizedName;
 
 			// Languages are listed sorted by localized name, one cloned row each.
 			Norvelia.Localization.LanguageInfo.Values.OrderBy((LanguageModel m) => { return m.LocalizedName; })
@@ -135,7 +135,7 @@ public class Modal_Settings : MonoBehaviour {
 			Debug.LogFormat("Setting Language to [{0}] {1}!",((Languages)selected).ToString(), success ? "Succeeded" : "Failed");
 
 			Norvelia.Localization.GetLanguageInfo(Norvelia.Localization.CurrentLanguage, delegate(LanguageModel info) {
-				if (info != null) this.Text_CurrentLanguage.text = info.LocalizedName;
+				this.Text_CurrentLanguage.text = info.LocalizedName;
 				// The choice is stored even if SetLanguage reported failure, since the inner
 				// callback runs either way.
 				PlayerPrefs.SetInt("lang",selected);

@@ -1,9 +1,14 @@
 using System;
+using UnityEngine;
+using Norvelia.Core.Shared.Models;
+using Norvelia.Core.Shared.Models.Client;
 
 /// <summary>
 /// Starts the SDK for the loading screen: Norvelia.Manager.Init against the server in the settings,
 /// the needs-update notice from its update callback, then the saved "data" and "levels" containers
-/// into Player. Initialized turns true once all of that is done (and the notice, if shown, is closed).
+/// into Player, the sign-in with the device account (created on the first run) and the strings of
+/// the chosen language ("lang" pref), else the device's. Initialized turns true once all of that is
+/// done (and the notice, if shown, is closed).
 /// </summary>
 public static class ServerManager
 {
@@ -31,7 +36,7 @@ public static class ServerManager
 
 	static void OnReady()
 	{
-		loadsPending = 2;
+		loadsPending = 3;
 		Norvelia.Data.Utils.LoadLocal<PlayerData>("data", (container, data) =>
 		{
 			if (data != null) Player.SetData(data);
@@ -42,6 +47,28 @@ public static class ServerManager
 			if (levels != null) Player.SetLevels(levels);
 			loadsPending--;
 		});
+		if (Norvelia.Manager.Online) SignIn();
+		else LoadLanguage();
 		ready = true;
+	}
+
+	/// <summary>Logs in with this device's account, creating it when the server has none yet.</summary>
+	static void SignIn()
+	{
+		Norvelia.Accounts.Login(AuthenticationMethods.Device, login =>
+		{
+			if (login.Status == Norvelia.Manager.ResponseTypes.SUCCESS) LoadLanguage();
+			else Norvelia.Accounts.Create(AuthenticationMethods.Device, created => LoadLanguage());
+		});
+	}
+
+	static void LoadLanguage()
+	{
+		Languages language;
+		if (PlayerPrefs.HasKey("lang")) language = (Languages)PlayerPrefs.GetInt("lang");
+		else if (!Enum.TryParse(Application.systemLanguage.ToString(), true, out language)) language = Languages.ENGLISH;
+
+		if (Norvelia.Localization.CurrentLanguage == language) loadsPending--;
+		else Norvelia.Localization.SetLanguage(language, success => loadsPending--);
 	}
 }

@@ -18,7 +18,13 @@ namespace Host
 			switch (parts[0].ToLowerInvariant())
 			{
 				case "frames": Frames(arg.Length > 0 ? int.Parse(arg) : 1); break;
-				case "tap": EngineHost.Tap(arg); EngineHost.Frame(); break;
+				case "tap":
+					string[] tap = arg.Split(' ');
+					int nth;
+					if (tap.Length > 1 && int.TryParse(tap[tap.Length - 1], out nth)) EngineHost.Tap(arg.Substring(0, arg.LastIndexOf(' ')), nth);
+					else EngineHost.Tap(arg);
+					EngineHost.Frame();
+					break;
 				case "key": EngineHost.PressKey(arg); EngineHost.Frame(); break;
 				case "gui": EngineHost.ClickGuiButton(arg); EngineHost.Frame(); break;
 				case "type":
@@ -39,7 +45,7 @@ namespace Host
 				case "notification": UTNotifications.Manager.Instance.Click(int.Parse(arg)); EngineHost.Frame(); break;
 				case "screen": Screen(output); break;
 				case "quit": return false;
-				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME, key NAME, gui LABEL, type N TEXT, input NAME TEXT, click X Y, notification ID, screen, quit)"); break;
+				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME [N], key NAME, gui LABEL, type N TEXT, input NAME TEXT, click X Y, notification ID, screen, quit)"); break;
 			}
 			return !EngineHost.QuitRequested;
 		}

@@ -23,6 +23,7 @@ namespace Host
 			Tile(menu, grid, "Media_Comic1", "Comic 1", false, "1", 1, "Complete level 1");
 			Tile(menu, grid, "Media_Comic2", "Comic 2", false, "2", 33, "Complete chapter 1");
 			Tile(menu, grid, "Media_Outro", "Finale", true, "outro", 120, "Complete chapter 4 and every bonus level");
+			Scenes.Button(root, "Button_Back", menu.OnButtonTapped_Back);
 		}
 
 		/// <summary>One gallery tile: its button first turns the gallery's taps off, then hands the tap to the tile.</summary>

@@ -21,25 +21,29 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Taps the Button on the active GameObject with this name (or, when no object has that name, the button whose
-		/// child Text shows it) and invokes its onClick if the button is enabled and interactable. Logs an error and
-		/// returns false when there is no such button.
+		/// child Text shows it) and invokes its onClick if the button is enabled and interactable. Several such buttons
+		/// are counted in the order the hierarchy lists them: nth picks one (from 1). Logs an error and returns false
+		/// when there is no such button.
 		/// </summary>
-		public static bool Tap(string objectName)
+		public static bool Tap(string objectName, int nth = 1)
 		{
 			Button[] buttons = Object.FindObjectsOfType<Button>();
 			List<Button> named = buttons.Where(b => b.gameObject.name == objectName).ToList();
 			if (named.Count == 0)
 				named = buttons.Where(b => b.GetComponentsInChildren<Text>().Any(t => t.text == objectName)).ToList();
-			List<Button> live = named.Where(b => b.IsInteractable()).ToList();
-			if (live.Count == 0)
+			List<Transform> order = new List<Transform>();
+			foreach (GameObject root in AllActiveObjects().Where(g => g.transform.parent == null))
+				order.AddRange(root.GetComponentsInChildren<Transform>());
+			List<Button> live = named.Where(b => b.IsInteractable()).OrderBy(b => order.IndexOf(b.transform)).ToList();
+			if (live.Count < nth)
 			{
 				Debug.LogError(named.Count == 0
 					? "Tap: no active button named \"" + objectName + "\"."
-					: "Tap: the button \"" + objectName + "\" is not interactable.");
+					: "Tap: no interactable button \"" + objectName + "\" number " + nth + ".");
 				return false;
 			}
-			if (live.Count > 1) Debug.LogWarning("Tap: " + live.Count + " buttons match \"" + objectName + "\"; tapping the first.");
-			return live[0].Press();
+			if (live.Count > 1 && nth == 1) Debug.LogWarning("Tap: " + live.Count + " buttons match \"" + objectName + "\"; tapping the first.");
+			return live[nth - 1].Press();
 		}
 
 		/// <summary>Sets the text of the InputField on the active GameObject with this name, as typing would. Logs an error and returns false when there is none.</summary>

@@ -23,14 +23,6 @@ namespace Game.Tests
 			EngineHost.RunFrames(10);
 		}
 
-		/// <summary>The SDK started and signed in, with English strings loaded from the server.</summary>
-		static void SignedInWithEnglish()
-		{
-			InitSdk();
-			SignIn();
-			Assert.True(Wait<bool>(h => Localization.SetLanguage(Languages.ENGLISH, h)));
-		}
-
 		[Fact]
 		public void AboutOpensItsLinksAndTheSupportFormAndGoesBackOnlyWithTheFormClosed()
 		{
@@ -58,7 +50,7 @@ namespace Game.Tests
 		[Fact]
 		public void SupportSendsThePickedTypeEmailAndMessageAndShowsItWasSent()
 		{
-			SignedInWithEnglish();
+			StartFromLoading();
 			OpenSupport();
 			Assert.Equal("Other", Shown("SelectedType"));
 
@@ -80,7 +72,7 @@ namespace Game.Tests
 		[Fact]
 		public void SupportRefusesATooShortMessageAndShowsNotSentWithoutASession()
 		{
-			SignedInWithEnglish();
+			StartFromLoading();
 			Assert.Equal(RT.SUCCESS, Wait<RT>(h => Accounts.Logout(h)));
 			OpenSupport();
 			int kept = Server.Reports.Count;
@@ -91,7 +83,7 @@ namespace Game.Tests
 			Assert.NotNull(GameObject.Find("RequestForm"));
 			Assert.Null(GameObject.Find("SubmittedText"));
 
-			// The game never signs in, so this is what a player gets: the SDK refuses the report.
+			// Signed out, the SDK refuses the report.
 			Assert.True(EngineHost.TypeInto("RequestContent", "ok"));
 			Assert.True(EngineHost.Tap("Button_Submit"));
 			RunUntil(() => GameObject.Find("SubmittedText") != null && Shown("SubmittedText") == "Sorry");

@@ -42,7 +42,7 @@ namespace Game.Tests
 			Assert.True(menu.Panel_Unlocked_Equipped.activeSelf);
 
 			EngineHost.RunFrames(100);
-			hazmat.GetComponent<Button>().onClick.Invoke();
+			Assert.True(EngineHost.Tap(hazmat.name, System.Array.IndexOf(tiles, hazmat) + 1));
 			Assert.Equal(315, menu.Text_Name.StringId);
 			Assert.Equal(184, menu.Text_BonusDescription.StringId);
 			Assert.True(menu.Icon_Power.activeSelf);

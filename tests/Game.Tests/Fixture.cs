@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Norvelia.Core.Client.Modules;
 using UnityEngine;
 using Xunit;
@@ -16,15 +17,32 @@ namespace Game.Tests
 
 		protected Fixture()
 		{
-			EngineHost.Reset();
 			Directory.CreateDirectory(DataPath);
+			Launch(Server);
+		}
+
+		/// <summary>A new start of the program on this data folder against this server: a clean engine and the game's static state as at launch.</summary>
+		protected void Launch(global::Server.StandInServer server)
+		{
+			EngineHost.Reset();
 			EngineHost.PersistentDataPath = DataPath;
 			CoreSettings settings = (CoreSettings)Resources.Load("Settings/Core", typeof(CoreSettings));
-			settings.ServerAddress = "http://127.0.0.1:" + Server.HttpPort + "/";
-			settings.SocketPort = Server.TcpPort;
+			settings.ServerAddress = "http://127.0.0.1:" + server.HttpPort + "/";
+			settings.SocketPort = server.TcpPort;
 			FreshPlayer();
 			Norvelia.Localization.CurrentLanguage = Norvelia.Core.Shared.Models.Client.Languages.Default;
+			foreach (FieldInfo field in typeof(ServerManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+				field.SetValue(null, Activator.CreateInstance(field.FieldType));
+			CritterEscape.Initialized = false;
 			Host.Scenes.RegisterAll();
+		}
+
+		/// <summary>Starts the game as a player does: the Loading scene, until the main menu opens.</summary>
+		protected static void StartFromLoading()
+		{
+			EngineHost.LoadScene(Host.Scenes.First);
+			RunUntil(() => EngineHost.ActiveSceneName == "UI_Main");
+			EngineHost.Frame();
 		}
 
 		/// <summary>Player is static: each test starts from a fresh player's defaults.</summary>

@@ -58,6 +58,12 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("cm1"));
 			Assert.True(EngineHost.Tap("Media_Comic1"));
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<ComicMenu>());
+			EngineHost.RunFrames(270);
+			Assert.True(EngineHost.Tap("Background"));
+			EngineHost.RunFrames(45);
+			Assert.True(EngineHost.Tap("Button_Back"));
+			EngineHost.Frame();
+			Assert.Equal("UI_Main", EngineHost.ActiveSceneName);
 		}
 
 		[Fact]

@@ -22,6 +22,8 @@ namespace Game.Tests
 			var seen = new List<string>();
 			Action<string> queued = g => seen.Add("queued " + g), joined = g => seen.Add("joined " + g), closed = g => seen.Add("closed " + g);
 			Action<string, string, string> message = (g, from, text) => seen.Add("message " + g + " " + from + " " + text);
+			Action updated = () => seen.Add("updated");
+			Norvelia.Manager.OnClientUpdated += updated;
 			Groups.OnGroupQueued += queued; Groups.OnGroupJoined += joined; Groups.OnGroupClosed += closed; Groups.OnGroupMessageReceived += message;
 			try
 			{
@@ -31,7 +33,7 @@ namespace Game.Tests
 				Groups.Join(new JoinGroupModel { Type = "solo-" + Guid.NewGuid().ToString("N"), Capacity_Minimum = 1, Capacity_Maximum = 1 });
 				RunUntil(() => seen.Any(s => s.StartsWith("joined ")));
 				string group = seen.Last().Substring("joined ".Length);
-				Assert.Equal("queued " + group, seen[0]);
+				Assert.Equal(new[] { "updated", "queued " + group, "updated" }, seen.Take(3));
 				Assert.Contains(me, Groups.Utils.GetGroup(group).Members);
 
 				Groups.SendMessage(group, "hello", includeSelf: true);
@@ -42,6 +44,7 @@ namespace Game.Tests
 			}
 			finally
 			{
+				Norvelia.Manager.OnClientUpdated -= updated;
 				Groups.OnGroupQueued -= queued; Groups.OnGroupJoined -= joined; Groups.OnGroupClosed -= closed; Groups.OnGroupMessageReceived -= message;
 			}
 		}

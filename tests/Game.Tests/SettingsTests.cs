@@ -12,10 +12,8 @@ namespace Game.Tests
 		[Fact]
 		public void SettingsSavesTheControlSchemeTogglesSoundAndMusicAndLoadsTheChosenLanguage()
 		{
-			InitSdk();
-			SignIn();
-			EngineHost.LoadScene("UI_Main");
-			EngineHost.Frame();
+			StartFromLoading();
+			Assert.Equal(Languages.ENGLISH, Norvelia.Localization.CurrentLanguage);
 			Assert.True(EngineHost.Tap("Button_Settings"));
 			RunUntil(() => Modal_Settings.instance != null && Modal_Settings.instance.Text_CurrentLanguage.text != "");
 			EngineHost.RunFrames(40);
@@ -44,6 +42,10 @@ namespace Game.Tests
 			Assert.True(EngineHost.Tap("Button_Info"));
 			EngineHost.Frame();
 			Assert.Equal("UI_About", EngineHost.ActiveSceneName);
+
+			Launch(Server);
+			StartFromLoading();
+			Assert.Equal(Languages.SPANISH, Norvelia.Localization.CurrentLanguage);
 		}
 	}
 }

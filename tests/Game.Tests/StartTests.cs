@@ -30,5 +30,25 @@ namespace Game.Tests
 			Assert.True(new[] { 1, 2, 3 }.All(Player.Data.Items.Contains));
 			Assert.NotNull(Object.FindObjectOfType<MainMenu>());
 		}
+
+		[Fact]
+		public void TheGameSignsInWithTheDeviceAccountCreatedOnTheFirstRunAndLoadsTheDeviceLanguage()
+		{
+			var server = global::Server.StandInServer.Start(0, 0);
+			try
+			{
+				Launch(server);
+				StartFromLoading();
+				Norvelia.Core.Shared.Models.Client.SessionModel first = Norvelia.Manager.GetSession();
+				Assert.True(first.IsNewAccount);
+				Assert.Equal(Norvelia.Core.Shared.Models.Client.Languages.ENGLISH, Norvelia.Localization.CurrentLanguage);
+
+				Launch(server);
+				StartFromLoading();
+				Assert.False(Norvelia.Manager.GetSession().IsNewAccount);
+				Assert.Equal(first.Id, Norvelia.Manager.GetSession().Id);
+			}
+			finally { server.Stop(); }
+		}
 	}
 }

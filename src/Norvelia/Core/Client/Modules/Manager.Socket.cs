@@ -74,6 +74,7 @@ namespace Norvelia.Core.Client.Modules
         void OnSocketOp(SocketOpModel op)
         {
             if (op == null) return;
+            global::Norvelia.Manager.Internal.ClientUpdated();
             string groupId = op.Instance;
 
             switch ((Groups_SocketActions)op.Action)
