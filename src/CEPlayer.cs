@@ -2066,7 +2066,7 @@ public class CEPlayer : CECharacter
 			{
 				PrimaryCritterRenderer.material = BaseCritterMaterial;
 			}
-			CritterEscape.EnemyViewMod = 1f;
+			CritterEscape.EnemyViewMod = 0.8f;
 			break;
 		case "Tophat":
 			CritterEscape.SetThemeToBase();

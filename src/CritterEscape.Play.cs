@@ -46,6 +46,10 @@ public static partial class CritterEscape
 	public static void LevelCompleted()
 	{
 		if (!EndRun()) return;
+		// The HUD only marks these challenges failed; finished without failing, they are done.
+		ChallengeTypes challenge = GetLevelData(CurrentLevel).Challenge;
+		if ((challenge == ChallengeTypes.Sneaky || challenge == ChallengeTypes.Speedy || challenge == ChallengeTypes.Risky) && !HasFailedChallenge)
+			ChallengeCompleted = true;
 		SaveLevelProgress();
 		IsBonus = CurrentChapter == BonusChapter;
 		OnLevelCompleted();

@@ -270,8 +270,9 @@ public static partial class CritterEscape
 	public static Vector2 DFocus;
 	public static float DMagnitude;
 
-	public static int PlayerCrystalsEarned;
-	public static int PlayerCrystalsPurchased;
+	/// <summary>Crystals earned in play and bought in the store, kept in the PreviewLabs prefs ("PCE", "PCP").</summary>
+	public static int PlayerCrystalsEarned { get { return PreviewLabs.PlayerPrefs.GetInt("PCE"); } set { PreviewLabs.PlayerPrefs.SetInt("PCE", value); } }
+	public static int PlayerCrystalsPurchased { get { return PreviewLabs.PlayerPrefs.GetInt("PCP"); } set { PreviewLabs.PlayerPrefs.SetInt("PCP", value); } }
 	public static int PlayerCrystals { get { return PlayerCrystalsEarned + PlayerCrystalsPurchased; } }
 
 	public static bool NewAdsExist;
@@ -287,7 +288,8 @@ public static partial class CritterEscape
 	public static GameObject PoofPrefab { get { return ResourceManager.GetPrefab("Poof"); } }
 
 	public static bool AndroidBillingIsSupported;
-	public static bool HasObtainedFreeCrystalsFromFacebook;
+	/// <summary>The Facebook reward was given ("FFBC" in the PreviewLabs prefs, saved by ChapterSelect).</summary>
+	public static bool HasObtainedFreeCrystalsFromFacebook { get { return PreviewLabs.PlayerPrefs.GetInt("FFBC") == 1; } set { PreviewLabs.PlayerPrefs.SetInt("FFBC", value ? 1 : 0); } }
 
 	public static bool IsPreLevel;
 	public static bool IsBonus;

@@ -18,6 +18,16 @@ public class Pickup_TacoG : CEPickup
 		SetVisible(gogglesActive);
 	}
 
+	/// <summary>The critter takes the hidden crystal: the level's crystal is found and the HUD shows it.</summary>
+	public override void OnActivate(GameObject source)
+	{
+		base.OnActivate(source);
+		if (source.GetComponent<CEPlayer>() == null) return;
+		CritterEscape.FoundHiddenItem = true;
+		HUD.FoundCrystal();
+		Destroy(gameObject);
+	}
+
 	void OnDestroy()
 	{
 		crystals.Remove(this);

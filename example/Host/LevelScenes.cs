@@ -11,6 +11,9 @@ namespace Host
 		/// <summary>Where the captor under "Characters" stands: far behind the start point, asleep.</summary>
 		public static readonly Vector3 GuardPosition = new Vector3(0f, 0f, -60f);
 
+		/// <summary>Where the level's hidden crystal lies: to the right of the way to the finish pad.</summary>
+		public static readonly Vector3 HiddenCrystalPosition = new Vector3(8f, 0f, 10f);
+
 		public static void Register()
 		{
 			foreach (int id in CritterEscape.Levels.Keys)
@@ -27,7 +30,7 @@ namespace Host
 
 		/// <summary>
 		/// One plain level layout: camera looking down on the ground, the start point, the "Characters" holder with
-		/// one captor, the finish pad ahead of the start, and the level object holding LevelScript.
+		/// one captor, the finish pad ahead of the start, the hidden crystal off to its side, and the level object holding LevelScript.
 		/// </summary>
 		static void Level()
 		{
@@ -58,6 +61,12 @@ namespace Host
 			padCollider.isTrigger = true;
 			padCollider.size = new Vector3(4f, 2f, 4f);
 			pad.AddComponent<FinishPadTrigger>();
+
+			GameObject hidden = new GameObject("Pickup_TacoG");
+			hidden.transform.position = HiddenCrystalPosition;
+			hidden.AddComponent<SphereCollider>().isTrigger = true;
+			hidden.AddComponent<MeshRenderer>();
+			hidden.AddComponent<Pickup_TacoG>();
 
 			new GameObject("Level").AddComponent<LevelScript>();
 		}

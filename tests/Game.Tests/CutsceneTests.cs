@@ -25,6 +25,8 @@ namespace Game.Tests
 				Assert.False(HelpScreen.IsFirstPlay);
 				Assert.Equal("ChapterSelect", CritterEscape.DefaultMenu);
 				Assert.True(EngineHost.ActiveSceneName == "MainMenu" || logs.Any(m => m.StartsWith("Scene 'MainMenu'")));
+				Launch(Server); // the intro has played for good
+				Assert.False(HelpScreen.IsFirstPlay);
 
 				logs.Clear();
 				CritterEscape.IsMediaCutscene = true;

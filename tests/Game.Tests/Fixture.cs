@@ -31,8 +31,9 @@ namespace Game.Tests
 			settings.SocketPort = server.TcpPort;
 			FreshPlayer();
 			Norvelia.Localization.CurrentLanguage = Norvelia.Core.Shared.Models.Client.Languages.Default;
-			foreach (FieldInfo field in typeof(ServerManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-				field.SetValue(null, Activator.CreateInstance(field.FieldType));
+			foreach (Type type in new[] { typeof(ServerManager), typeof(PreviewLabs.PlayerPrefs) })
+				foreach (FieldInfo field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+					if (!field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
 			CritterEscape.Initialized = false;
 			Host.Scenes.RegisterAll();
 		}

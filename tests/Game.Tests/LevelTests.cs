@@ -193,7 +193,11 @@ namespace Game.Tests
 
 				// A bonus-chapter level ends on the bonus results; the crystal taken is saved with it.
 				Load(133);
-				CritterEscape.FoundCrystal = true; // the level's hidden crystal was taken (G3)
+				Pickup_TacoG hidden = Object.FindObjectOfType<Pickup_TacoG>();
+				hidden.transform.position = CritterEscape.Player.transform.position;
+				EngineHost.RunFrames(2);
+				Assert.True(CritterEscape.FoundCrystal && hidden == null);
+				Assert.Equal(1f, HUD.Crystal.Alpha);
 				RunOntoFinishPad();
 				Assert.True(SavedLevel(133).CrystalFound);
 				EngineHost.RunFrames(31);
@@ -201,6 +205,28 @@ namespace Game.Tests
 				Assert.True(PostBonusMenu.Instance != null);
 			}
 			finally { EngineHost.Logged -= onLog; }
+		}
+
+		[Fact]
+		public void ARiskyLevelFinishedWithoutAPickupSavesItsChallengeStarAndOneWithAPickupDoesNot()
+		{
+			InitSdk();
+			CritterEscape.ControlScheme = CritterEscape.ControlSchemes.Joystick;
+			Load(3);
+			RunOntoFinishPad();
+			Assert.True(SavedLevel(3).ChallengeCompleted);
+			EngineHost.RunFrames(31);
+
+			Load(11);
+			GameObject ghost = new GameObject("Pickup_Ghost");
+			ghost.transform.position = CritterEscape.Player.transform.position;
+			ghost.AddComponent<SphereCollider>().isTrigger = true;
+			ghost.AddComponent<Pickup_Ghost>();
+			EngineHost.RunFrames(20);
+			Assert.True(CritterEscape.HasFailedChallenge);
+			RunOntoFinishPad();
+			LevelData saved = SavedLevel(11);
+			Assert.True(saved.Completed && !saved.ChallengeCompleted, "progress " + saved.Progress);
 		}
 
 		static Animation CritterClips { get { return CritterEscape.Player.transform.Find("Critter").GetComponent<Animation>(); } }

@@ -148,10 +148,12 @@ namespace Game.Tests
 				EngineHost.RunFrames(15);
 				Assert.Equal(before + 50, CritterEscape.PlayerCrystals);
 				Assert.Equal(1, PreviewLabs.PlayerPrefs.GetInt("FFBC"));
+				Launch(Server); // the reward and the crystals outlast a new start
+				OpenOldMenu("ChapterSelect");
 				TapSprite(ChapterSelect.FacebookLikeButton);
 				EngineHost.RunFrames(15);
 				Assert.Equal(before + 50, CritterEscape.PlayerCrystals);
-				Assert.Equal(2, EngineHost.OpenedUrls.Count);
+				Assert.Single(EngineHost.OpenedUrls);
 
 				CritterEscape.CurrentChapter = 2; // the page it opens on
 				OpenOldMenu("ChapterSelect");

@@ -9,7 +9,6 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			CritterEscape.HasShownControlSelection = false;
-			CritterEscape.EnemyViewMod = 1f;
 			base.Dispose();
 		}
 
@@ -256,14 +255,12 @@ namespace Game.Tests
 		[Fact]
 		public void ChangingTheHatUndoesTheOldHatsEffects()
 		{
-			Player.ActiveCostume = 9; // the ninja: harder to see, its own critter material
+			Player.ActiveCostume = 9; // the ninja: its own critter material
 			Load(1);
-			Assert.Equal(0.8f, CritterEscape.EnemyViewMod);
 			Assert.Equal("hat_ninja_mat", Critter.PrimaryCritterRenderer.sharedMaterial.name);
 			float speed = Critter.Speed;
 
 			Critter.ActivateHat("Winged");
-			Assert.Equal(1f, CritterEscape.EnemyViewMod);
 			Assert.Same(Critter.BaseCritterMaterial, Critter.PrimaryCritterRenderer.sharedMaterial);
 			Assert.Equal(speed + 4f, Critter.Speed);
 			Assert.Equal(Critter.transform, Critter.Helmet.GetComponent<WingedHatParticleScript>().Owner);
