@@ -1145,7 +1145,6 @@ public class ChapterSelect : MonoBehaviour {
         }
         else {
             CritterEscape.ShowAlert("Notice", "In-App Billing is not currently enabled on this device.", "Okay");
-            isTapped = false; LoadingBG.Alpha = 0F; // nothing else frees the screen: the alert handlers are never subscribed
         }
     }
 
@@ -1250,7 +1249,7 @@ public class ChapterSelect : MonoBehaviour {
             LoadingBG.Alpha = 0.85f;
             Loading.Alpha = 1f;
             isLoadingLevel = true;
-            LevelToLoad = 1;
+            LevelToLoad = 0;
         }
         else if (cIndex == 6) {
             CritterEscape.CurrentZone = 0;
@@ -1259,7 +1258,7 @@ public class ChapterSelect : MonoBehaviour {
             LoadingBG.Alpha = 0.85f;
             Loading.Alpha = 1f;
             isLoadingLevel = true;
-            LevelToLoad = 1;
+            LevelToLoad = 148;
         }
         else {
             LevelSelect.ResetPositions();

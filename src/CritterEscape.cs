@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -307,13 +308,37 @@ public static partial class CritterEscape
 
 	static Type activeMenu;
 
+	/// <summary>Menu names that stand for screens the game holds under another name; each is handed the menu that was open.</summary>
+	static readonly Dictionary<string, Action<Type>> ScreensByOtherName = new Dictionary<string, Action<Type>>
+	{
+		{ "NONE", opener => { } },
+		{ "AboutPage", opener => SceneManager.LoadScene("UI_About") },
+		{ "MediaMenu", opener => SceneManager.LoadScene("UI_Media") },
+		{ "CustomizationMenu", opener => SceneManager.LoadScene("UI_Costumes") },
+		{ "SettingsMenu", opener => Modal_Settings.Show(() => DisplayMenu(opener != null ? opener.Name : "NONE")) },
+		{ "SelectController", opener => Modal_Prologue_ControlSelect.Show(OnControlSelected) },
+	};
+
 	/// <summary>
 	/// Shows an old-style menu by name: the current one closes (its static Close), and a class of
 	/// that name in the game opens the way its static Setup and instance loop expect. Names that
-	/// stand for screens the game holds under another name open those; "NONE" only closes.
+	/// stand for screens the game holds under another name open those ("NONE" only closes); the
+	/// settings modal shows the menu that opened it again when it closes. An unknown name is logged
+	/// and the current menu stays.
 	/// </summary>
 	public static void DisplayMenu(string name)
 	{
+		Action<Type> other;
+		bool byOtherName = ScreensByOtherName.TryGetValue(name, out other);
+		Type type = typeof(CritterEscape).Assembly.GetType(name);
+		MethodInfo setup = type != null ? type.GetMethod("Setup", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null) : null;
+		if (!byOtherName && (type == null || setup == null || !typeof(MonoBehaviour).IsAssignableFrom(type)))
+		{
+			Debug.LogErrorFormat("Cannot display menu [{0}]: there is no such screen in this build.", name);
+			return;
+		}
+
+		Type opener = activeMenu;
 		if (activeMenu != null)
 		{
 			MethodInfo close = activeMenu.GetMethod("Close", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
@@ -321,21 +346,9 @@ public static partial class CritterEscape
 			if (close != null) close.Invoke(null, null);
 		}
 
-		switch (name)
+		if (byOtherName)
 		{
-			case "NONE": return;
-			case "AboutPage": SceneManager.LoadScene("UI_About"); return;
-			case "MediaMenu": SceneManager.LoadScene("UI_Media"); return;
-			case "CustomizationMenu": SceneManager.LoadScene("UI_Costumes"); return;
-			case "SettingsMenu": Modal_Settings.Show(null); return;
-			case "SelectController": Modal_Prologue_ControlSelect.Show(OnControlSelected); return;
-		}
-
-		Type type = typeof(CritterEscape).Assembly.GetType(name);
-		MethodInfo setup = type != null ? type.GetMethod("Setup", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null) : null;
-		if (type == null || setup == null || !typeof(MonoBehaviour).IsAssignableFrom(type))
-		{
-			Debug.LogErrorFormat("Cannot display menu [{0}]: there is no such screen in this build.", name);
+			other(opener);
 			return;
 		}
 
@@ -417,9 +430,10 @@ public static partial class CritterEscape
 		SceneManager.LoadScene("Cutscene");
 	}
 
+	/// <summary>Shows a native alert through the alert plug-in; its button raises EtceteraAndroidManager.alertButtonClickedEvent.</summary>
 	public static void ShowAlert(string title, string message, string button)
 	{
-		Debug.LogFormat("[Alert] {0}: {1} [{2}]", title, message, button);
+		EtceteraAndroidManager.ShowAlert(title, message, button);
 	}
 
 	public static void CompleteCarnivalActivity(string activityId)
@@ -456,6 +470,7 @@ public static partial class CritterEscape
 	{
 		if (game != null && game != instance) return;
 		game = instance;
+		RequestProducts();
 		UnityEngine.Object.DontDestroyOnLoad(instance.gameObject);
 		instance.ActiveTheme = instance.gameObject.AddComponent<AudioSource>();
 		instance.ActiveTheme.loop = true;
@@ -550,8 +565,12 @@ public class CritterEscapeGame : MonoBehaviour
 		CritterEscape.Register(this);
 	}
 
-	void Start()
+	/// <summary>The old build's start: the SDK and the saved player as the loading screen has them, then the default menu.</summary>
+	IEnumerator Start()
 	{
-		if (ShowDefaultMenu) CritterEscape.DisplayMenu(CritterEscape.DefaultMenu);
+		if (!ShowDefaultMenu) yield break;
+		if (!ServerManager.Initialized) ServerManager.Init();
+		while (!ServerManager.Initialized) yield return null;
+		CritterEscape.DisplayMenu(CritterEscape.DefaultMenu);
 	}
 }

@@ -1,4 +1,4 @@
-// Host example: the typed commands (frames, tap, key, gui, type, screen, quit).
+// Host example: the typed commands (frames, tap, key, gui, type, click, drag, alert, screen, quit).
 using System;
 using System.IO;
 using System.Linq;
@@ -42,10 +42,15 @@ namespace Host
 					EngineHost.TypeInto(input[0], input.Length > 1 ? input[1] : "");
 					EngineHost.Frame();
 					break;
+				case "drag":
+					float[] d = arg.Split(' ').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+					Drag(d[0], d[1], d[2], d[3], (int)d[4]);
+					break;
+				case "alert": EtceteraAndroidManager.ClickAlertButton(arg); EngineHost.Frame(); break;
 				case "notification": UTNotifications.Manager.Instance.Click(int.Parse(arg)); EngineHost.Frame(); break;
 				case "screen": Screen(output); break;
 				case "quit": return false;
-				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME [N], key NAME, gui LABEL, type N TEXT, input NAME TEXT, click X Y, notification ID, screen, quit)"); break;
+				default: output.WriteLine("unknown command: " + parts[0] + " (frames N, tap NAME [N], key NAME, gui LABEL, type N TEXT, input NAME TEXT, click X Y, drag X1 Y1 X2 Y2 N, alert BUTTON, notification ID, screen, quit)"); break;
 			}
 			return !EngineHost.QuitRequested;
 		}
@@ -60,6 +65,21 @@ namespace Host
 			}
 		}
 
+		/// <summary>Presses the mouse at (x1, y1), moves it to (x2, y2) over n frames, then releases it.</summary>
+		public static void Drag(float x1, float y1, float x2, float y2, int n)
+		{
+			EngineHost.SetMousePosition(new Vector3(x1, y1, 0f));
+			EngineHost.KeyDown(KeyCode.Mouse0);
+			EngineHost.Frame();
+			for (int i = 1; i <= n; i++)
+			{
+				EngineHost.SetMousePosition(new Vector3(x1 + (x2 - x1) * i / n, y1 + (y2 - y1) * i / n, 0f));
+				EngineHost.Frame();
+			}
+			EngineHost.KeyUp(KeyCode.Mouse0);
+			EngineHost.Frame();
+		}
+
 		/// <summary>Prints the active objects with their text and state, and the labels the last OnGUI pass drew.</summary>
 		public static void Screen(TextWriter output)
 		{
@@ -67,6 +87,7 @@ namespace Host
 			foreach (GameObject root in EngineHost.AllActiveObjects().Where(g => g.transform.parent == null))
 				Print(root.transform, 0, output);
 			foreach (string label in EngineHost.GuiLabels) output.WriteLine("gui: " + label);
+			if (EtceteraAndroidManager.ShownAlertButton != null) output.WriteLine("alert: [" + EtceteraAndroidManager.ShownAlertButton + "]");
 			UTNotifications.Manager device = UnityEngine.Object.FindObjectOfType<UTNotifications.Manager>();
 			if (device != null)
 				foreach (UTNotifications.ReceivedNotification n in device.ShownNotifications)

@@ -20,6 +20,7 @@ namespace Game.Tests
 		{
 			CritterEscape.DefaultMenu = name;
 			EngineHost.LoadScene("MainMenu");
+			RunUntil(() => ServerManager.Initialized);
 			EngineHost.RunFrames(2);
 		}
 
@@ -50,6 +51,17 @@ namespace Game.Tests
 			EngineHost.Logged -= onLog;
 			Assert.Contains(logs, m => m.StartsWith("[Alert] No internet connection!"));
 			Assert.True(StartMenu.Instance != null);
+			TapSprite(StartMenu.ButtonMoreMuck); // online: "MoreMuckMenu" has no screen, so the title stays
+			Assert.True(StartMenu.Instance != null);
+
+			TapSprite(StartMenu.ButtonGear);
+			EngineHost.RunFrames(20);
+			TapSprite(StartMenu.ButtonOptions);
+			EngineHost.RunFrames(30);
+			Assert.True(Modal_Settings.instance != null && StartMenu.Instance == null);
+			Assert.True(EngineHost.Tap("Button_Close"));
+			EngineHost.RunFrames(30);
+			Assert.True(Modal_Settings.instance == null && StartMenu.Instance != null);
 
 			TapSprite(StartMenu.ButtonStore);
 			EngineHost.RunFrames(2);
@@ -66,6 +78,14 @@ namespace Game.Tests
 			Assert.Equal("Cutscene", EngineHost.ActiveSceneName);
 		}
 
+		/// <summary>The old build's start: InitGame, then the title once the SDK and the saved player are in.</summary>
+		internal static void StartOldWay()
+		{
+			CritterEscape.DefaultMenu = "StartMenu"; // as at launch (other tests move it)
+			EngineHost.LoadScene("InitGame");
+			RunUntil(() => StartMenu.Instance != null);
+		}
+
 		[Fact]
 		public void CrystalStorePagesItsPacksCreditsOnlyAPaidPurchaseAndGoesBack()
 		{
@@ -74,45 +94,35 @@ namespace Game.Tests
 			EngineHost.Logged += onLog;
 			try
 			{
-				CritterEscape.AndroidBillingIsSupported = true;
-				CritterEscape.ShopProducts = new List<IAPProduct>
-				{
-					new IAPProduct { productId = "torlanex.critterescape.200crystals", title = "200 Crystals", price = "$0.99" },
-					new IAPProduct { productId = "torlanex.critterescape.500crystals", title = "500 Crystals", price = "$1.99" },
-					new IAPProduct { productId = "torlanex.critterescape.2000crystals", title = "2000 Crystals", price = "$4.99" },
-				};
 				StoreMenu.ResetPositions();
-				OpenOldMenu("StoreMenu");
+				StartOldWay();
+				TapSprite(StartMenu.ButtonStore);
 				EngineHost.RunFrames(30);
+				Assert.Equal(4, StoreMenu.Containers.Count);
 				Assert.Equal(1f, StoreMenu.activePage);
 
 				// Drag one page to the left from a point above the packs: the next pack settles in the middle.
 				float y = Screen.height - 250f * GUIAtlas.AspectY;
 				float x = Screen.width * 0.5f;
-				EngineHost.SetMousePosition(new Vector3(x, y, 0f));
-				EngineHost.KeyDown(KeyCode.Mouse0);
-				for (int i = 1; i <= 10; i++)
-				{
-					EngineHost.SetMousePosition(new Vector3(x - i * Screen.width * StoreMenu.dMod / 10f, y, 0f));
-					EngineHost.Frame();
-				}
-				EngineHost.KeyUp(KeyCode.Mouse0);
+				Host.Commands.Drag(x, y, x - Screen.width * StoreMenu.dMod, y, 10);
 				EngineHost.RunFrames(60);
 				Assert.Equal(2f, StoreMenu.activePage);
 
 				int before = CritterEscape.PlayerCrystals;
 				TapSprite(StoreMenu.Containers["torlanex.critterescape.2000crystals"]);
 				EngineHost.RunFrames(2);
-				Assert.Contains(logs, m => m.Contains("Transaction Failed"));
+				Assert.Contains(logs, m => m.StartsWith("[Alert] Transaction Failed"));
 				Assert.Equal(before, CritterEscape.PlayerCrystals);
+				Assert.True(StoreMenu.ShowingErrorPanel);
+				Assert.True(EtceteraAndroidManager.ClickAlertButton("Okay"));
+				Assert.False(StoreMenu.ShowingErrorPanel);
 
-				TapSprite(StoreMenu.BG); // dismisses the dialogue
 				EngineHost.StorePaysPurchases = true;
 				TapSprite(StoreMenu.Containers["torlanex.critterescape.2000crystals"]);
 				EngineHost.RunFrames(2);
 				Assert.Equal(before + 2000, CritterEscape.PlayerCrystals);
 
-				TapSprite(StoreMenu.BG);
+				Assert.True(EtceteraAndroidManager.ClickAlertButton("Okay"));
 				TapSprite(StoreMenu.ButtonBack);
 				EngineHost.RunFrames(15);
 				Assert.True(StartMenu.Instance != null);
@@ -121,9 +131,6 @@ namespace Game.Tests
 			finally
 			{
 				EngineHost.Logged -= onLog;
-				CritterEscape.ShopProducts = new List<IAPProduct>();
-				CritterEscape.AndroidBillingIsSupported = false;
-				CritterEscape.PlayerCrystalsPurchased = 0;
 				StoreMenu.ResetPositions();
 			}
 		}
@@ -136,7 +143,6 @@ namespace Game.Tests
 			EngineHost.Logged += onLog;
 			try
 			{
-				CritterEscape.AndroidBillingIsSupported = true;
 				CritterEscape.HasObtainedFreeCrystalsFromFacebook = false;
 				CritterEscape.CurrentChapter = 0;
 				OpenOldMenu("ChapterSelect");
@@ -172,11 +178,15 @@ namespace Game.Tests
 				EngineHost.RunFrames(20);
 				Assert.True(LevelSelect.Instance != null);
 				Assert.Equal(2, CritterEscape.CurrentChapter);
+
+				CritterEscape.CurrentChapter = 0;
+				OpenOldMenu("ChapterSelect");
+				TapSprite(ChapterSelect.ChapterCtnrSprites[0]); // the prologue
+				RunUntil(() => EngineHost.ActiveSceneName == "Level_0");
 			}
 			finally
 			{
 				EngineHost.Logged -= onLog;
-				CritterEscape.AndroidBillingIsSupported = false;
 				CritterEscape.HasObtainedFreeCrystalsFromFacebook = false;
 				CritterEscape.PlayerCrystalsEarned = 0;
 				CritterEscape.CurrentChapter = 0;

@@ -6,15 +6,22 @@ namespace Game.Tests
 	public class OldStartTests : Fixture
 	{
 		[Fact]
-		public void InitGameWaitsTwoFramesThenTheMainMenuSceneShowsTheTitleScreen()
+		public void InitGameWaitsTwoFramesThenTheMainMenuSceneShowsTheTitleScreenWithTheSavedPlayer()
 		{
+			StartFromLoading();
+			Player.SetLevelProgress(3, (int)LevelProgress.Completed);
+			Player.Save();
+			EngineHost.RunFrames(5);
+
+			Launch(Server);
 			CritterEscape.DefaultMenu = "StartMenu"; // as at launch (other tests move it)
 			EngineHost.LoadScene("InitGame");
 			EngineHost.RunFrames(2);
 			Assert.Equal("InitGame", EngineHost.ActiveSceneName);
 			EngineHost.RunFrames(2);
 			Assert.Equal("MainMenu", EngineHost.ActiveSceneName);
-			Assert.NotNull(Object.FindObjectOfType<StartMenu>());
+			RunUntil(() => StartMenu.Instance != null);
+			Assert.True(Player.LevelCompleted(3));
 		}
 	}
 }
