@@ -50,7 +50,7 @@ public class LoadingScreen : BaseMenu
             if (!CritterEscape.Initialized)
             {
                 // Runs once per app launch; the object is kept across scene loads.
-                GameObject obj = CritterEscape.Game.gameObject;
+                GameObject obj = new GameObject("CritterEscape");
                 DontDestroyOnLoad(obj);
                 Analytics.StartSession();
                 CritterEscape.Initialized = true;

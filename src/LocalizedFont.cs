@@ -12,7 +12,7 @@ public class LocalizedFont : MonoBehaviour
     //------------------------------------------------------------------------
 
     [SerializeField]
-    public List<FontSizeOverride> SizeOverrides = new List<FontSizeOverride>();
+    public List<FontSizeOverride> SizeOverrides;
 
     //------------------------------------------------------------------------
     // PRIVATE                                                                                            

@@ -50,7 +50,7 @@ public class LocalizedText : MonoBehaviour {
     public List<FormatOverride> FormatOverrides;
 
     [SerializeField]
-    public List<FontSizeOverride> SizeOverrides = new List<FontSizeOverride>();
+    public List<FontSizeOverride> SizeOverrides;
 
     private Text _cachedText;
     /// <summary>

@@ -97,6 +97,12 @@ namespace UnityEngine
 		internal Component AddComponentRaw(Type componentType)
 		{
 			Component c = (Component)Activator.CreateInstance(componentType, true);
+			// As the engine's serializer does, a serialized list field of a new script starts as an empty list.
+			if (c is MonoBehaviour)
+				foreach (FieldInfo f in componentType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && f.FieldType.IsGenericType
+						&& f.FieldType.GetGenericTypeDefinition() == typeof(List<>) && f.GetValue(c) == null)
+						f.SetValue(c, Activator.CreateInstance(f.FieldType));
 			c.Attach(this);
 			components.Add(c);
 			return c;
