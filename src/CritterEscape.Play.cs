@@ -3,10 +3,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The members of CritterEscape typed by the in-level classes that compile now (CEPlayer, LineDrawer,
-/// CameraController), and the end of a level. CritterEscape.Gameplay.cs keeps the ones typed by
-/// LevelScript and InterLevelController; the level script's part of a level's end is added by
-/// CritterEscape.Level.cs once LevelScript compiles.
+/// The members of CritterEscape typed by the in-level classes (CEPlayer, LevelScript, LineDrawer,
+/// CameraController, InterLevelController), and the end of a level.
 /// </summary>
 public static partial class CritterEscape
 {
@@ -17,12 +15,17 @@ public static partial class CritterEscape
 		set { global::Player.Object = value; }
 	}
 
+	public static LevelScript ActiveLevelScript;
+
 	public static LineDrawer ActiveLineDrawer;
 
 	public static CameraController CameraController;
 
 	/// <summary>The between-levels scene (InterLevelController picks the results screen there).</summary>
 	public static string InterLevelScene = "InterLevel";
+
+	/// <summary>Set in InterLevelController's Start, read by PostBonusMenu for its sounds.</summary>
+	public static InterLevelController InterLevelControl;
 
 	/// <summary>Seconds the level fades out before the next scene opens.</summary>
 	public static float LevelEndDelay = 1f;
@@ -34,7 +37,11 @@ public static partial class CritterEscape
 	public static void LevelFailed()
 	{
 		if (!EndRun()) return;
-		OnLevelFailed();
+		if (ActiveLevelScript != null)
+		{
+			ActiveLevelScript.OnLevelFailed();
+			ActiveLevelScript.OnLevelUnload();
+		}
 		ReloadLevel();
 	}
 
@@ -52,7 +59,7 @@ public static partial class CritterEscape
 			ChallengeCompleted = true;
 		SaveLevelProgress();
 		IsBonus = CurrentChapter == BonusChapter;
-		OnLevelCompleted();
+		EndLevelScript();
 		Game.StartCoroutine(AfterFadeOut(() => SceneManager.LoadScene(InterLevelScene)));
 	}
 
@@ -61,7 +68,7 @@ public static partial class CritterEscape
 	{
 		if (!EndRun()) return;
 		SaveLevelProgress();
-		OnLevelCompleted();
+		EndLevelScript();
 		Game.StartCoroutine(AfterFadeOut(NextLevel));
 	}
 
@@ -90,9 +97,11 @@ public static partial class CritterEscape
 		next();
 	}
 
-	/// <summary>The level script's part of a failed level (CritterEscape.Level.cs).</summary>
-	static partial void OnLevelFailed();
-
-	/// <summary>The level script's part of a completed level (CritterEscape.Level.cs).</summary>
-	static partial void OnLevelCompleted();
+	/// <summary>The level script's part of a completed level: it logs the result and unloads the level.</summary>
+	static void EndLevelScript()
+	{
+		if (ActiveLevelScript == null) return;
+		ActiveLevelScript.OnLevelComplete();
+		ActiveLevelScript.OnLevelUnload();
+	}
 }

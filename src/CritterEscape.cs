@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 /// The game class both generations of the code call: content metadata, the flow between screens and
 /// levels, audio, settings and the state of the current run. Where an older name and a newer one hold
 /// the same fact, the newer store (Player, PlayerPrefs) keeps it and the older name reads and writes
-/// through it. Members typed by gameplay classes are in CritterEscape.Gameplay.cs.
+/// through it. Members typed by the in-level classes are in CritterEscape.Play.cs.
 /// </summary>
 public static partial class CritterEscape
 {
@@ -289,6 +289,28 @@ public static partial class CritterEscape
 	public static GameObject PoofPrefab { get { return ResourceManager.GetPrefab("Poof"); } }
 
 	public static bool AndroidBillingIsSupported;
+
+	/// <summary>The store's products as the billing plug-in lists them (StoreMenu shows those whose id holds "crystals"); empty while no store has answered a product request.</summary>
+	public static List<IAPProduct> ShopProducts = new List<IAPProduct>();
+
+	/// <summary>What the game sells: the crystal packs (StoreMenu.GetAmountForSKU) and the chapters (ChapterSelect).</summary>
+	static readonly string[] ProductIds =
+	{
+		"torlanex.critterescape.200crystals", "torlanex.critterescape.500crystals",
+		"torlanex.critterescape.2000crystals", "torlanex.critterescape.5000crystals",
+		"kizstudios.critterescape.chapter2", "kizstudios.critterescape.chapter3", "kizstudios.critterescape.chapter4"
+	};
+
+	/// <summary>Asks the billing plug-in whether billing is supported and, if so, for the products the game sells.</summary>
+	static void RequestProducts()
+	{
+		IAP.init(supported =>
+		{
+			AndroidBillingIsSupported = supported;
+			if (supported) IAP.requestProductData(ProductIds, products => ShopProducts = products);
+		});
+	}
+
 	/// <summary>The Facebook reward was given ("FFBC" in the PreviewLabs prefs, saved by ChapterSelect).</summary>
 	public static bool HasObtainedFreeCrystalsFromFacebook { get { return PreviewLabs.PlayerPrefs.GetInt("FFBC") == 1; } set { PreviewLabs.PlayerPrefs.SetInt("FFBC", value ? 1 : 0); } }
 
@@ -357,14 +379,14 @@ public static partial class CritterEscape
 		activeMenu = type;
 	}
 
+	/// <summary>After the first control choice the level goes on as LevelScript does when it was already made.</summary>
 	static void OnControlSelected()
 	{
 		HasShownControlSelection = true;
-		OnControlSelectionDone();
+		if (ActiveLevelScript == null) return;
+		ActiveLevelScript.SendMessage("OnLevelLoad", SendMessageOptions.DontRequireReceiver);
+		DisplayMenu("PrologueHUD");
 	}
-
-	/// <summary>Continues the level after the first control choice (CritterEscape.Gameplay.cs).</summary>
-	static partial void OnControlSelectionDone();
 
 	/// <summary>
 	/// Opens level levelId (one-based level number; 0 is the prologue) in its scene "Level_{id}".

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-public partial class HUD : MonoBehaviour {
+public class HUD : MonoBehaviour {
 	public static Sprite GoggleOverlay;
 	public static Sprite Alarm;
 	public static Sprite Fader;
@@ -42,6 +42,7 @@ public partial class HUD : MonoBehaviour {
 	public static float AdjustedJoystickRadius = 0;
 	public static float AdjAspectDiv = 0;
 	
+	public static bool CrystalGogglesActive = false;
 	
 	// ----------------------------
 	// SetUp

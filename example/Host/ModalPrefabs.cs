@@ -15,30 +15,23 @@ namespace Host
 
 		static GameObject OnlineOnly()
 		{
-			GameObject root = new GameObject("Modal_OnlineOnly");
-			Modal_OnlineOnly modal = root.AddComponent<Modal_OnlineOnly>();
-			modal.Modal = Scenes.Child<Image>(root, "Modal");
-			modal.MenuWhoosh = Scenes.Child<AudioSource>(root, "MenuWhoosh");
-			modal.Container = Scenes.Child<Transform>(root, "Container");
-			Scenes.Child<Text>(modal.Container.gameObject, "Text_Message").text = "This needs an internet connection.";
-			Scenes.Button(modal.Container.gameObject, "Button_Close", modal.ClosePressed);
-			return root;
+			GameObject box;
+			Modal_OnlineOnly modal = Prefabs.Modal<Modal_OnlineOnly>(out box);
+			Scenes.Child<Text>(box, "Text_Message").text = "This needs an internet connection.";
+			Scenes.Button(box, "Button_Close", modal.ClosePressed);
+			return modal.gameObject;
 		}
 
 		static GameObject ControlSelect()
 		{
-			GameObject root = new GameObject("Modal_Prologue_ControlSelect");
-			Modal_Prologue_ControlSelect modal = root.AddComponent<Modal_Prologue_ControlSelect>();
-			modal.Modal = Scenes.Child<Image>(root, "Modal");
-			modal.MenuWhoosh = Scenes.Child<AudioSource>(root, "MenuWhoosh");
-			modal.Container = Scenes.Child<Transform>(root, "Container");
-			GameObject box = modal.Container.gameObject;
+			GameObject box;
+			Modal_Prologue_ControlSelect modal = Prefabs.Modal<Modal_Prologue_ControlSelect>(out box);
 			Scenes.Child<Text>(box, "Text_Title").text = "Choose your controls";
 			Transform dpad = Scenes.Button(box, "Button_DPad", modal.OnButtonTapped_DPad);
 			modal.DPad_Selected = Scenes.Child<Image>(dpad.gameObject, "DPad_Selected");
 			Transform path = Scenes.Button(box, "Button_Path", modal.OnButtonTapped_Path);
 			modal.Path_Selected = Scenes.Child<Image>(path.gameObject, "Path_Selected");
-			return root;
+			return modal.gameObject;
 		}
 
 		static GameObject Preview()

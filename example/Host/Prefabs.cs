@@ -13,26 +13,35 @@ namespace Host
 			EngineHost.RegisterPrefab("UI/Modal_Settings", Settings);
 		}
 
+		/// <summary>
+		/// The skeleton the modal prefabs share: the modal's script on the root, and its Modal (the dimmed backdrop),
+		/// MenuWhoosh and Container fields pointing at children of those names. box is the container.
+		/// </summary>
+		internal static T Modal<T>(out GameObject box) where T : MonoBehaviour
+		{
+			GameObject root = new GameObject(typeof(T).Name);
+			T modal = root.AddComponent<T>();
+			typeof(T).GetField("Modal").SetValue(modal, Scenes.Child<Image>(root, "Modal"));
+			typeof(T).GetField("MenuWhoosh").SetValue(modal, Scenes.Child<AudioSource>(root, "MenuWhoosh"));
+			box = Scenes.Child<Transform>(root, "Container").gameObject;
+			typeof(T).GetField("Container").SetValue(modal, box.transform);
+			return modal;
+		}
+
 		static GameObject NeedsUpdate()
 		{
-			GameObject root = new GameObject("Modal_NeedsUpdate");
-			Modal_NeedsUpdate modal = root.AddComponent<Modal_NeedsUpdate>();
-			modal.Modal = Scenes.Child<Image>(root, "Modal");
-			modal.MenuWhoosh = Scenes.Child<AudioSource>(root, "MenuWhoosh");
-			modal.Container = Scenes.Child<Transform>(root, "Container");
-			Scenes.Child<Text>(modal.Container.gameObject, "Text_Message").text = "A new version is available.";
-			Scenes.Button(modal.Container.gameObject, "Button_Close", modal.ClosePressed);
-			return root;
+			GameObject box;
+			Modal_NeedsUpdate modal = Modal<Modal_NeedsUpdate>(out box);
+			Scenes.Child<Text>(box, "Text_Message").text = "A new version is available.";
+			Scenes.Button(box, "Button_Close", modal.ClosePressed);
+			return modal.gameObject;
 		}
 
 		static GameObject Settings()
 		{
-			GameObject root = new GameObject("Modal_Settings");
-			Modal_Settings modal = root.AddComponent<Modal_Settings>();
-			modal.Modal = Scenes.Child<Image>(root, "Modal");
-			modal.MenuWhoosh = Scenes.Child<AudioSource>(root, "MenuWhoosh");
-			modal.Container = Scenes.Child<Transform>(root, "Container");
-			GameObject box = modal.Container.gameObject;
+			GameObject box;
+			Modal_Settings modal = Modal<Modal_Settings>(out box);
+			GameObject root = modal.gameObject;
 			modal.Text_CurrentLanguage = Scenes.Child<Text>(box, "Text_CurrentLanguage");
 			Scenes.Button(box, "Button_DPad", modal.OnButtonTapped_DPad);
 			modal.DPad_Selected = Scenes.Child<Image>(box, "DPad_Selected");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -24,7 +23,7 @@ namespace Game.Tests
 				Assert.Equal(1, PreviewLabs.PlayerPrefs.GetInt("MC1"));
 				Assert.False(HelpScreen.IsFirstPlay);
 				Assert.Equal("ChapterSelect", CritterEscape.DefaultMenu);
-				Assert.True(EngineHost.ActiveSceneName == "MainMenu" || logs.Any(m => m.StartsWith("Scene 'MainMenu'")));
+				Assert.Equal("MainMenu", EngineHost.ActiveSceneName);
 				Launch(Server); // the intro has played for good
 				Assert.False(HelpScreen.IsFirstPlay);
 

@@ -257,11 +257,9 @@ namespace Norvelia.Core.Client.Modules
             modules[Modules.Data] = global::Norvelia.Data.Utils.LoadModules();
             modules[Modules.Accounts] = global::Norvelia.Accounts.Utils.LoadModules();
 
-            // --- Ads, Analytics, Events (facades of the issue-4 part) ---
             modules[Modules.Ads] = global::Norvelia.Ads.Utils.LoadModules();
             modules[Modules.Analytics] = global::Norvelia.Analytics.Utils.LoadModules();
             modules[Modules.Events] = global::Norvelia.Events.Utils.LoadModules();
-            // --- end ---
 
             foreach (List<IModule> list in modules.Values)
             {
