@@ -10,7 +10,6 @@ using UnityEngine.UI;
 
 public enum LeanTweenType
 {
-	notUsed,
 	linear,
 	easeOutQuad,
 	easeInQuad,

@@ -81,8 +81,6 @@ namespace UTNotifications
                     notificationProfile = notificationProfile, badgeNumber = badgeNumber } });
         }
 
-        public void CancelNotification(int id) { Cancel(id); }
-
         public void CancelAllNotifications()
         {
             pending.Clear();

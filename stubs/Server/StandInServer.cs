@@ -65,9 +65,6 @@ namespace Server
         public IReadOnlyList<KeptTransaction> Transactions => web.GetTransactions();
         public IReadOnlyList<AnalyticsHit> AnalyticsHits { get { lock (keptLock) return analyticsHits.ToArray(); } }
 
-        /// <summary>Stores a container as if saved (e.g. public metadata under user "0").</summary>
-        public void SetContainer(string applicationId, string userId, string name, string json) => web.SetContainer(applicationId, userId, name, json);
-
         StandInServer(HttpListener listener, int httpPort, SocketGroups sockets, WebOps web)
         {
             this.listener = listener;

@@ -48,11 +48,6 @@ namespace UnityEngine.Analytics
 			return Record("CustomEvent " + customEventName + " {x=" + Show(position.x) + ", y=" + Show(position.y) + ", z=" + Show(position.z) + "}");
 		}
 
-		public static AnalyticsResult Transaction(string productId, decimal amount, string currency)
-		{
-			return Transaction(productId, amount, currency, null, null);
-		}
-
 		public static AnalyticsResult Transaction(string productId, decimal amount, string currency, string receiptPurchaseData, string signature)
 		{
 			if (string.IsNullOrEmpty(productId) || string.IsNullOrEmpty(currency)) return AnalyticsResult.InvalidData;

@@ -15,7 +15,6 @@ namespace UnityEngine
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
 		Hungarian = 18
 	}
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
 
 	public static class Application
 	{
@@ -28,13 +27,7 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static string version { get; internal set; } = "1.0";
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
@@ -42,15 +35,11 @@ namespace UnityEngine
 		public static void Quit() { Debug.Log("Application.Quit"); EngineHost.QuitRequested = true; EngineHost.SendToAll("OnApplicationQuit", null); }
 
 		[Obsolete] public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
-		[Obsolete] public static void LoadLevel(int index) { SceneManager.LoadScene(index); }
-		[Obsolete] public static string loadedLevelName { get { return SceneManager.GetActiveScene().name; } }
 	}
 
 	public static class Screen
 	{
 		public static int width { get; internal set; } = 1280;
 		public static int height { get; internal set; } = 720;
-		public static float dpi { get; internal set; } = 96f;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 	}
 }

@@ -26,9 +26,7 @@ namespace UnityEngine
 
 		public AudioClip clip { get { return currentClip; } set { currentClip = value; } }
 		public float volume { get { return sourceVolume; } set { sourceVolume = Mathf.Clamp01(value); } }
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 
 		/// <summary>True from Play until Stop, or until a non-looping clip's length has run out.</summary>
@@ -42,16 +40,6 @@ namespace UnityEngine
 			}
 		}
 
-		public float time
-		{
-			get
-			{
-				if (!playing || currentClip == null) return 0f;
-				float t = Time.unscaledTime - startedAt;
-				return loop && currentClip.length > 0f ? t % currentClip.length : Mathf.Min(t, currentClip.length);
-			}
-		}
-
 		public void Play()
 		{
 			if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
@@ -61,27 +49,11 @@ namespace UnityEngine
 		}
 
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
 
 		/// <summary>Fire-and-forget: does not change clip or isPlaying.</summary>
-		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
 			if (clip == null) Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
-		}
-
-		/// <summary>Makes a temporary "One shot audio" object playing the clip and removes it when the clip has run out.</summary>
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-		{
-			if (clip == null) return;
-			GameObject go = new GameObject("One shot audio");
-			go.transform.position = position;
-			AudioSource source = go.AddComponent<AudioSource>();
-			source.clip = clip;
-			source.volume = volume;
-			source.Play();
-			Object.Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
 		}
 	}
 }

@@ -1,21 +1,13 @@
 // Part of the engine stand-in (stands in for UnityEngine.Camera): main camera lookup and plain projection math.
-using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } }
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
@@ -36,9 +28,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { return EngineHost.AllActiveObjects().SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled).ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		// camera space: x right, y up, z forward (distance in front of the camera)
 		Vector3 ToViewport(Vector3 world)
@@ -69,10 +58,7 @@ namespace UnityEngine
 			return transform.position + transform.TransformDirection(c);
 		}
 
-		public Vector3 WorldToViewportPoint(Vector3 position) { return ToViewport(position); }
-		public Vector3 ViewportToWorldPoint(Vector3 position) { return FromViewport(position); }
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(ToViewport(position)); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return FromViewport(ScreenToViewportPoint(position)); }
 		public Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
 		public Vector3 ScreenToViewportPoint(Vector3 s) { Rect r = pixelRect; return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }

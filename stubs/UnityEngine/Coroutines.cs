@@ -1,4 +1,4 @@
-// Part of the engine stand-in (stands in for Unity's coroutine scheduler, yield instructions, Invoke and message lookup).
+// Part of the engine stand-in (stands in for Unity's coroutine scheduler, yield instructions and message lookup).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -26,41 +25,9 @@ namespace UnityEngine
 		public virtual void Reset() { }
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float until = -1f;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (until < 0f) until = Time.realtimeSinceStartup + waitTime;
-				if (Time.realtimeSinceStartup < until) return true;
-				until = -1f;
-				return false;
-			}
-		}
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour Owner;
-		internal IEnumerator Root;
 		internal string MethodName;
 		internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
 		internal object Waiting;        // what the routine yielded last
@@ -81,7 +48,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { Owner = owner, Root = routine, MethodName = methodName };
+			Coroutine c = new Coroutine { Owner = owner, MethodName = methodName };
 			c.Stack.Push(routine);
 			All.Add(c);
 			owner.routines.Add(c);
@@ -159,43 +126,6 @@ namespace UnityEngine
 		}
 
 		internal static void Clear() { foreach (Coroutine c in All.ToArray()) Finish(c); All.Clear(); }
-	}
-
-	internal static class Invoker
-	{
-		class Entry { public MonoBehaviour Owner; public string Method; public float At; public float Repeat; }
-		static readonly List<Entry> entries = new List<Entry>();
-
-		internal static void Add(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			entries.Add(new Entry { Owner = owner, Method = method, At = Time.time + Math.Max(0f, time), Repeat = repeat });
-		}
-		internal static void Cancel(MonoBehaviour owner, string method)
-		{
-			entries.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return entries.Any(e => e.Owner == (object)owner && (method == null || e.Method == method));
-		}
-		internal static void Run()
-		{
-			foreach (Entry e in entries.ToArray())
-			{
-				if (!entries.Contains(e)) continue;
-				if (e.Owner.isDestroyed) { entries.Remove(e); continue; }
-				if (Time.time < e.At) continue;
-				if (e.Repeat > 0f) e.At += e.Repeat; else entries.Remove(e);
-				if (!e.Owner.gameObject.activeInHierarchy) continue;
-				if (!Messages.Has(e.Owner.GetType(), e.Method))
-				{
-					Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
-					continue;
-				}
-				Messages.Call(e.Owner, e.Method);
-			}
-		}
-		internal static void Clear() { entries.Clear(); }
 	}
 
 	/// <summary>Finds Unity messages (Awake, Update, ...) by reflection, public or private, in the class or its bases.</summary>

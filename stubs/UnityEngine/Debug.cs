@@ -22,28 +22,12 @@ namespace UnityEngine
 		static string Str(object o) { return o == null ? "Null" : Convert.ToString(o, CultureInfo.InvariantCulture); }
 		static string Fmt(string format, object[] args) { return string.Format(CultureInfo.InvariantCulture, format, args); }
 
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Write(LogType.Log, Str(message)); }
-		public static void Log(object message, Object context) { Write(LogType.Log, Str(message)); }
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, Fmt(format, args)); }
-		public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, Fmt(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, Str(message)); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, Str(message)); }
 		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, Fmt(format, args)); }
-		public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, Fmt(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, Str(message)); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, Str(message)); }
 		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, Fmt(format, args)); }
-		public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, Fmt(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception.ToString()); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message)); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 	}
 }

@@ -31,8 +31,6 @@ namespace UnityEngine
 		/// <summary>Round trip in milliseconds once done; -1 while pending or when it failed.</summary>
 		public int time { get { return done ? result : -1; } }
 
-		public void DestroyPing() { }
-
 		static IPAddress LoopbackAddress(string address)
 		{
 			if (string.IsNullOrWhiteSpace(address)) return null;
@@ -78,9 +76,6 @@ namespace UnityEngine
 	public static class Handheld
 	{
 		/// <summary>No screen to play on: the movie is logged and counts as played to its end, so the call returns at once.</summary>
-		public static bool PlayFullScreenMovie(string path) { return PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit); }
-		public static bool PlayFullScreenMovie(string path, Color bgColor) { return PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit); }
-		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { return PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit); }
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
 		{
 			Debug.Log("[Movie] played \"" + path + "\" (" + controlMode + ", " + scalingMode + ")");

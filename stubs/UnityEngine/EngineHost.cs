@@ -74,7 +74,6 @@ namespace UnityEngine
 		static readonly List<Object> pendingDestroy = new List<Object>();
 		static readonly List<(Object obj, float at)> timedDestroy = new List<(Object, float)>();
 		static int sceneHandles = 2;
-		internal static readonly Scene DontDestroyScene = new Scene(-1, "DontDestroyOnLoad", -1);
 
 		static EngineHost() { SceneManager.active = new Scene(1, "", -1); }
 
@@ -216,7 +215,6 @@ namespace UnityEngine
 		{
 			Disable(mb);
 			mb.StopAllCoroutines();
-			Invoker.Cancel(mb, null);
 			if (mb.life.awoken) { mb.life.awoken = false; Messages.Call(mb, "OnDestroy"); }
 			mb.isDestroyed = true;
 		}
@@ -260,7 +258,6 @@ namespace UnityEngine
 			live.RemoveAll(g => g.isDestroyed);
 			timedDestroy.RemoveAll(t => t.obj.isDestroyed);
 			SceneManager.active = new Scene(sceneHandles++, name, SceneNames.IndexOf(name));
-			Time.levelLoadTime = Time.scaledTime;
 			buildingScene = true;
 			try { sceneBuilders[name](); }
 			catch (Exception e) { Debug.LogException(e); }
@@ -383,7 +380,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Runs one frame: Start, Update, Invoke, coroutines, LateUpdate, triggers, OnGUI, end-of-frame coroutines, destroys, scene load.</summary>
+		/// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, triggers, OnGUI, end-of-frame coroutines, destroys, scene load.</summary>
 		public static void Frame()
 		{
 			EnsureStarted();
@@ -397,7 +394,6 @@ namespace UnityEngine
 				FlushDestroys();
 				RunStarts();
 				CallAll("Update");
-				Invoker.Run();
 				FlushDestroys();
 				Coroutines.Run(false);
 				FlushDestroys();
@@ -423,12 +419,6 @@ namespace UnityEngine
 			}
 		}
 		public static void RunFrames(int n) { for (int i = 0; i < n; i++) Frame(); }
-		/// <summary>Runs frames until the condition holds (checked before each frame); false if maxFrames ran out.</summary>
-		public static bool RunUntil(Func<bool> condition, int maxFrames)
-		{
-			for (int i = 0; i < maxFrames; i++) { if (condition()) return true; Frame(); }
-			return condition();
-		}
 
 		// ---------------- input ----------------
 		static void EndFrameInput()
@@ -451,7 +441,6 @@ namespace UnityEngine
 		/// <summary>Presses a key for exactly the next frame: GetKeyDown and GetKey true in it, GetKeyUp in the one after.</summary>
 		public static void PressKey(KeyCode key) { KeyDown(key); if (!Input.releaseAfterFrame.Contains(key)) Input.releaseAfterFrame.Add(key); }
 		public static void PressKey(string key) { PressKey(Input.KeyFromName(key)); }
-		public static void ReleaseKey(KeyCode key) { KeyUp(key); }
 		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
 		/// <summary>Moves the mouse to (x, y) in screen pixels (origin bottom-left, like Input.mousePosition) and
 		/// holds button 0 for the next frame only; run two frames to see the press and the release.</summary>
@@ -491,7 +480,6 @@ namespace UnityEngine
 			timedDestroy.Clear();
 			pendingScene = null;
 			Coroutines.Clear();
-			Invoker.Clear();
 			Physics.Clear();
 			Resources.ClearCache();
 			PlayerPrefs.Unload();

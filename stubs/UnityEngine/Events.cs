@@ -7,8 +7,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -22,20 +20,14 @@ namespace UnityEngine.Events
 			if (d == null) return;
 			(EngineHost.Building ? persistent : listeners).Add(d);
 		}
-		protected void Remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
-		public void RemoveAllListeners() { listeners.Clear(); }
-		public int GetPersistentEventCount() { return persistent.Count; }
 		protected Delegate[] Snapshot() { List<Delegate> all = new List<Delegate>(persistent); all.AddRange(listeners); return all.ToArray(); }
 		protected static void Run(Action call) { call(); }
-		/// <summary>Number of listeners, persistent and run-time (not Unity API; for hosts and tests).</summary>
-		public int ListenerCount { get { return persistent.Count + listeners.Count; } }
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void Invoke() { foreach (Delegate d in Snapshot()) Run(() => ((UnityAction)d)()); }
 	}
 
@@ -43,7 +35,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) Run(() => ((UnityAction<T0>)d)(arg0)); }
 	}
 
@@ -51,15 +42,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
 		public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in Snapshot()) Run(() => ((UnityAction<T0, T1>)d)(arg0, arg1)); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (Delegate d in Snapshot()) Run(() => ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2)); }
 	}
 }

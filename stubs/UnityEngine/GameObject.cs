@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -15,20 +14,17 @@ namespace UnityEngine
 		internal bool activeSelfFlag = true;
 		internal bool keepOnLoad;
 		internal bool isAsset;
-		internal Scene sceneRef;
 		internal readonly long order;
 		static long nextOrder;
 		string tagValue = "Untagged";
 		Transform transformRef;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
 			order = ++nextOrder;
 			isAsset = EngineHost.BuildingAsset;
-			sceneRef = SceneManager.GetActiveScene();
 			transformRef = new Transform();
 			transformRef.Attach(this);
 			this.components.Add(transformRef);
@@ -48,9 +44,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public string tag { get { return tagValue; } set { tagValue = value ?? "Untagged"; } }
-		public bool CompareTag(string tag) { return tagValue == tag; }
-		public Scene scene { get { return sceneRef; } }
-		public bool isStatic { get; set; }
 
 		public bool activeSelf { get { return activeSelfFlag; } }
 		public bool activeInHierarchy
@@ -63,7 +56,6 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -75,7 +67,6 @@ namespace UnityEngine
 			if (nowActive) EngineHost.OnHierarchyActivated(this);
 			else EngineHost.OnHierarchyDeactivated(this);
 		}
-		[Obsolete] public void SetActiveRecursively(bool state) { SetActive(state); foreach (Transform c in transform) c.gameObject.SetActiveRecursively(state); }
 
 		// ---- components ----
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -114,28 +105,17 @@ namespace UnityEngine
 			foreach (Component c in components) if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components) if (!c.isDestroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() { return components.Where(c => !c.isDestroyed && c is T).Cast<T>().ToArray(); }
 		public Component[] GetComponents(Type type) { return components.Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public void GetComponentsInChildren<T>(List<T> result) { GetComponentsInChildren(false, result); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> list = new List<Component>();
@@ -148,37 +128,12 @@ namespace UnityEngine
 			list.AddRange(go.GetComponents(type));
 			foreach (Transform child in go.transform.ChildList) Collect(child.gameObject, type, includeInactive, list);
 		}
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = transformRef; t != null; t = t.parent)
-			{
-				if (!t.gameObject.activeInHierarchy) continue;
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = transformRef; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-			return list.ToArray();
-		}
 
 		// ---- legacy shortcuts ----
-		[Obsolete] public Collider collider { get { return GetComponent<Collider>(); } }
 		[Obsolete] public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		[Obsolete] public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		[Obsolete] public Animation animation { get { return GetComponent<Animation>(); } }
-		[Obsolete] public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		[Obsolete] public Camera camera { get { return GetComponent<Camera>(); } }
 
 		// ---- messages ----
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -191,19 +146,6 @@ namespace UnityEngine
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = transformRef; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			if (!activeInHierarchy) return;
-			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform c in transformRef.ChildList.ToArray()) c.gameObject.BroadcastMessage(methodName, parameter, options);
 		}
 
 		// ---- find ----
@@ -228,26 +170,11 @@ namespace UnityEngine
 				if (go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (GameObject go in EngineHost.LiveObjects())
 				if (go.tag == tag && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineHost.LiveObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
-		}
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
-			else if (type == PrimitiveType.Capsule) go.AddComponent<CapsuleCollider>();
-			else go.AddComponent<BoxCollider>();
-			return go;
-		}
 	}
-
-	public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public class GUIStyleState
 	{
 		public Color textColor = Color.black;
-		public Texture2D background;
 	}
 
 	public class GUIStyle
@@ -28,15 +27,6 @@ namespace UnityEngine
 			if (name == "button" || name == "box") { alignment = TextAnchor.MiddleCenter; normal.textColor = Color.white; }
 			if (name == "box") alignment = TextAnchor.UpperCenter;
 		}
-
-		public GUIStyle(GUIStyle other)
-		{
-			if (other == null) return;
-			name = other.name; fontSize = other.fontSize; alignment = other.alignment; wordWrap = other.wordWrap;
-			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
-		}
-
-		public static GUIStyle none { get { return new GUIStyle(); } }
 	}
 
 	/// <summary>
@@ -121,7 +111,6 @@ namespace UnityEngine
 		}
 
 		// ---- Unity API ----
-		public static bool Button(Rect position, string text) { return Button(position, text, null); }
 		public static bool Button(Rect position, string text, GUIStyle style)
 		{
 			text = text ?? "";
@@ -135,16 +124,12 @@ namespace UnityEngine
 			return clicked;
 		}
 
-		public static void Label(Rect position, string text) { Drawn(text); }
 		public static void Label(Rect position, string text, GUIStyle style) { Drawn(text); }
 
-		public static void Box(Rect position, string text) { Drawn(text); }
 		public static void Box(Rect position, string text, GUIStyle style) { Drawn(text); }
 
-		public static string TextField(Rect position, string text) { return Field(text, null); }
 		public static string TextField(Rect position, string text, GUIStyle style) { return Field(text, null); }
 
-		public static string PasswordField(Rect position, string password, char maskChar) { return Field(password, maskChar); }
 		public static string PasswordField(Rect position, string password, char maskChar, GUIStyle style) { return Field(password, maskChar); }
 
 		/// <summary>Nothing scrolls without a pointer, so the scroll position comes back as passed.</summary>

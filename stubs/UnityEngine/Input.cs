@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-	public enum TouchType { Direct = 0, Indirect = 1, Stylus = 2 }
 
 	public struct Touch
 	{
@@ -16,7 +15,6 @@ namespace UnityEngine
 		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
-		public TouchType type { get; set; }
 	}
 
 	public enum KeyCode
@@ -40,56 +38,23 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; internal set; }
 		public static Vector3 acceleration { get; internal set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported { get { return true; } }
-		public static bool mousePresent { get { return true; } }
-		public static Vector2 mouseScrollDelta { get; internal set; }
 		public static string inputString { get; internal set; } = "";
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
-		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-		public static bool GetButton(string buttonName) { return ButtonKeys(buttonName).Exists(GetKey); }
-		public static bool GetButtonDown(string buttonName) { return ButtonKeys(buttonName).Exists(GetKeyDown); }
-		public static bool GetButtonUp(string buttonName) { return ButtonKeys(buttonName).Exists(GetKeyUp); }
-		public static float GetAxis(string axisName)
-		{
-			if (axisName == "Horizontal") return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
-			if (axisName == "Vertical") return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
-			return 0f;
-		}
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
 		public static int touchCount { get { return touchList.Count; } }
-		public static Touch[] touches { get { return touchList.ToArray(); } }
 		public static Touch GetTouch(int index)
 		{
 			if (index < 0 || index >= touchList.Count) throw new ArgumentException("Index out of bounds.");
 			return touchList[index];
 		}
 
-		static List<KeyCode> ButtonKeys(string name)
-		{
-			switch (name)
-			{
-				case "Fire1": return new List<KeyCode> { KeyCode.LeftControl, KeyCode.Mouse0 };
-				case "Fire2": return new List<KeyCode> { KeyCode.LeftAlt, KeyCode.Mouse1 };
-				case "Jump": return new List<KeyCode> { KeyCode.Space };
-				case "Submit": return new List<KeyCode> { KeyCode.Return };
-				case "Cancel": return new List<KeyCode> { KeyCode.Escape };
-				default: throw new ArgumentException("Input Button " + name + " is not setup.");
-			}
-		}
 		internal static KeyCode KeyFromName(string name)
 		{
 			string n = (name ?? "").Trim().ToLowerInvariant();

@@ -52,12 +52,6 @@ namespace UnityEngine
 			if (t > 0f) EngineHost.ScheduleDestroy(obj, Time.time + t);
 			else EngineHost.QueueDestroy(obj);
 		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			if (IsNull(obj)) return;
-			EngineHost.DestroyNow(obj);
-		}
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;
@@ -65,7 +59,6 @@ namespace UnityEngine
 			if (IsNull(go)) return;
 			GameObject root = go.transform.root.gameObject;
 			root.keepOnLoad = true;
-			root.sceneRef = EngineHost.DontDestroyScene;
 		}
 
 		// ---- find ----
@@ -90,16 +83,10 @@ namespace UnityEngine
 
 		// ---- instantiate ----
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, true, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, true, position, rotation); }
 	}
 
 	/// <summary>Copies a GameObject hierarchy (or a ScriptableObject) the way Instantiate does.</summary>

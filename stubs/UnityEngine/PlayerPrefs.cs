@@ -6,11 +6,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception
-	{
-		public PlayerPrefsException(string error) : base(error) { }
-	}
-
 	public static class PlayerPrefs
 	{
 		class Store
@@ -48,16 +43,10 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { lock (gate) { Remove(key); Data.Int[key] = value; Write(); } }
 		public static void SetFloat(string key, float value) { lock (gate) { Remove(key); Data.Float[key] = value; Write(); } }
-		public static void SetString(string key, string value) { lock (gate) { Remove(key); Data.String[key] = value ?? ""; Write(); } }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { lock (gate) { int v; return Data.Int.TryGetValue(key, out v) ? v : defaultValue; } }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { lock (gate) { float v; return Data.Float.TryGetValue(key, out v) ? v : defaultValue; } }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { lock (gate) { string v; return Data.String.TryGetValue(key, out v) ? v : defaultValue; } }
 		public static bool HasKey(string key) { lock (gate) return Data.Int.ContainsKey(key) || Data.Float.ContainsKey(key) || Data.String.ContainsKey(key); }
-		public static void DeleteKey(string key) { lock (gate) { Remove(key); Write(); } }
-		public static void DeleteAll() { lock (gate) { store = new Store(); Write(); } }
 		public static void Save() { lock (gate) Write(); }
 
 		// Unity keeps changes in memory and writes them on Save and at quit; since a host process may end at

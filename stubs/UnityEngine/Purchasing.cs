@@ -41,10 +41,8 @@ namespace UnityEngine.Purchasing
 		internal Product(ProductDefinition definition, ProductMetadata metadata) { this.definition = definition; this.metadata = metadata; }
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; internal set; }
-		public bool availableToPurchase { get { return true; } }
 		public string transactionID { get; internal set; }
 		public string receipt { get; internal set; }
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 	}
 
 	/// <summary>The codeless IAP button a scene puts on a uGUI Button: a tap asks the store for the product and raises the matching event.</summary>
@@ -58,7 +56,6 @@ namespace UnityEngine.Purchasing
 
 		public string productId = "";
 		public ButtonType buttonType = ButtonType.Purchase;
-		public bool consumePurchase = true;
 		public OnPurchaseCompletedEvent onPurchaseComplete = new OnPurchaseCompletedEvent();
 		public OnPurchaseFailedEvent onPurchaseFailed = new OnPurchaseFailedEvent();
 

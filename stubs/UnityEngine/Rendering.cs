@@ -1,4 +1,4 @@
-// Part of the engine stand-in: rendering assets and components (Texture, Texture2D, Font, Shader, Material, Renderer family) and legacy Animation; state is kept, nothing is drawn.
+// Part of the engine stand-in: rendering assets and components (Texture, Texture2D, Shader, Material, Renderer family) and legacy Animation; state is kept, nothing is drawn.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -15,13 +15,6 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		internal Texture2D() { }
-		public Texture2D(int width, int height) { texWidth = width; texHeight = height; }
-	}
-
-	public sealed class Font : Object
-	{
-		public Font() { }
-		public Font(string name) { this.name = name; }
 	}
 
 	public sealed class Shader : Object
@@ -45,7 +38,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
-		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
 		internal Material() { }
 		public Material(Shader shader) { this.shader = shader; }
@@ -55,18 +47,12 @@ namespace UnityEngine
 			name = source.name;
 			shader = source.shader;
 			colors = new Dictionary<string, Color>(source.colors);
-			textures = new Dictionary<string, Texture>(source.textures);
 		}
 
 		public Shader shader { get; set; }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
 		public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
 		public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
-		public void SetTexture(string propertyName, Texture value) { textures[propertyName] = value; }
-		public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
-		public bool HasProperty(string propertyName) { return colors.ContainsKey(propertyName) || textures.ContainsKey(propertyName); }
 	}
 
 	public class Renderer : Component
@@ -76,7 +62,6 @@ namespace UnityEngine
 		bool ownsInstance;
 
 		public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
-		public bool isVisible { get { return isEnabled && gameObject != null && gameObject.activeInHierarchy; } }
 
 		public Material sharedMaterial { get { return shared; } set { shared = value; ownsInstance = false; } }
 
@@ -106,11 +91,6 @@ namespace UnityEngine
 		public float time { get; set; } = 5f;
 	}
 
-	public sealed class AnimationClip : Object
-	{
-		public float length { get; set; }
-	}
-
 	public sealed class AnimationState
 	{
 		internal AnimationState(string name) { this.name = name; }
@@ -132,7 +112,6 @@ namespace UnityEngine
 
 		public AnimationState this[string name] { get { return State(name); } }
 
-		public bool isPlaying { get { return current != null; } }
 		public bool IsPlaying(string name) { return current != null && current.name == name; }
 
 		public bool Play(string animation)
@@ -146,18 +125,11 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation) { CrossFade(animation, 0.3f); }
 		public void CrossFade(string animation, float fadeLength)
 		{
 			AnimationState s = State(animation);
 			if (current == s) return;
 			Play(animation);
-		}
-
-		public void Stop()
-		{
-			foreach (AnimationState s in states.Values) { s.enabled = false; s.weight = 0f; s.time = 0f; }
-			current = null;
 		}
 
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(states.Values).GetEnumerator(); }

@@ -13,16 +13,6 @@ namespace UnityEngine
 {
 	public class ScriptableObject : Object
 	{
-		public static ScriptableObject CreateInstance(string className)
-		{
-			Type t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className, false)).FirstOrDefault(x => x != null)
-				?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).FirstOrDefault(x => x.Name == className && typeof(ScriptableObject).IsAssignableFrom(x));
-			return t == null ? null : CreateInstance(t);
-		}
-		static IEnumerable<Type> SafeTypes(System.Reflection.Assembly a)
-		{
-			try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); }
-		}
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(Type type)
 		{
@@ -58,22 +48,7 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(data, start, data.Length - start);
 			}
 		}
-		public byte[] bytes { get { return data; } }
 		public override string ToString() { return text; }
-	}
-
-	public class ResourceRequest : AsyncOperation
-	{
-		internal Object result;
-		public Object asset { get { return result; } }
-	}
-
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public static class Resources
@@ -212,36 +187,5 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			string p = NormalizePath(path);
-			List<Object> found = new List<Object>();
-			HashSet<string> names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-			foreach (string key in EngineHost.PrefabBuilders.Keys)
-				if (p.Length == 0 || key.StartsWith(p + "/", StringComparison.OrdinalIgnoreCase) || string.Equals(key, p, StringComparison.OrdinalIgnoreCase)) names.Add(key);
-			string dir = Path.Combine(EngineHost.ResourcesPath, p);
-			if (Directory.Exists(dir))
-				foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-				{
-					string rel = Path.GetRelativePath(EngineHost.ResourcesPath, f).Replace('\\', '/');
-					names.Add(rel.Substring(0, rel.Length - Path.GetExtension(rel).Length));
-				}
-			foreach (string n in names.OrderBy(x => x, StringComparer.Ordinal))
-			{
-				Object o = Load(n, systemTypeInstance);
-				if (o != null) found.Add(o);
-			}
-			return found.ToArray();
-		}
-
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { result = Load(path, type) }; }
-
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 }

@@ -16,18 +16,7 @@ namespace UnityEngine.SceneManagement
 		internal Scene(int handle, string name, int buildIndex) { this.handle = handle; sceneName = name; index = buildIndex; }
 
 		public string name { get { return sceneName; } }
-		public int buildIndex { get { return index; } }
-		public string path { get { return sceneName == null ? "" : "Assets/Scenes/" + sceneName + ".unity"; } }
-		public bool isLoaded { get { return handle != 0 && (this == SceneManager.GetActiveScene() || handle == EngineHost.DontDestroyScene.handle); } }
 		public bool IsValid() { return handle != 0; }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
-		public GameObject[] GetRootGameObjects()
-		{
-			int h = handle;
-			return EngineHost.LiveObjects().Where(g => g.transform.parent == null && g.sceneRef.handle == h).ToArray();
-		}
-		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
 		public bool Equals(Scene o) { return handle == o.handle; }
 		public override bool Equals(object o) { return o is Scene && Equals((Scene)o); }
 		public override int GetHashCode() { return handle; }
@@ -41,12 +30,6 @@ namespace UnityEngine.SceneManagement
 
 		internal static Scene active;
 
-		public static int sceneCount { get { return active.IsValid() ? 1 : 0; } }
-		public static int sceneCountInBuildSettings { get { return EngineHost.SceneNames.Count; } }
-		public static Scene GetActiveScene() { return active; }
-		public static Scene GetSceneByName(string name) { return active.name == name ? active : default(Scene); }
-		public static Scene GetSceneAt(int index) { return active; }
-
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
@@ -58,16 +41,6 @@ namespace UnityEngine.SceneManagement
 				return;
 			}
 			EngineHost.RequestSceneLoad(found);
-		}
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			if (sceneBuildIndex < 0 || sceneBuildIndex >= EngineHost.SceneNames.Count)
-			{
-				Debug.LogError("Scene with build index: " + sceneBuildIndex + " couldn't be loaded because it has not been added to the build settings.\nTo add a scene to the build settings use the menu File->Build Settings...");
-				return;
-			}
-			EngineHost.RequestSceneLoad(EngineHost.SceneNames[sceneBuildIndex]);
 		}
 
 		internal static void RaiseLoaded(Scene previous)

@@ -11,15 +11,10 @@ namespace UnityEngine
 
 		public static float deltaTime { get { return scaledDelta; } }
 		public static float unscaledDeltaTime { get { return unscaledDelta; } }
-		public static float smoothDeltaTime { get { return scaledDelta; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float time { get { return (float)scaledTime; } }
-		public static float timeSinceLevelLoad { get { return (float)(scaledTime - levelLoadTime); } }
-		internal static double levelLoadTime;
 		public static float unscaledTime { get { return (float)unscaledTimeValue; } }
 		public static float realtimeSinceStartup { get { return (float)unscaledTimeValue; } }
-		public static float fixedTime { get { return (float)scaledTime; } }
 		public static int frameCount { get { return frames; } }
 		public static float timeScale
 		{
@@ -37,7 +32,7 @@ namespace UnityEngine
 		}
 		internal static void ResetAll()
 		{
-			scale = 1f; scaledTime = unscaledTimeValue = levelLoadTime = 0; scaledDelta = unscaledDelta = 0f; frames = 0;
+			scale = 1f; scaledTime = unscaledTimeValue = 0; scaledDelta = unscaledDelta = 0f; frames = 0;
 		}
 	}
 }

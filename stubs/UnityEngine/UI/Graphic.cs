@@ -9,8 +9,6 @@ namespace UnityEngine
 	{
 		Color color = Color.white;
 
-		public Color GetColor() { return color; }
-		public void SetColor(Color value) { color = value; }
 		public float GetAlpha() { return color.a; }
 		public void SetAlpha(float alpha) { color.a = alpha; }
 	}
@@ -76,7 +74,5 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		[SerializeField] bool m_Maskable = true;
-		public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
 	}
 }

@@ -4,16 +4,12 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] string m_Text = "";
-		[SerializeField] Font m_Font;
 		[SerializeField] int m_FontSize = 14;
-		[SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
 
 		public Text() { color = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f); }
 
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-		public Font font { get { return m_Font; } set { m_Font = value; } }
 		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-		public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 	}
 
 	public class Image : MaskableGraphic
