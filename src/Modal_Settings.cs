@@ -123,8 +123,8 @@ public class Modal_Settings : MonoBehaviour {
 	{
 		this.Panel_SelectLanguage.SetActive(false);
 		int selected = obj.GetId();
-		// Reselecting the stored language does nothing; "lang" defaults to 0 when unset.
-		if (PlayerPrefs.GetInt("lang",0) == selected)
+		// Reselecting the language already loaded only closes the list.
+		if ((int)Norvelia.Localization.CurrentLanguage == selected)
 			return;
 
 		// Panel_Modal covers the screen while the language loads and is hidden only in the inner

@@ -47,5 +47,22 @@ namespace Game.Tests
 			StartFromLoading();
 			Assert.Equal(Languages.SPANISH, Norvelia.Localization.CurrentLanguage);
 		}
+
+		[Fact]
+		public void PickingTheLanguageInUseClosesTheListAndLeavesNothingWaiting()
+		{
+			StartFromLoading();
+			Assert.True(EngineHost.Tap("Button_Settings"));
+			RunUntil(() => Modal_Settings.instance != null && Modal_Settings.instance.Text_CurrentLanguage.text != "");
+			EngineHost.RunFrames(40);
+
+			Assert.True(EngineHost.Tap("Button_Language"));
+			Assert.True(EngineHost.Tap("English"));
+			EngineHost.RunFrames(60);
+			Assert.Null(GameObject.Find("Panel_Modal"));
+			Assert.True(EngineHost.Tap("Button_Close"));
+			EngineHost.RunFrames(30);
+			Assert.True(Modal_Settings.instance == null);
+		}
 	}
 }
