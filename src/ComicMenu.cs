@@ -53,7 +53,7 @@ public class ComicMenu : BaseMenu {
             CritterEscape.ActiveTheme.Play();
         }
        
-        Instantiate(Resources.Load<GameObject>("UI\\ComicMenu"));
+        Instantiate(Resources.Load<GameObject>("UI/ComicMenu"));
     }
 
     /// <summary>

@@ -80,7 +80,7 @@ public class PreviewMenu : BaseMenu {
 		onDismissed = onDismissedHandler;
 		cachedData = data;
 
-		Instantiate(Resources.Load<GameObject>("UI\\PreviewMenu"));
+		Instantiate(Resources.Load<GameObject>("UI/PreviewMenu"));
 	}		
 
 	protected override void OnAwake()
@@ -103,7 +103,7 @@ public class PreviewMenu : BaseMenu {
 		this.Preview_Type.SetSource(header);
 		this.Preview_Title.SetSource(cachedData.Name);
 		this.Preview_Description.SetSource(cachedData.Description);
-		this.Preview_Image.texture = Resources.Load<Texture2D>(string.Format("Images\\{0}",cachedData.Graphic));
+		this.Preview_Image.texture = Resources.Load<Texture2D>(string.Format("Images/{0}",cachedData.Graphic));
 		this.Preview_Image.SetNativeSize();
 
 		// Borders and content are pushed off screen here; Start moves them back by the same 300
