@@ -25,7 +25,7 @@ public class Modal_NeedsUpdate : MonoBehaviour
 
             if (instance == null)
             {
-                Instantiate(Resources.Load("UI\\Modal_NeedsUpdate", typeof(GameObject)));
+                Instantiate(Resources.Load("UI/Modal_NeedsUpdate", typeof(GameObject)));
             }
         }
         
@@ -43,7 +43,8 @@ public class Modal_NeedsUpdate : MonoBehaviour
             // Estimated time keeps the animation running even when timeScale is 0.
             LeanTween.alpha(Modal.gameObject, 0.7f, 0.3f).setUseEstimatedTime(true);
             LeanTween.scale(Container.gameObject, Vector3.one, 1).setEase(LeanTweenType.easeOutElastic).setUseEstimatedTime(true).setDelay(0.1f);
-            yield return new WaitForSeconds(1f);
+            float start = Time.realtimeSinceStartup;
+            while (Time.realtimeSinceStartup - start < 1f) yield return null;
             isReady = true;
         }
 
@@ -62,7 +63,8 @@ public class Modal_NeedsUpdate : MonoBehaviour
             LeanTween.scale(Container.gameObject, Vector3.zero, 0.3f).setEase(LeanTweenType.easeInBack).setUseEstimatedTime(true);
 
             // Waits until both tweens end (0.1 + 0.5 s fade) before the callback.
-            yield return new WaitForSeconds(0.8f);
+            float start = Time.realtimeSinceStartup;
+            while (Time.realtimeSinceStartup - start < 0.8f) yield return null;
 
             if (onDismissed != null)
                 onDismissed();

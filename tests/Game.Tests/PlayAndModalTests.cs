@@ -85,5 +85,18 @@ namespace Game.Tests
 			PlayerData saved = Wait<PlayerData>(h => Norvelia.Data.Utils.LoadLocal<PlayerData>("data", (c, d) => h(d)));
 			Assert.Equal((int)CritterEscape.ControlSchemes.Joystick, saved.ControlScheme);
 		}
+
+		[Fact]
+		public void UpdateNoticeClosesWhileTheGameIsPaused()
+		{
+			bool closed = false;
+			Time.timeScale = 0f;
+			Modal_NeedsUpdate.Show(() => closed = true);
+			EngineHost.RunFrames(40);
+			Assert.True(EngineHost.Tap("Button_Close"));
+			EngineHost.RunFrames(30);
+			Assert.True(closed);
+			Assert.Null(GameObject.Find("Modal_NeedsUpdate(Clone)"));
+		}
 	}
 }
