@@ -477,7 +477,7 @@ public class ChapterSelect : MonoBehaviour {
                         curChapterIconBG.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_ChapterButtonBonusLevels);
                         curChapterStar.Alpha = 0f;
                         int curChapterStarCount = 0;
-                        for (int i = 1; i < 15; i++) {
+                        for (int i = 1; i <= 15; i++) {
                             if (CritterEscape.LevelData["L" + (i + 132)]["C"] == 0) {
                                 break;
                             }
@@ -769,7 +769,7 @@ public class ChapterSelect : MonoBehaviour {
                 }
 
                 InactivePageSprites[c.Index].ScreenPosition = new Rect(
-                    zoneX - (((float)c.Index - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
+                    zoneX + (((float)c.Index - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
                     zoneY + 220f * GUIAtlas.AspectY,
                     24f * modX,
                     24f * modY);
@@ -785,7 +785,7 @@ public class ChapterSelect : MonoBehaviour {
 
         // Facebook Inactive Page Dot Sprite
         InactivePageSprites[-1].ScreenPosition = new Rect(
-            zoneX - (((float)-1 - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
+            zoneX + (((float)-1 - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
             zoneY + 220f * GUIAtlas.AspectY,
             24f * modX,
             24f * modY);

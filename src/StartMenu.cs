@@ -233,6 +233,13 @@ public class StartMenu : MonoBehaviour
 			ButtonOptions.TexturePosition.height * clampY
 		);
 		
+		ButtonCrystal.ScreenPosition = new Rect (
+			centerX - ButtonCrystal.TexturePosition.width * 0.5f * clampX, 
+			height - (ButtonCrystal.TexturePosition.height + 210f) * clampY, 
+			ButtonCrystal.TexturePosition.width * clampX, 
+			ButtonCrystal.TexturePosition.height * clampY
+		);
+		
 		ButtonStore.ScreenPosition = new Rect(
 			width - (ButtonStore.TexturePosition.width + 15f) * clampX,
 			height - (ButtonStore.TexturePosition.height + 15f) * clampY,

@@ -37,6 +37,9 @@ namespace Game.Tests
 			Assert.Equal(1, PreviewLabs.PlayerPrefs.GetInt("GEAR"));
 			Assert.False(StartMenu.IsShowingGearExclamation);
 			Assert.True(StartMenu.ButtonInfo.ScreenPosition.x < infoAtRest.x);
+			Assert.True(StartMenu.ButtonCrystal.ScreenPosition.x > StartMenu.ButtonMedia.ScreenPosition.x);
+			TapSprite(StartMenu.ButtonCrystal); // only thumps
+			Assert.True(StartMenu.ButtonCrystal.Scale > 1f);
 
 			TapSprite(StartMenu.ButtonInfo);
 			Assert.Equal("UI_About", EngineHost.ActiveSceneName);
@@ -163,6 +166,7 @@ namespace Game.Tests
 
 				CritterEscape.CurrentChapter = 2; // the page it opens on
 				OpenOldMenu("ChapterSelect");
+				Assert.Equal(ChapterSelect.InactivePageSprites[2].ScreenPosition.center.x, ChapterSelect.ImgActivePage.ScreenPosition.center.x, 2);
 				TapSprite(ChapterSelect.ChapterCtnrSprites[2]);
 				EngineHost.RunFrames(20);
 				Assert.Contains(logs, m => m.Contains("Transaction Failed"));
