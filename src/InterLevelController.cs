@@ -41,9 +41,9 @@ public class InterLevelController : MonoBehaviour
 	private void SetupPostLevelScene()
     {
         // Play the achievment sound, if needed
-		if (CritterEscape.GotAchievement && CritterEscape.FoundHiddenItem) {
-			// Started by name so it can be stopped by the same string; the sound only plays when
-			// both flags are set.
+		if (CritterEscape.GotAchievement || CritterEscape.FoundHiddenItem) {
+			// Started by name so it can be stopped by the same string; either flag plays the
+			// sound.
 			StartCoroutine("PlayAchievmentSound");
 		}
         

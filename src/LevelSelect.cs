@@ -407,7 +407,7 @@ public class LevelSelect : MonoBehaviour
 			
 			
 			PositionOfLevel.x = ( screenWidth/ax * Mathf.Floor( ( index /  ( cols*rows)) ) ) + (screenWidth/ax)*0.5F + ( ( index % cols)  * 141.0F )  - 53 - ((cols-1)*0.5F*141);
-			PositionOfLevel.y = ( screenHeight/ax * .5F ) + 50 + ( Mathf.Floor(( index % ( cols*rows) ) / cols) - rows*0.5f)*112f;
+			PositionOfLevel.y = ( screenHeight/ay * .5F ) + 50 + ( Mathf.Floor(( index % ( cols*rows) ) / cols) - rows*0.5f)*112f;
 			
 			if( LevelUnlockedSprites.ContainsKey(adjustedLevelIndex) )
 				LevelUnlockedSprites[adjustedLevelIndex].ScreenPosition = new Rect( TouchX + ( PositionOfLevel.x ) *ax, ( PositionOfLevel.y ) * ay, 106*ax, 105*ay);
@@ -763,7 +763,7 @@ public class LevelSelect : MonoBehaviour
 		if( LevelLockedSprites.ContainsKey(aIndex) )
 			SelrolinGUIInterpolation.InterpolateGUI( LevelLockedSprites[aIndex], SelrolinGUIInterpolation.ModTypes.SCALE, SelrolinGUIInterpolation.InterpolationTypes.SHORTTHUMP, new Vector3(1,0,0), new Vector3(1,0,0), 2.0f );
 		
-		if( lIndex < 108 && LevelStar1Sprites.ContainsKey(aIndex) )
+		if( lIndex < 132 && LevelStar1Sprites.ContainsKey(aIndex) )
 			SelrolinGUIInterpolation.InterpolateGUI( LevelStar1Sprites[aIndex], SelrolinGUIInterpolation.ModTypes.SCALE, SelrolinGUIInterpolation.InterpolationTypes.SHORTTHUMP, new Vector3(1,0,0), new Vector3(1,0,0), 2.0f );
 		
 		if( LevelStar2Sprites.ContainsKey(aIndex) )

@@ -381,6 +381,7 @@ public class StoreMenu : MonoBehaviour {
         }
 
         if(!mouseDownLastFrame && mouseDownThisFrame) {
+            LastHoldTime = Time.realtimeSinceStartup;
             mouseHold = new Vector2(mouseX, mouseY);
             mouseDown = new Vector2(mouseX, mouseY);
         }

@@ -62,6 +62,7 @@ public class TallyIntro : MonoBehaviour, PostLevel_BaseScript
 
 	public void PlayReload()
 	{
+		StopAllCoroutines();
 		isExiting = true;
 		Critter.GetComponent<Animation>().CrossFade("retry",0.5f);
 		this.Source.clip = this.RetryLevel;
@@ -81,6 +82,7 @@ public class TallyIntro : MonoBehaviour, PostLevel_BaseScript
 
 	public void PlayMain()
 	{
+		StopAllCoroutines();
 		isExiting = true;
 		Critter.GetComponent<Animation>().CrossFade("wave",0.5f);
 		this.Source.clip = this.LevelSelect;
