@@ -23,7 +23,7 @@ public class Modal_OnlineOnly : MonoBehaviour
 
             if (instance == null)
             {
-                Instantiate(Resources.Load("UI\\Modal_OnlineOnly", typeof(GameObject)));
+                Instantiate(Resources.Load("UI/Modal_OnlineOnly", typeof(GameObject)));
             }
         }
         

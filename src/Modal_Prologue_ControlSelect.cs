@@ -30,7 +30,7 @@ public class Modal_Prologue_ControlSelect : MonoBehaviour {
 		onDismissed = onDismissedHandler;
 
 		if (Modal_Prologue_ControlSelect.instance == null)
-			Instantiate(Resources.Load("UI\\Modal_Prologue_ControlSelect",typeof(GameObject)));
+			Instantiate(Resources.Load("UI/Modal_Prologue_ControlSelect",typeof(GameObject)));
 	}
 
 	void Awake()

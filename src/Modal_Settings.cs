@@ -36,7 +36,7 @@ public class Modal_Settings : MonoBehaviour {
 		onDismissed = onDismissedHandler;
 
 		if (Modal_Settings.instance == null)
-			Instantiate(Resources.Load("UI\\Modal_Settings",typeof(GameObject)));
+			Instantiate(Resources.Load("UI/Modal_Settings",typeof(GameObject)));
 	}
 
 	void Awake()

@@ -38,7 +38,7 @@ public class Modal_Support : MonoBehaviour {
 		onDismissed = onDismissedHandler;
 
 		if (Modal_Support.instance == null)
-			Instantiate(Resources.Load("UI\\Modal_Support",typeof(GameObject)));
+			Instantiate(Resources.Load("UI/Modal_Support",typeof(GameObject)));
 	}
 
 	void Awake()
