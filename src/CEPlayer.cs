@@ -685,10 +685,10 @@ public class CEPlayer : CECharacter
 		GaseousParticle.renderer.enabled = true;
 		GaseousMode = true;
 		
-		// Ghost colour takes precedence, so while invisible the gas tint is not applied here.
+		// Ghost colour takes precedence, so while invisible the gas tint is kept for later, not applied here.
+		BaseColor = GaseousColor;
 		if( !StealthMode )
 		{
-			BaseColor = GaseousColor;
 			SetMaterialColor( BaseColor );
 		}
 		
@@ -927,6 +927,7 @@ public class CEPlayer : CECharacter
 		if( DisguiseMode )
 		{
 			StopCoroutine( "WelkUniform" );
+			StopCoroutine( "DisguiseTimer" );
 		}
 		InfiniWelkUniformActive = true;
 		
@@ -1342,8 +1343,8 @@ public class CEPlayer : CECharacter
 	{
 		StopCoroutine( "HulkTimer" );
 		StopCoroutine( "HulkRevertRoutine" );
-		HulkOff();
 		HulkMode = false;
+		HulkOff();
 	}
 	
 	/// <summary>
@@ -2066,7 +2067,7 @@ public class CEPlayer : CECharacter
 			{
 				PrimaryCritterRenderer.material = BaseCritterMaterial;
 			}
-			CritterEscape.EnemyViewMod = 0.8f;
+			CritterEscape.EnemyViewMod = 1f;
 			break;
 		case "Tophat":
 			CritterEscape.SetThemeToBase();

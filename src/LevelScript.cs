@@ -252,14 +252,14 @@ public class LevelScript : MonoBehaviour
 			CritterEscape.Game.ActiveTheme.volume = 0;
 		}
         
-		// Level Completed Metrix        
+		// Level Failed Metrix        
         int currentChapter = CritterEscape.Zones[CritterEscape.CurrentZone].Chapters[CritterEscape.CurrentChapter].Index;
         int currentLevel = CritterEscape.GetAdjustedIndex();
 
         ApmetrixCustom.logEvent(2, new string[] { "Played",
                                     string.Format("{0}-{1}", currentChapter, currentLevel) });
-        // The same Played and Completed pair is logged on failure as on completion.
-        ApmetrixCustom.logEvent(2, new string[] { "Completed",
+        // A failure logs Played and Failed, where a completion logs Played and Completed.
+        ApmetrixCustom.logEvent(2, new string[] { "Failed",
                                     string.Format("{0}-{1}", currentChapter, currentLevel) });
 
 		// Use fail count to determine if we should show a promo offer on re-entry

@@ -29,9 +29,8 @@ public class MoveToTarget : MonoBehaviour
 
             OnMove();
         
-            // Squared distance under 1 means within 1 unit of the target itself, not of the offset
-            // point.
-            if ((CachedTransform.position - Target.position).sqrMagnitude < 1.0f)
+            // Squared distance under 1 means within 1 unit of the offset point the mover heads for.
+            if ((CachedTransform.position - (Target.position + PositionalOffset)).sqrMagnitude < 1.0f)
             {
                 OnTargetReached();
             }

@@ -103,7 +103,7 @@ public class ProTaco : CEPickup
 		Vector3 v = (Camera.main.transform.position - CachedTransform.position).normalized;
 		g.transform.position = CachedTransform.position + (v * 2);
 		
-		//Parent the effect under the taco to avoid lengthy clean-up.
-		g.transform.parent = CachedTransform;
+		//Parent the effect beside the taco (which is destroyed at once) to avoid lengthy clean-up.
+		g.transform.parent = CachedTransform.parent;
 	}
 }

@@ -16,11 +16,11 @@ public class SecretItemScript : MonoBehaviour
 	{
 		if(HasActivated == false)
 		{
-			// This is set before the player check, so the item triggers at most once.
-			HasActivated = true;
 			CEPlayer p = obj.gameObject.GetComponent<CEPlayer>();
 			if(p != null)
 			{
+				// Set once the player touches it, so the item triggers at most once.
+				HasActivated = true;
 				// IDs outside 1 to 3 set no flag but still play the sound and animation.
 				switch(ID)
 				{

@@ -242,6 +242,9 @@ namespace Game.Tests
 				(p => p.SetSliced(), "zapped"),
 				(p => p.SetSplattered(), null),
 			};
+			List<string> logs = new List<string>();
+			System.Action<LogType, string> onLog = (type, message) => { lock (logs) logs.Add(message); };
+			EngineHost.Logged += onLog;
 			CritterEscape.ControlScheme = CritterEscape.ControlSchemes.Joystick;
 			foreach (var death in deaths)
 			{
@@ -275,6 +278,13 @@ namespace Game.Tests
 				Assert.True(CritterEscape.GameplayActive);
 				Assert.Equal(new Vector3(0f, 1f, 0f), CritterEscape.Player.transform.position);
 				Assert.Equal(1, CritterEscape.TotalEnemies); // the level's one captor, counted afresh
+			}
+			EngineHost.Logged -= onLog;
+			// Each failure is logged as played and failed, never as completed.
+			lock (logs)
+			{
+				Assert.Equal(deaths.Length, logs.Count(m => m == "[Apmetrix] event (2): Failed, 1-0"));
+				Assert.DoesNotContain(logs, m => m.Contains("Completed"));
 			}
 		}
 	}

@@ -104,6 +104,16 @@ namespace Game.Tests
 
 			EngineHost.RunFrames(100);
 			Assert.True(mover == null);
+
+			// With an offset it heads for the point beside the target and arrives there.
+			mover = At("Mover", Vector3.zero);
+			move = mover.AddComponent<MoveToTarget>();
+			move.CachedTransform = mover.transform;
+			move.Target = target;
+			move.PositionalOffset = new Vector3(0, 2, 0);
+			move.Speed = 3f;
+			EngineHost.RunFrames(110);
+			Assert.True(mover == null);
 		}
 	}
 }

@@ -86,6 +86,12 @@ namespace Game.Tests
 			SecretItemScript item = Place<SecretItemScript>("SecretItem");
 			item.ID = 2;
 			EngineHost.Frame();
+			// Something other than the critter passing through first leaves it for the critter.
+			GameObject stone = new GameObject("Projectile");
+			stone.transform.position = item.transform.position;
+			stone.AddComponent<SphereCollider>();
+			EngineHost.Frame();
+			Assert.False(CritterEscape.GHP2);
 			Touch(item);
 			Assert.True(CritterEscape.GHP2);
 			EngineHost.RunFrames(95);
@@ -126,10 +132,16 @@ namespace Game.Tests
 			// The prologue: a taco and a prologue crystal; the last one taken ends the level and the next one opens.
 			CritterEscape.HasShownControlSelection = true;
 			Load(0);
+			ProTaco early = Place<ProTaco>("ProTaco");
 			ProTaco taco = Place<ProTaco>("ProTaco");
 			Pickup_RedCrystal crystal = Place<Pickup_RedCrystal>("Pickup_RedCrystal");
 			crystal.isPrologueCrystal = true;
 			EngineHost.Frame();
+			Assert.Equal(3, CritterEscape.PrologueTacos);
+			// A taco that is not the last goes at once and leaves its puff behind.
+			Touch(early);
+			Assert.True(Gone(early));
+			Assert.Contains(EngineHost.AllActiveObjects(), g => g.name == "Poof(Clone)" && g.transform.parent == null);
 			Assert.Equal(2, CritterEscape.PrologueTacos);
 			Touch(crystal);
 			Assert.Equal(1, CritterEscape.PrologueTacos);
@@ -250,6 +262,15 @@ namespace Game.Tests
 			EngineHost.RunFrames(2);
 			Assert.False(CritterEscape.GameplayActive);
 			Assert.True(Time.timeScale < 0.001f);
+
+			// Escape asks for the pause menu once a press.
+			int asked = 0;
+			System.Action<LogType, string> onLog = (type, message) => { if (message.Contains("[PauseMenu]")) asked++; };
+			EngineHost.Logged += onLog;
+			EngineHost.PressKey(KeyCode.Escape);
+			EngineHost.Frame();
+			EngineHost.Logged -= onLog;
+			Assert.Equal(1, asked);
 		}
 
 		[Fact]
@@ -258,10 +279,12 @@ namespace Game.Tests
 			Player.ActiveCostume = 9; // the ninja: its own critter material
 			Load(1);
 			Assert.Equal("hat_ninja_mat", Critter.PrimaryCritterRenderer.sharedMaterial.name);
+			Assert.Equal(0.8f, CritterEscape.EnemyViewMod);
 			float speed = Critter.Speed;
 
 			Critter.ActivateHat("Winged");
 			Assert.Same(Critter.BaseCritterMaterial, Critter.PrimaryCritterRenderer.sharedMaterial);
+			Assert.Equal(1f, CritterEscape.EnemyViewMod);
 			Assert.Equal(speed + 4f, Critter.Speed);
 			Assert.Equal(Critter.transform, Critter.Helmet.GetComponent<WingedHatParticleScript>().Owner);
 
