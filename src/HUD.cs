@@ -437,7 +437,7 @@ public class HUD : MonoBehaviour {
 		// text or star width it simply shifts right.
 		ChallengeName.ScreenPosition = new Rect( screenW - (ChallengeName.TexturePosition.width + 10 + ChallengeText.TotalWidth + 20 + ChallengeStar.TexturePosition.width)*GUIAtlas.AspectMod.x, 32*GUIAtlas.AspectMod.y, ChallengeName.TexturePosition.width * GUIAtlas.AspectMod.x, ChallengeName.TexturePosition.height * GUIAtlas.AspectMod.y );
 		Crystal.ScreenPosition = new Rect( 130*GUIAtlas.AspectMod.x, 28*GUIAtlas.AspectMod.y, Crystal.TexturePosition.width * GUIAtlas.AspectMod.x, Crystal.TexturePosition.height * GUIAtlas.AspectMod.y );
-		Present.ScreenPosition = new Rect( 215*GUIAtlas.AspectMod.x, 28*GUIAtlas.AspectMod.y, Crystal.TexturePosition.width * GUIAtlas.AspectMod.x, Crystal.TexturePosition.height * GUIAtlas.AspectMod.y );
+		Present.ScreenPosition = new Rect( 215*GUIAtlas.AspectMod.x, 28*GUIAtlas.AspectMod.y, Present.TexturePosition.width * GUIAtlas.AspectMod.x, Present.TexturePosition.height * GUIAtlas.AspectMod.y );
 		
 		if (CritterEscape.GameplayActive) {
 			ChallengeName.Alpha = 0.85f;

@@ -41,10 +41,12 @@ public class HUDEnemyPointer : MonoBehaviour
 
             float d = (Player.Object.CachedTransform.position - Target.CachedTransform.position).sqrMagnitude;
             Vector3 pos = Camera.main.WorldToScreenPoint(Target.CachedTransform.position);
+            // Behind the camera the projected point comes out mirrored through the screen centre.
+            if (pos.z < 0) pos = new Vector3(ScreenRect.width - pos.x, ScreenRect.height - pos.y, pos.z);
 
             // WorldToScreenPoint gives pixel coordinates, so this checks them against the full
-            // screen rect.
-            if (!ScreenRect.Contains(pos))
+            // screen rect; a point behind the camera is never on screen.
+            if (pos.z < 0 || !ScreenRect.Contains(pos))
             {
                 // Alpha is 1 - d/5400; e.g. d = 2700 gives 0.5, and larger d goes below zero.
                 Image_Arrow.SetAlpha(1.0f - (d / MaxDistance), false);

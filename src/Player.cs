@@ -299,9 +299,7 @@ public static class Player
 				Debug.LogFormat("Unable to set current chapter to [{0}] because that chapter does not exist.", value);
 				return;
 			}
-			// The check uses the current level, not the target chapter; an unknown target chapter
-			// still throws in FirstLevelOfChapter.
-			if (!CritterEscape.Levels.ContainsKey(Data.CurrentLevel))
+			if (!CritterEscape.Levels.Values.Any(l => l.ChapterId == value))
 			{
 				Debug.LogFormat("Unable to set current chapter to [{0}] because that chapter does not contain any levels.", value);
 				return;
