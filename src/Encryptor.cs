@@ -3,7 +3,8 @@ using System.Security.Cryptography;
 
 /// <summary>
 /// Wraps one RijndaelManaged instance in CBC mode with PKCS7 padding; block and key sizes come from
-/// the array lengths, so a 16 byte IV gives a 128 bit block.
+/// the array lengths, so a 16 byte IV gives a 128 bit block. Each encryption takes a fresh random IV
+/// and writes it ahead of the ciphertext, where decryption reads it back.
 /// </summary>
 public class Encryptor
 {
@@ -30,9 +31,11 @@ public class Encryptor
     {
         try
         {
+            CryptoProvider.GenerateIV();
             using (MemoryStream msEncrypt = new MemoryStream())
             using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, CryptoProvider.CreateEncryptor(), CryptoStreamMode.Write))
             {
+                msEncrypt.Write(CryptoProvider.IV, 0, CryptoProvider.IV.Length);
                 byte[] processThis = Serializer<TSource>.Serialize(encryptThis);
                 csEncrypt.Write(processThis, 0, processThis.Length);
                 // FlushFinalBlock writes the padded last block, and must run before ToArray or the
@@ -55,8 +58,10 @@ public class Encryptor
     {
         try
         {
-            using (MemoryStream msDecrypt = new MemoryStream(decryptThis))
-            using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, CryptoProvider.CreateDecryptor(), CryptoStreamMode.Read))
+            byte[] iv = new byte[CryptoProvider.IV.Length];
+            System.Array.Copy(decryptThis, iv, iv.Length);
+            using (MemoryStream msDecrypt = new MemoryStream(decryptThis, iv.Length, decryptThis.Length - iv.Length))
+            using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, CryptoProvider.CreateDecryptor(CryptoProvider.Key, iv), CryptoStreamMode.Read))
             {
                 byte[] processThis = new byte[msDecrypt.Length];
                 System.Array.Resize(ref processThis, csDecrypt.ReadAtLeast(processThis, processThis.Length, false));
