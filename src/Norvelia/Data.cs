@@ -440,6 +440,34 @@ namespace Norvelia
             }
 
             /// <summary>
+            /// Saves a copy of meta data to the local cache, where LoadMetadata(Local) reads it.
+            /// </summary>
+            public static void SaveLocalMetadata<T>(string container, T data, System.Action<string, bool> responseHandler) where T : class
+            {
+                Manager.ResponseTypes result = Manager.Validate();
+
+                if (result != Manager.ResponseTypes.Success)
+                {
+                    if (responseHandler != null)
+                        responseHandler(container, false);
+
+                    return;
+                }
+
+                List<IData> modules = GetModules();
+                var enumerator = modules.GetEnumerator();
+
+                while (enumerator.MoveNext())
+                {
+                    var internalModule = enumerator.Current;
+                    if (internalModule.Type != DataTypes.Local)
+                        continue;
+
+                    internalModule.SaveMetaContainer<T>(container, data, responseHandler);
+                }
+            }
+
+            /// <summary>
             /// Update's the local meta data container with the current meta data from the cloud. This provides an 
             /// effective mean to keep meta data up to date and only download when updated data is identified.
             /// </summary>
@@ -475,10 +503,10 @@ namespace Norvelia
                                 if (cloudData != null)
                                 {
                                     // The metadata is stamped with the cloud version before it is
-                                    // cached locally through SaveLocal, which is the same store
+                                    // cached locally through SaveLocalMetadata, which is the store
                                     // LoadMetadata(Local) reads from.
                                     cloudData.Version = cloudContainerVersion;
-                                    SaveLocal(cloudContainer, cloudData, (cloudContainerSave, success) => {
+                                    SaveLocalMetadata(cloudContainer, cloudData, (cloudContainerSave, success) => {
                                         responseHandler(cloudContainer, cloudData);
                                     });
                                 }
@@ -499,7 +527,7 @@ namespace Norvelia
                                 if (cloudData != null)
                                 {
                                     cloudData.Version = cloudContainerVersion;
-                                    SaveLocal(cloudContainer, cloudData, (cloudContainerSave, success) => {
+                                    SaveLocalMetadata(cloudContainer, cloudData, (cloudContainerSave, success) => {
                                         responseHandler(cloudContainer, cloudData);
                                     });
                                 }

@@ -344,19 +344,16 @@ namespace Norvelia.Core.Client.Modules.Data
 
             Manager.SendWebOp(op, (success, response) =>
             {
-                if (responseHandler != null)
+                if(!success)
                 {
-                    if(!success)
-                    {
-                        responseHandler(defaults);
-                        return;
-                    }
-
-                    // The whole cache is replaced, not merged; a failed request leaves the
-                    // previous cache in place.
-                    CachedVersions = Manager.Deserialize<List<ContainerModel>>(response);
-                    responseHandler(CachedVersions);
+                    if (responseHandler != null) responseHandler(defaults);
+                    return;
                 }
+
+                // The whole cache is replaced, not merged; a failed request leaves the
+                // previous cache in place.
+                CachedVersions = Manager.Deserialize<List<ContainerModel>>(response);
+                if (responseHandler != null) responseHandler(CachedVersions);
             });
         }
 
@@ -532,6 +529,14 @@ namespace Norvelia.Core.Client.Modules.Data
                     responseHandler(container, success);
                 }
             });
+        }
+
+        /// <summary>
+        /// Public metadata is uploaded apart from the game; the client does not write it.
+        /// </summary>
+        public void SaveMetaContainer<T>(string container, T data, Action<string, bool> responseHandler) where T : class
+        {
+            throw new NotSupportedException();
         }
 
         public void DeleteContainer(string container, Action<string, bool> responseHandler)

@@ -56,13 +56,13 @@ namespace Norvelia.Core.Client.Modules.Data
 			// Save and Delete must build it the same way as Load.
 			string containerFilename = string.Format("{0}{1}{2}", container, userId, applicationId);
 			string path = string.Format("{0}/{1}.kiz", Application.persistentDataPath, Guard.ObfuscateStringAlpha(containerFilename, containerFilename.Length));
-			// A missing or unreadable file leaves the bytes null, so the handler receives null
-			// rather than an error.
+			// A missing, unreadable or undecryptable file leaves the bytes null, so the handler
+			// receives null rather than an error.
 			if (File.Exists(path))
 			{
 				try
 				{
-					containerBytes = File.ReadAllBytes(path);
+					containerBytes = Decrypt(File.ReadAllBytes(path));
 				}
 				catch (Exception e)
 				{
@@ -71,7 +71,7 @@ namespace Norvelia.Core.Client.Modules.Data
 			}
 			if (responseHandler != null)
             {
-                responseHandler(container, Deserialize<T>(Decrypt(containerBytes)));
+                responseHandler(container, Deserialize<T>(containerBytes));
 			}
 		}
 
@@ -103,6 +103,30 @@ namespace Norvelia.Core.Client.Modules.Data
 			catch (Exception e)
 			{
 				Debug.LogErrorFormat("Unable to save container [{0}] Error:[{1}]", container, e.ToString());
+			}
+			if (responseHandler != null)
+			{
+				responseHandler(container, success);
+			}
+		}
+
+		/// <summary>
+		/// Writes the local copy of a metadata container where LoadMetaContainer reads it (empty
+		/// user id), apart from the user's own container of the same name.
+		/// </summary>
+		public void SaveMetaContainer<T>(string container, T data, Action<string, bool> responseHandler) where T : class
+		{
+			bool success = false;
+			string containerFilename = string.Format("{0}{1}{2}", container, string.Empty, Manager.Settings.ApplicationId);
+			string path = string.Format("{0}/{1}.kiz", Application.persistentDataPath, Guard.ObfuscateStringAlpha(containerFilename, containerFilename.Length));
+			try
+			{
+				File.WriteAllBytes(path, Encrypt(Serialize(data)));
+				success = true;
+			}
+			catch (Exception e)
+			{
+				Debug.LogErrorFormat("Unable to save metadata container [{0}] Error:[{1}]", container, e.ToString());
 			}
 			if (responseHandler != null)
 			{

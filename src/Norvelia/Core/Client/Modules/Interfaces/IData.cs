@@ -31,6 +31,8 @@ namespace Norvelia.Core.Client.Modules.Data
 
         void SaveContainer<T>(string container, T data, Action<string, bool> responseHandler) where T : class;
 
+        void SaveMetaContainer<T>(string container, T data, Action<string, bool> responseHandler) where T : class;
+
         void DeleteContainer(string container, Action<string, bool> responseHandler);
     }
 }
