@@ -25,10 +25,12 @@ namespace Norvelia
          */ 
         public static void SetLanguage(Languages language, Action<bool> responseHandler)
         {
-            // Setting the language already loaded returns at once and the handler is never called,
-            // so callers must not wait on it in that case.
+            // Setting the language already loaded answers true at once, with nothing to load.
             if (CurrentLanguage == language)
+            {
+                if (responseHandler != null) responseHandler(true);
                 return;
+            }
             
             // Online fetches fresh strings from the server; offline falls back to the cached file,
             // which itself downloads when no cache exists.
@@ -203,39 +205,35 @@ namespace Norvelia
                         LanguageId = (int)language 
                     })
                 };
-                // With no handler the response is ignored entirely, so strings are neither applied
-                // nor cached.
                 Core.Client.Modules.Manager.SendWebOp(op, delegate(bool success, string response) {
-                    if (responseHandler != null) {
-                        if (!success) { 
-                            responseHandler(false);
-                            return; 
-                        }
-                        
-                        // build strings from response
-                        var strings = Core.Client.Modules.Manager.Deserialize<LocalizedAppStringsModel>(response);
-                        // Strings are applied before the local save, so a failed save still leaves
-                        // the new language active while reporting false.
-                        loadedStrings = new Dictionary<int, string> ();
-                        foreach (LocalizedAppStringModel str in strings.Strings)
-                            loadedStrings.Add (str.Id, str.String);
-                        // save the new language
-                        CurrentLanguage = language;
-
-                        if (OnLanguageLoaded != null) OnLanguageLoaded();
-
-                        // try to save locally
-                        Data.Utils.SaveLocal<LocalizedAppStringsModel> (string.Format ("lexicon{0}", language.ToString()), strings, delegate(string container, bool success2) {
-                            if (!success2) {
-                                Debug.LogErrorFormat ("Failed to save local copy for language [{0}].", language.ToString());
-                                // False here means only the cache write failed, not the language
-                                // load.
-                                responseHandler(false);
-                                return;
-                            }
-                            responseHandler(true);
-                        });
+                    if (!success) { 
+                        if (responseHandler != null) responseHandler(false);
+                        return; 
                     }
+                    
+                    // build strings from response
+                    var strings = Core.Client.Modules.Manager.Deserialize<LocalizedAppStringsModel>(response);
+                    // Strings are applied before the local save, so a failed save still leaves
+                    // the new language active while reporting false.
+                    loadedStrings = new Dictionary<int, string> ();
+                    foreach (LocalizedAppStringModel str in strings.Strings)
+                        loadedStrings.Add (str.Id, str.String);
+                    // save the new language
+                    CurrentLanguage = language;
+
+                    if (OnLanguageLoaded != null) OnLanguageLoaded();
+
+                    // try to save locally
+                    Data.Utils.SaveLocal<LocalizedAppStringsModel> (string.Format ("lexicon{0}", language.ToString()), strings, delegate(string container, bool success2) {
+                        if (!success2) {
+                            Debug.LogErrorFormat ("Failed to save local copy for language [{0}].", language.ToString());
+                            // False here means only the cache write failed, not the language
+                            // load.
+                            if (responseHandler != null) responseHandler(false);
+                            return;
+                        }
+                        if (responseHandler != null) responseHandler(true);
+                    });
                 });
             }
             
