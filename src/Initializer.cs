@@ -384,9 +384,9 @@ public class Initializer : MonoBehaviour
             GUI.Label(ResizeGUI(390, 150, 60, 20), "Trophies:", style_text);
 
             cachedAccount.Name = GUI.TextField(ResizeGUI(450, 60, 240, 20), cachedAccount.Name, style_box);
-            cachedAccount.Level = System.Convert.ToInt32(GUI.TextField(ResizeGUI(450, 90, 240, 20), cachedAccount.Level.ToString(), style_box));
-            cachedAccount.EXP = (float)System.Convert.ToDouble(GUI.TextField(ResizeGUI(450, 120, 240, 20), cachedAccount.EXP.ToString(), style_box));
-            cachedAccount.Trophies = System.Convert.ToInt32(GUI.TextField(ResizeGUI(450, 150, 240, 20), cachedAccount.Trophies.ToString(), style_box));
+            int.TryParse(GUI.TextField(ResizeGUI(450, 90, 240, 20), cachedAccount.Level.ToString(), style_box), out cachedAccount.Level);
+            float.TryParse(GUI.TextField(ResizeGUI(450, 120, 240, 20), cachedAccount.EXP.ToString(), style_box), out cachedAccount.EXP);
+            int.TryParse(GUI.TextField(ResizeGUI(450, 150, 240, 20), cachedAccount.Trophies.ToString(), style_box), out cachedAccount.Trophies);
         }
 
         if (GUI.Button(ResizeGUI(390, 285, 300, 40), "Logout", style_button))

@@ -47,7 +47,7 @@ namespace Norvelia
         {
             foreach (IAds module in Ads.Utils.GetModules())
             {
-                if (!type.Has(module.Type)) { continue; }      // Skip, this module was not requested.
+                if (module != null && !type.Has(module.Type)) { continue; }      // Skip, this module was not requested.
 
                 if (module == null) // Skip out, trying to show an ad on a module that has been disabled.
                 {
