@@ -60,6 +60,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ShowAdReportsDisabledForADisabledModule()
+		{
+			InitSdk();
+			var modules = Norvelia.Manager.GetModules(Norvelia.Core.Client.Modules.Modules.Ads);
+			modules.Insert(0, null);
+			try
+			{
+				var states = new List<Ads.AdState>();
+				Ads.ShowAd(Ads.AdTypes.Unity, s => states.Add(s), s => states.Add(s));
+				Assert.Equal(new[] { Ads.AdState.Disabled }, states);
+			}
+			finally { modules.Remove(null); }
+		}
+
+		[Fact]
 		public void AnalyticsReachTheUnityAndGoogleModules()
 		{
 			var settings = (AnalyticsSettings)Resources.Load("Settings/Analytics", typeof(AnalyticsSettings));
@@ -195,6 +210,14 @@ namespace Game.Tests
 				RunUntil(() => EngineHost.GuiButtons.Contains("Device - Create"));
 				EngineHost.ClickGuiButton("Device - Create");
 				RunUntil(() => EngineHost.GuiButtons.Contains("Save Account"));
+
+				// Clearing a number field or typing a letter into it reads as 0 and keeps the panel drawn.
+				EngineHost.TypeGuiField(1, "");
+				EngineHost.TypeGuiField(3, "4x");
+				EngineHost.Frame();
+				Assert.Contains("Logout", EngineHost.GuiButtons);
+				EngineHost.Frame();
+				Assert.Equal(new[] { "0", "0", "0" }, EngineHost.GuiLabels.SkipWhile(l => l != "New Name").Skip(1).Take(3));
 
 				EngineHost.TypeGuiField(0, "Tester");
 				EngineHost.Frame();

@@ -196,6 +196,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ACorruptedOrTruncatedLocalContainerLoadsAsNull()
+		{
+			InitSdk();
+			Assert.True(Wait<bool>(h => Data.Save(Data.DataTypes.Local, "progress", new ExampleAccountData { Name = "Plain Name" }, (c, ok) => h(ok))));
+			string file = Directory.GetFiles(DataPath, "*.kiz").Single();
+			File.WriteAllBytes(file, File.ReadAllBytes(file).Take(20).ToArray());
+			Assert.Null(Wait<ExampleAccountData>(h => Data.Load<ExampleAccountData>(Data.DataTypes.Local, "progress", (c, d) => h(d))));
+		}
+
+		[Fact]
+		public void UpdateMetadataCachesTheMetadataLocallyApartFromTheUsersOwnContainer()
+		{
+			InitSdk();
+			SignIn();
+			Data.Utils.LocalUserId = "device-1";
+			try
+			{
+				Assert.True(Wait<bool>(h => Data.Utils.SaveLocal("metadata", new ExampleAccountData { Name = "mine" }, (c, ok) => h(ok))));
+				Assert.Equal(1, Wait<ExampleAccountData>(h => Data.Utils.UpdateMetadata<ExampleAccountData>("metadata", (c, d) => h(d))).Version);
+				Assert.Equal("mine", Wait<ExampleAccountData>(h => Data.Utils.LoadLocal<ExampleAccountData>("metadata", (c, d) => h(d))).Name);
+				Assert.Equal(1, Wait<ExampleAccountData>(h => Data.Utils.LoadMetadata<ExampleAccountData>(Data.DataTypes.Local, "metadata", (c, d) => h(d))).Version);
+			}
+			finally { Data.Utils.LocalUserId = string.Empty; }
+		}
+
+		[Fact]
 		public void CloudContainersSaveLoadAndDeleteForTheSessionUserAndUpdateKeepsTheNewerCopy()
 		{
 			InitSdk();
@@ -233,6 +259,11 @@ namespace Game.Tests
 				Assert.True(Wait<bool>(h => Localization.SetLanguage(Languages.ENGLISH, h)));
 				Assert.Equal(1, loadedEvents);
 				Assert.Equal("Challenge", Localization.Utils.GetString(166));
+
+				// With no callback the strings are still applied and cached.
+				Localization.SetLanguage(Languages.SPANISH, null);
+				RunUntil(() => Localization.CurrentLanguage == Languages.SPANISH, 500);
+				Assert.Equal("Problema", Localization.Utils.GetString(220));
 
 				// Signed out, the cached copy still loads.
 				Assert.Equal(RT.SUCCESS, Wait<RT>(h => Accounts.Logout(h)));
@@ -313,6 +344,17 @@ namespace Game.Tests
 			Assert.Equal(2, opened.Method);
 			key[0] ^= 0xFF;
 			Assert.Null(new Encryptor(key, iv).Decrypt<LoginInfo>(sealedBytes));
+		}
+
+		[Fact]
+		public void EncryptorSealsTheSameObjectDifferentlyEachTime()
+		{
+			var encryptor = new Encryptor(Enumerable.Range(1, 32).Select(i => (byte)i).ToArray(), new byte[16]);
+			var data = new LoginInfo { Email = "plain@example.com", Method = 2 };
+			byte[] first = encryptor.Encrypt(data), second = encryptor.Encrypt(data);
+			Assert.NotEqual(first, second);
+			Assert.Equal("plain@example.com", encryptor.Decrypt<LoginInfo>(first).Email);
+			Assert.Equal("plain@example.com", encryptor.Decrypt<LoginInfo>(second).Email);
 		}
 	}
 }
