@@ -92,7 +92,7 @@ public class Initializer : MonoBehaviour
     #region GUI Fields
 
     float _cachedRatio;
-    List<string> info = new List<string>();
+    List<string> logLines = new List<string>();
 
     string login_email = string.Empty;
     string login_password = string.Empty;
@@ -144,7 +144,7 @@ public class Initializer : MonoBehaviour
         {
             if (_cachedRatio == 0)
             {
-                _cachedRatio = Screen.width / (float)1040;
+                _cachedRatio = Screen.width / 1040f;
             }
             return _cachedRatio;
         }
@@ -172,7 +172,7 @@ public class Initializer : MonoBehaviour
     void Log(string text, params object[] args)
     {
         Debug.LogFormat(text, args);
-        info.Add(string.Format(text, args));
+        logLines.Add(string.Format(text, args));
     }
 
     void DrawHUD()
@@ -460,7 +460,7 @@ public class Initializer : MonoBehaviour
 
     void DrawLog()
     {
-        if (info == null)
+        if (logLines == null)
         {
             return;
         }
@@ -472,9 +472,9 @@ public class Initializer : MonoBehaviour
 
         System.Text.StringBuilder log = new System.Text.StringBuilder();
 
-        for (int i = info.Count - 1; i >= 0; i--)
+        for (int i = logLines.Count - 1; i >= 0; i--)
         {
-            log.AppendLine(info[i]);
+            log.AppendLine(logLines[i]);
         }
 
         scrollPosition = GUI.BeginScrollView(ResizeGUI(10, 430, 1020, 360), scrollPosition, ResizeGUI(0, 0, 1000, 1000));
