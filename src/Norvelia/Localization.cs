@@ -224,8 +224,8 @@ namespace Norvelia
                     if (OnLanguageLoaded != null) OnLanguageLoaded();
 
                     // try to save locally
-                    Data.Utils.SaveLocal<LocalizedAppStringsModel> (string.Format ("lexicon{0}", language.ToString()), strings, delegate(string container, bool success2) {
-                        if (!success2) {
+                    Data.Utils.SaveLocal<LocalizedAppStringsModel> (string.Format ("lexicon{0}", language.ToString()), strings, delegate(string container, bool saved) {
+                        if (!saved) {
                             Debug.LogErrorFormat ("Failed to save local copy for language [{0}].", language.ToString());
                             // False here means only the cache write failed, not the language
                             // load.
@@ -280,8 +280,8 @@ namespace Norvelia
                             LanguageInfo.Add((Languages) lang.Id, lang);
                         
                         // try saving locally for future use
-                        Data.Utils.SaveLocal<List<LanguageModel>> ("langinfo", list, delegate(string container, bool success2) {
-                            if (!success2) {
+                        Data.Utils.SaveLocal<List<LanguageModel>> ("langinfo", list, delegate(string container, bool saved) {
+                            if (!saved) {
                                 Debug.LogErrorFormat ("Failed to save local copy for language info.");
                                 responseHandler(false);
                                 return;
