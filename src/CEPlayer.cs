@@ -861,7 +861,7 @@ public class CEPlayer : CECharacter
 			DashTrail.startWidth = 4f;
 			DashTrail.endWidth = 0f;
 			DashTrail.time = 1f;
-			( ( TrailRenderer ) DashTrail ).material = (Material) Resources.Load( "Effects/DashMat" );
+			DashTrail.material = (Material) Resources.Load( "Effects/DashMat" );
 		}
 		
 		Speeding = true;
@@ -884,7 +884,7 @@ public class CEPlayer : CECharacter
 			DashTrail.startWidth = 4f;
 			DashTrail.endWidth = 0f;
 			DashTrail.time = 1f;
-			( ( TrailRenderer ) DashTrail ).material = (Material) Resources.Load( "Effects/DashMat" );
+			DashTrail.material = (Material) Resources.Load( "Effects/DashMat" );
 		}
 
 		// Under MightyMuck its larger bonus is left alone, both on start and on expiry.
@@ -1270,7 +1270,7 @@ public class CEPlayer : CECharacter
 			DashTrail.startWidth = 4f;
 			DashTrail.endWidth = 0f;
 			DashTrail.time = 1f;
-			( ( TrailRenderer ) DashTrail ).material = (Material) Resources.Load( "Effects/DashMat" );
+			DashTrail.material = (Material) Resources.Load( "Effects/DashMat" );
 		}
 		
 		BonusSpeed = 17f;
