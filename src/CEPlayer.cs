@@ -1852,8 +1852,7 @@ public class CEPlayer : CECharacter
 		if( CritterEscape.CurrentChapter == 6 )
 		{
 			int theMask = 1 << REGame.CollisionLayer;
-			// Masking to 0..31 keeps the shift within the 32 layer bits.
-			theMask |= 1 << (REGame.StaticObjectsLayer & 0x1F);//StaticObjectsLayer
+			theMask |= 1 << REGame.StaticObjectsLayer;
 			RaycastHit Hit;
 			// In chapter 6 the critter tilts to the ground normal found up to 10 units below,
 			// keeping its yaw.
