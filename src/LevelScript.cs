@@ -173,25 +173,25 @@ public class LevelScript : MonoBehaviour
 		CritterEscape.GameplayActive = true;
 
         ChapterData chapterData = CritterEscape.Zones[CritterEscape.CurrentZone].Chapters[CritterEscape.CurrentChapter];
-        GameObject gameObject;
+        GameObject playerObject;
        
         // Chapter 6 uses the GH player prefab instead of the standard one.
         if (chapterData.Index.ToString() == "6")
         {
-			gameObject = (GameObject)Instantiate (CritterEscape.PlayerGHPrefab);
+			playerObject = (GameObject)Instantiate (CritterEscape.PlayerGHPrefab);
 		}
         else
         {
-			gameObject = (GameObject)Instantiate (CritterEscape.PlayerPrefab);
+			playerObject = (GameObject)Instantiate (CritterEscape.PlayerPrefab);
 		}
         
-		CritterEscape.Player = gameObject.GetComponent<CEPlayer>();
+		CritterEscape.Player = playerObject.GetComponent<CEPlayer>();
                 
         // The scene must contain an object tagged StartPoint; the player is placed one unit above
         // it.
         GameObject startPoint = GameObject.FindGameObjectWithTag("StartPoint");
-        gameObject.transform.position = startPoint.transform.position + Vector3.up;
-        gameObject.transform.rotation = startPoint.transform.rotation;
+        playerObject.transform.position = startPoint.transform.position + Vector3.up;
+        playerObject.transform.rotation = startPoint.transform.rotation;
 
         // Sent after the player is placed, so receivers see a positioned player.
         SendMessage("OnLevelStart", SendMessageOptions.DontRequireReceiver);
