@@ -18,7 +18,7 @@ public class HUDEnemyPointer : MonoBehaviour
         /// Compared with a squared distance, so alpha reaches 0 at a distance of about 73.5 (sqrt
         /// 5400).
         /// </summary>
-        private float MaxDistance = 5400.0f;
+        private float MaxSqrDistance = 5400.0f;
         
         public void Init(REUnit unit)
         {
@@ -49,7 +49,7 @@ public class HUDEnemyPointer : MonoBehaviour
             if (pos.z < 0 || !ScreenRect.Contains(pos))
             {
                 // Alpha is 1 - d/5400; e.g. d = 2700 gives 0.5, and larger d goes below zero.
-                Image_Arrow.SetAlpha(1.0f - (d / MaxDistance), false);
+                Image_Arrow.SetAlpha(1.0f - (d / MaxSqrDistance), false);
 
                 Rect_Arrow.position = new Vector3
                 (

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class HUDPointer
 {
-	const float MaxDistance = 5400f;
+	const float MaxSqrDistance = 5400f;
 
 	readonly int layer;
 	readonly Transform target;
@@ -47,7 +47,7 @@ public class HUDPointer
 		float y = Mathf.Clamp((h - pos.y) - sh * 0.5f, 0f, h - sh);
 		sprite.TexturePosition = new Rect(tex);
 		sprite.ScreenPosition = new Rect(x, y, sw, sh);
-		sprite.Alpha = Mathf.Clamp01(1f - (player.position - target.position).sqrMagnitude / MaxDistance);
+		sprite.Alpha = Mathf.Clamp01(1f - (player.position - target.position).sqrMagnitude / MaxSqrDistance);
 	}
 
 	public void Clear()
