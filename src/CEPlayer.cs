@@ -861,7 +861,7 @@ public class CEPlayer : CECharacter
 			DashTrail.startWidth = 4f;
 			DashTrail.endWidth = 0f;
 			DashTrail.time = 1f;
-			( ( TrailRenderer ) DashTrail ).material = (Material) Resources.Load( "Effects/DashMat" );
+			DashTrail.material = (Material) Resources.Load( "Effects/DashMat" );
 		}
 		
 		Speeding = true;
@@ -884,7 +884,7 @@ public class CEPlayer : CECharacter
 			DashTrail.startWidth = 4f;
 			DashTrail.endWidth = 0f;
 			DashTrail.time = 1f;
-			( ( TrailRenderer ) DashTrail ).material = (Material) Resources.Load( "Effects/DashMat" );
+			DashTrail.material = (Material) Resources.Load( "Effects/DashMat" );
 		}
 
 		// Under MightyMuck its larger bonus is left alone, both on start and on expiry.
@@ -1270,7 +1270,7 @@ public class CEPlayer : CECharacter
 			DashTrail.startWidth = 4f;
 			DashTrail.endWidth = 0f;
 			DashTrail.time = 1f;
-			( ( TrailRenderer ) DashTrail ).material = (Material) Resources.Load( "Effects/DashMat" );
+			DashTrail.material = (Material) Resources.Load( "Effects/DashMat" );
 		}
 		
 		BonusSpeed = 17f;
@@ -1852,8 +1852,7 @@ public class CEPlayer : CECharacter
 		if( CritterEscape.CurrentChapter == 6 )
 		{
 			int theMask = 1 << REGame.CollisionLayer;
-			// Masking to 0..31 keeps the shift within the 32 layer bits.
-			theMask |= 1 << (REGame.StaticObjectsLayer & 0x1F);//StaticObjectsLayer
+			theMask |= 1 << REGame.StaticObjectsLayer;
 			RaycastHit Hit;
 			// In chapter 6 the critter tilts to the ground normal found up to 10 units below,
 			// keeping its yaw.
