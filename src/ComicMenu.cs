@@ -120,7 +120,7 @@ public class ComicMenu : BaseMenu {
         // not been marked, so it plays again even when skippable.
         PlayerPrefs.SetInt("cm" + cachedId, 1);
         // The callback runs before Destroy, while this object and the statics still hold this
-        // comic. The instance field is never cleared in the code shown, so any later Show call
+        // comic. The instance field is never cleared, so any later Show call
         // depends on the destroyed object comparing equal to null.
         if (onDismissed != null)
             onDismissed();

@@ -39,7 +39,7 @@ public class CostumeCritter : MonoBehaviour {
     }
 
     /// <summary>
-    /// The wave never clears its lock in the code shown, so after it the spins and further waves
+    /// The wave never clears its lock, so after it the spins and further waves
     /// are ignored.
     /// </summary>
     public void PlayMain()

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The in-level pause menu. Only the part the game calls is here: what was bought from it counts for
-/// the level it was bought in, so the level script clears it when the level unloads (ResetPurchases).
+/// The in-level pause menu. What was bought from it counts for the level it was bought in, so the
+/// level script clears it when the level unloads (ResetPurchases).
 /// Crystals bought in the store (CritterEscape.PlayerCrystalsPurchased) are kept.
 /// </summary>
 public class PauseMenu : MonoBehaviour

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The prologue's HUD, which shows tooltips over the training level. Only the part the game calls
-/// is here: a taken prologue crystal hides the tooltip on show (Pickup_RedCrystal).
+/// The prologue's HUD, which shows tooltips over the training level. A taken prologue crystal
+/// hides the tooltip on show (Pickup_RedCrystal).
 /// </summary>
 public class PrologueHUD : MonoBehaviour
 {

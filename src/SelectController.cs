@@ -1,6 +1,6 @@
 /// <summary>
-/// The control-scheme choice shown before the first level. The older code names it SelectController;
-/// this build shows that choice as Modal_Prologue_ControlSelect (CritterEscape.DisplayMenu
+/// The control-scheme choice shown before the first level. The old screens name it SelectController;
+/// the game shows that choice as Modal_Prologue_ControlSelect (CritterEscape.DisplayMenu
 /// "SelectController" opens it), so its state is read from there.
 /// </summary>
 public static class SelectController
