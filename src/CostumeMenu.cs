@@ -111,8 +111,8 @@ public class CostumeMenu : BaseMenu
             Text_Name.SetSource(meta.Name);
             Text_Description.SetSource(meta.Description);
 
-            Icon_Music.SetActive(meta.BonusType == 1);
-            Icon_Power.SetActive(meta.BonusType == 2);
+            Icon_Music.SetActive(meta.BonusType == (int)CostumeBonusTypes.Music);
+            Icon_Power.SetActive(meta.BonusType == (int)CostumeBonusTypes.Power);
             // Any bonus type other than Power, including unknown values, falls back to the Music
             // description.
             switch ((CostumeBonusTypes)meta.BonusType)

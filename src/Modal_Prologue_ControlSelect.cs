@@ -42,8 +42,8 @@ public class Modal_Prologue_ControlSelect : MonoBehaviour {
 		this.Container.transform.localPosition += Vector3.up * 1000;
 		
 		// ControlScheme 0 is path drawing and 1 is the D-pad, matching the tap handlers below.
-		this.DPad_Selected.enabled = Player.Data.ControlScheme == 0 ? false : true;
-		this.Path_Selected.enabled = Player.Data.ControlScheme == 0 ? true : false;
+		this.DPad_Selected.enabled = Player.Data.ControlScheme == (int)CritterEscape.ControlSchemes.PathDrawing ? false : true;
+		this.Path_Selected.enabled = Player.Data.ControlScheme == (int)CritterEscape.ControlSchemes.PathDrawing ? true : false;
 	}
 
 	IEnumerator Start()

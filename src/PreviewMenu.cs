@@ -91,14 +91,14 @@ public class PreviewMenu : BaseMenu {
 
 		// Load the preview data
 		int header = 0;
-		// Type values 0 to 4 follow the PreviewTypes order; any other value leaves header at 0.
+		// A Type that is no PreviewTypes value leaves header at 0.
 		switch(cachedData.Type)
 		{
-		case 0: header = 166; break;
-		case 1: header = 167; break;
-		case 2: header = 168; break;
-		case 3: header = 169; break;
-		case 4: header = 170; break;
+		case (int)PreviewTypes.Challenge: header = 166; break;
+		case (int)PreviewTypes.Enemy: header = 167; break;
+		case (int)PreviewTypes.Powerup: header = 168; break;
+		case (int)PreviewTypes.Obstacle: header = 169; break;
+		case (int)PreviewTypes.Test: header = 170; break;
 		}
 		this.Preview_Type.SetSource(header);
 		this.Preview_Title.SetSource(cachedData.Name);
