@@ -615,8 +615,8 @@ public class ChapterSelect : MonoBehaviour {
     /// The new screen height
     /// </param>
     public static void Redraw(int screenWidth, int screenHeight) {
-        float width = (float)screenWidth;
-        float height = (float)screenHeight;
+        float width = screenWidth;
+        float height = screenHeight;
         float zoneX = width * 0.5f;
         float zoneY = height * 0.5f;
         float zoneInc = width * dMod;
@@ -679,8 +679,8 @@ public class ChapterSelect : MonoBehaviour {
                     ChapterCtnrSprites[c.Index].ScreenPosition = new Rect(
                         TouchX + (zoneInc * c.Index) + zoneX - ChapterCtnrSprites[c.Index].TexturePosition.width * modX * 0.5f,
                         zoneY - (ChapterCtnrSprites[c.Index].TexturePosition.height - 45f) * modY * 0.5f,
-                        (float)(345) * modX,
-                        (float)(345) * modY);
+                        345f * modX,
+                        345f * modY);
                     if (c.Index == 0) {
                         ChapterLogoSprites[c.Index].ScreenPosition = new Rect(
                             TouchX + (zoneInc * c.Index) + zoneX - (c.guiLogoRect.width * 0.5f - 4f) * modX,
@@ -769,7 +769,7 @@ public class ChapterSelect : MonoBehaviour {
                 }
 
                 InactivePageSprites[c.Index].ScreenPosition = new Rect(
-                    zoneX + (((float)c.Index - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
+                    zoneX + ((c.Index - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
                     zoneY + 220f * GUIAtlas.AspectY,
                     24f * modX,
                     24f * modY);
@@ -785,7 +785,7 @@ public class ChapterSelect : MonoBehaviour {
 
         // Facebook Inactive Page Dot Sprite
         InactivePageSprites[-1].ScreenPosition = new Rect(
-            zoneX + (((float)-1 - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
+            zoneX + ((-1f - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
             zoneY + 220f * GUIAtlas.AspectY,
             24f * modX,
             24f * modY);
@@ -840,7 +840,7 @@ public class ChapterSelect : MonoBehaviour {
 
         // Active Page
         ImgActivePage.ScreenPosition = new Rect(
-            zoneX - (((float)lastChapter * 0.5f) - (float)(activePage) - 0.5f) * 40f * modX - 12f * modX,
+            zoneX - ((lastChapter * 0.5f) - activePage - 0.5f) * 40f * modX - 12f * modX,
             zoneY + 220f * GUIAtlas.AspectY,
             24f * modX,
             26f * modY);

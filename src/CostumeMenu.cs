@@ -150,7 +150,7 @@ public class CostumeMenu : BaseMenu
                 Text_UnlockDescription.SetSource(meta.UnlockDescription);
                 Text_UnlockProgress.text = string.Format("{0} / {1}", Player.CostumeUnlockProgress(currentCostume), meta.UnlockRequirement);
                 // Fill fraction, e.g. 3 of 10 gives 0.3; a requirement of 0 would divide by zero.
-                Slider_UnlockProgress.value = ((float)Player.CostumeUnlockProgress(currentCostume) / (float)meta.UnlockRequirement);
+                Slider_UnlockProgress.value = (float)Player.CostumeUnlockProgress(currentCostume) / meta.UnlockRequirement;
             }
         }
 

@@ -356,8 +356,8 @@ public class LevelSelect : MonoBehaviour
 	/// </summary>
 	public static void Redraw( int screenWidth, int screenHeight )
 	{
-		float w = (float)screenWidth;
-		float h = (float)screenHeight;
+		float w = screenWidth;
+		float h = screenHeight;
 		
 		float width = w * 0.5f;
 		float height = h * 0.5f;

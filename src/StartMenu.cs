@@ -153,8 +153,8 @@ public class StartMenu : MonoBehaviour
 	public static void Redraw (int screenWidth, int screenHeight)
 	{
 		
-		float width = (float)screenWidth;
-		float height = (float)screenHeight;
+		float width = screenWidth;
+		float height = screenHeight;
 		float centerX = width * 0.5f;
 		float centerY = height * 0.5f;
 		

@@ -143,8 +143,8 @@ public class StoreMenu : MonoBehaviour {
     }
 
     public static void Redraw(int screenWidth, int screenHeight) {
-        float sw = (float)screenWidth;
-        float sh = (float)screenHeight;
+        float sw = screenWidth;
+        float sh = screenHeight;
         float x = sw * 0.5f;
 
         float xMod = GUIAtlas.AspectMod.x;
