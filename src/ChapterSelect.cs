@@ -270,8 +270,8 @@ public class ChapterSelect : MonoBehaviour {
 
         isLoadingLevel = false;
 
-        int layout = SpriteCollection.AddLayer();
-        mLoadingLayer = layout;
+        int layer = SpriteCollection.AddLayer();
+        mLoadingLayer = layer;
 
         ZoneBGSprites = new Dictionary<int, Sprite>();
         ChapterCtnrSprites = new Dictionary<int, Sprite>();
@@ -291,7 +291,7 @@ public class ChapterSelect : MonoBehaviour {
         int lastChapterChallengeCount = 0;
         foreach (ZoneData z in CritterEscape.Zones) {
             Sprite curBG = new Sprite(mTavernBGAtlas);
-            SpriteCollection.PushBack(layout, curBG);
+            SpriteCollection.PushBack(layer, curBG);
             curBG.TexturePosition = new Rect(0, 0, 1024f, 1024f);
             ZoneBGSprites.Add(z.Index, curBG);
             foreach (ChapterData c in z.Chapters) {
@@ -299,36 +299,36 @@ public class ChapterSelect : MonoBehaviour {
                     ChapterLocks.Add(c.Index, false);
 
                     GH_BG = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_BG);
+                    SpriteCollection.PushBack(layer, GH_BG);
 
                     GH_P1 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_P1);
+                    SpriteCollection.PushBack(layer, GH_P1);
                     GH_P1.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_BrokenGrassHill1);
 
                     GH_P2 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_P2);
+                    SpriteCollection.PushBack(layer, GH_P2);
                     GH_P2.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_BrokenGrassHill2);
 
                     GH_P3 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_P3);
+                    SpriteCollection.PushBack(layer, GH_P3);
                     GH_P3.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_BrokenGrassHill3);
 
                     GH_I1 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_I1);
+                    SpriteCollection.PushBack(layer, GH_I1);
 
                     GH_I2 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_I2);
+                    SpriteCollection.PushBack(layer, GH_I2);
                     GH_I2.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_TeddyBearDimmed);
 
                     GH_I3 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_I3);
+                    SpriteCollection.PushBack(layer, GH_I3);
                     GH_I3.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_CrayonDimmed);
 
                     Sprite curChapterNameCtnr = new Sprite(mTitleAtlas);
-                    SpriteCollection.PushBack(layout, curChapterNameCtnr);
+                    SpriteCollection.PushBack(layer, curChapterNameCtnr);
                     ChapterNameSprites.Add(c.Index, curChapterNameCtnr);
 
-                    TextLabel curChapterNameTxt = new TextLabel(layout, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
+                    TextLabel curChapterNameTxt = new TextLabel(layer, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
                     ChapterTextSprites.Add(c.Index, curChapterNameTxt);
 
                     if (CritterEscape.GHP1 && CritterEscape.GHP2 && CritterEscape.GHP3) {
@@ -378,7 +378,7 @@ public class ChapterSelect : MonoBehaviour {
                 }
                 else {
                     Sprite curChapterIconBG = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, curChapterIconBG);
+                    SpriteCollection.PushBack(layer, curChapterIconBG);
                     curChapterIconBG.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_ChapterIconBG);
                     ChapterCtnrSprites.Add(c.Index, curChapterIconBG);
 
@@ -389,25 +389,25 @@ public class ChapterSelect : MonoBehaviour {
                     else {
                         curChapterIconLogo = new Sprite(mChapterSelectAtlas);
                     }
-                    SpriteCollection.PushBack(layout, curChapterIconLogo);
+                    SpriteCollection.PushBack(layer, curChapterIconLogo);
                     curChapterIconLogo.TexturePosition = new Rect(c.guiLogoRect);
                     ChapterLogoSprites.Add(c.Index, curChapterIconLogo);
 
                     Sprite curChapterCBar = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, curChapterCBar);
+                    SpriteCollection.PushBack(layer, curChapterCBar);
                     curChapterCBar.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_ChapterCompletionPanel);
                     ChapterCBarSprites.Add(c.Index, curChapterCBar);
 
                     Sprite curChapterNameCtnr = new Sprite(mTitleAtlas);
-                    SpriteCollection.PushBack(layout, curChapterNameCtnr);
+                    SpriteCollection.PushBack(layer, curChapterNameCtnr);
                     curChapterNameCtnr.TexturePosition = new Rect(c.guiTextRect);
                     ChapterNameSprites.Add(c.Index, curChapterNameCtnr);
 
-                    TextLabel curChapterNameTxt = new TextLabel(layout, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
+                    TextLabel curChapterNameTxt = new TextLabel(layer, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
                     ChapterTextSprites.Add(c.Index, curChapterNameTxt);
 
                     Sprite curChapterStar = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, curChapterStar);
+                    SpriteCollection.PushBack(layer, curChapterStar);
                     curChapterStar.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_MediumBlueStar);
                     ChapterStarSprites.Add(c.Index, curChapterStar);
 
@@ -438,22 +438,22 @@ public class ChapterSelect : MonoBehaviour {
                     ChapterLocks.Add(c.Index, isLocked);
 
                     if (isLocked) {
-                        GUIPanel curChapterModal = new GUIPanel(layout, mChapterSelectAtlas, GUIAtlas.ChapterAtlas_9SLICE_ChapterLockedDimmer);
+                        GUIPanel curChapterModal = new GUIPanel(layer, mChapterSelectAtlas, GUIAtlas.ChapterAtlas_9SLICE_ChapterLockedDimmer);
                         curChapterModal.SetSize(new Vector2(GUIAtlas.AspectMod.x * 314f, GUIAtlas.AspectMod.y * 316f));
                         ChapterModals.Add(c.Index, curChapterModal);
 
                         Sprite curLeftChain = new Sprite(mChapterSelectAtlas);
-                        SpriteCollection.PushBack(layout, curLeftChain);
+                        SpriteCollection.PushBack(layer, curLeftChain);
                         curLeftChain.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_LockedChapterChainLeft);
                         LeftChainSprites.Add(c.Index, curLeftChain);
 
                         Sprite curRightChain = new Sprite(mChapterSelectAtlas);
-                        SpriteCollection.PushBack(layout, curRightChain);
+                        SpriteCollection.PushBack(layer, curRightChain);
                         curRightChain.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_LockedChapterChainRight);
                         RightChainSprites.Add(c.Index, curRightChain);
 
                         Sprite curChapterLock = new Sprite(mChapterSelectAtlas);
-                        SpriteCollection.PushBack(layout, curChapterLock);
+                        SpriteCollection.PushBack(layer, curChapterLock);
                         curChapterLock.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_LevelLockedSquareButton);
                         ChapterLockSprites.Add(c.Index, curChapterLock);
 
@@ -503,7 +503,7 @@ public class ChapterSelect : MonoBehaviour {
         foreach (ZoneData z in CritterEscape.Zones) {
             foreach (ChapterData c in z.Chapters) {
                 Sprite curInactivePageDot = new Sprite(mTitleAtlas);
-                SpriteCollection.PushBack(layout, curInactivePageDot);
+                SpriteCollection.PushBack(layer, curInactivePageDot);
                 curInactivePageDot.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_PageDotBlack);
                 InactivePageSprites.Add(c.Index, curInactivePageDot);
             }
@@ -512,69 +512,69 @@ public class ChapterSelect : MonoBehaviour {
         // Facebook Like Button Sprite
         Material mLiteAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mSocialAtlas_" + CritterEscape.CurrentLanguage) as Material;
         FacebookLikeButton = new Sprite(mLiteAtlas);
-        SpriteCollection.PushBack(layout, FacebookLikeButton);
+        SpriteCollection.PushBack(layer, FacebookLikeButton);
         FacebookLikeButton.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Graphic_FacebookLikeButton);
 
         FreeCrystalsAmount = new Sprite(mLiteAtlas);
-        SpriteCollection.PushBack(layout, FreeCrystalsAmount);
+        SpriteCollection.PushBack(layer, FreeCrystalsAmount);
         FreeCrystalsAmount.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Text_Crystalsxfifty);
 
         GetFreeCrystals = new Sprite(mLiteAtlas);
-        SpriteCollection.PushBack(layout, GetFreeCrystals);
+        SpriteCollection.PushBack(layer, GetFreeCrystals);
         GetFreeCrystals.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Text_GetFreeCrystals);
 
         LikeUs = new Sprite(mLiteAtlas);
-        SpriteCollection.PushBack(layout, LikeUs);
+        SpriteCollection.PushBack(layer, LikeUs);
         LikeUs.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Text_LikeUs);
 
         // Facebook Inactive Page Dot Sprite
         Sprite curFacebookInactivePageDot = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, curFacebookInactivePageDot);
+        SpriteCollection.PushBack(layer, curFacebookInactivePageDot);
         curFacebookInactivePageDot.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_PageDotBlack);
         InactivePageSprites.Add(-1, curFacebookInactivePageDot);
 
         // Chapter Level Count
         ChallengeCountImg = new Sprite(mChapterSelectAtlas);
-        SpriteCollection.PushBack(layout, ChallengeCountImg);
+        SpriteCollection.PushBack(layer, ChallengeCountImg);
         ChallengeCountImg.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_MediumBlueStar);
-        ChallengeCountText = new TextLabel(layout, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
+        ChallengeCountText = new TextLabel(layer, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
         ChallengeCountText.Kerning = -2f;
         ChallengeCountText.SetText(lastChapterChallengeCount + "/396");
 
         CrystalCountImg = new Sprite(mChapterSelectAtlas);
-        SpriteCollection.PushBack(layout, CrystalCountImg);
+        SpriteCollection.PushBack(layer, CrystalCountImg);
         CrystalCountImg.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_MediumRedCrystal);
-        CrystalCountText = new TextLabel(layout, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
+        CrystalCountText = new TextLabel(layer, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
         CrystalCountText.Kerning = -2f;
         CrystalCountText.SetText(CritterEscape.PlayerCrystals.ToString());
 
         // Buttons
         ButtonBack = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, ButtonBack);
+        SpriteCollection.PushBack(layer, ButtonBack);
         ButtonBack.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_BackButton);
 
         // image
         ImgActivePage = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, ImgActivePage);
+        SpriteCollection.PushBack(layer, ImgActivePage);
         ImgActivePage.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_PageDotLight);
 
         // Logos
         CritterText = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, CritterText);
+        SpriteCollection.PushBack(layer, CritterText);
         CritterText.TexturePosition = new Rect(GUIAtlas.TitleAtlas_TEXT_CritterTitle);
 
         EscapeText = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, EscapeText);
+        SpriteCollection.PushBack(layer, EscapeText);
         EscapeText.TexturePosition = new Rect(GUIAtlas.TitleAtlas_TEXT_EscapeTitle);
 
         // Loading Panel and Text
         LoadingBG = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, LoadingBG);
+        SpriteCollection.PushBack(layer, LoadingBG);
         LoadingBG.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_BlackSpace);
         LoadingBG.Alpha = 0f;
 
         Loading = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, Loading);
+        SpriteCollection.PushBack(layer, Loading);
         Loading.TexturePosition = new Rect(GUIAtlas.TitleAtlas_TEXT_WhiteStrokedLoading);
         Loading.Alpha = 0f;
 
@@ -592,7 +592,7 @@ public class ChapterSelect : MonoBehaviour {
 
         Redraw(Screen.width, Screen.height);
 
-        return layout;
+        return layer;
     }
 
     /// <summary>

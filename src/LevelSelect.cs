@@ -68,7 +68,7 @@ public class LevelSelect : MonoBehaviour
 	/// </summary>
 	public static int Setup()
 	{
-		int spriteModeIndex = SpriteCollection.AddLayer();
+		int layer = SpriteCollection.AddLayer();
 		
 		Material backgroundMat = (Material)Resources.Load("GUI/Materials/Backgrounds/mStoreBG");
 		Material atlasMat = (Material)Resources.Load("GUI/Materials/Generic/mChapterAtlas");
@@ -92,20 +92,20 @@ public class LevelSelect : MonoBehaviour
 		lastPage = Mathf.Ceil(Chapter.Levels.Count/12.0f) - 1;
 		
 		Background = new Sprite(backgroundMat);
-		SpriteCollection.PushBack(spriteModeIndex, Background);
+		SpriteCollection.PushBack(layer, Background);
 		Background.TexturePosition = new Rect(0,0,1024,1024);
 		
 		ArrowRight = new Sprite(atlasMat);
-		SpriteCollection.PushBack(spriteModeIndex, ArrowRight);
+		SpriteCollection.PushBack(layer, ArrowRight);
 		ArrowRight.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_ArrowRight);	
 		
 		ArrowLeft = new Sprite(atlasMat);
-		SpriteCollection.PushBack(spriteModeIndex, ArrowLeft);
+		SpriteCollection.PushBack(layer, ArrowLeft);
 		ArrowLeft.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_ArrowLeft);	
 		
 		
 		Name = new Sprite(titleMat);
-		SpriteCollection.PushBack(spriteModeIndex, Name);
+		SpriteCollection.PushBack(layer, Name);
 		Name.TexturePosition = new Rect(Chapter.guiTextRect);
 		
 		int totalStars = 0;
@@ -146,7 +146,7 @@ public class LevelSelect : MonoBehaviour
 				if( level.Index < 132 )
 				{
 					Sprite unlockSprite = new Sprite(atlasMat);
-					SpriteCollection.PushBack(spriteModeIndex, unlockSprite);
+					SpriteCollection.PushBack(layer, unlockSprite);
 					
 					unlockSprite.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_LevelSquareButton);
 					LevelUnlockedSprites.Add(index, unlockSprite);
@@ -156,7 +156,7 @@ public class LevelSelect : MonoBehaviour
 					if( CritterEscape.LevelData[ "L" + i ][ "A" ] >= 1 )
 					{
 						Sprite r1 = new Sprite(atlasMat);
-						SpriteCollection.PushBack(spriteModeIndex, r1);
+						SpriteCollection.PushBack(layer, r1);
 						r1.TexturePosition = new Rect( GUIAtlas.ChapterAtlas_GRAPHIC_SmallStarBlue );
 						totalStars++;
 						LevelStar1Sprites.Add(index, r1);
@@ -164,7 +164,7 @@ public class LevelSelect : MonoBehaviour
 					else
 					{
 						Sprite r1 = new Sprite(atlasMat);
-						SpriteCollection.PushBack(spriteModeIndex, r1);
+						SpriteCollection.PushBack(layer, r1);
 						r1.TexturePosition = new Rect( GUIAtlas.ChapterAtlas_GRAPHIC_SmallStarDark );
 						LevelStar1Sprites.Add(index, r1);
 					}
@@ -174,7 +174,7 @@ public class LevelSelect : MonoBehaviour
 					if( CritterEscape.LevelData[ "L" + i ][ "A" ] >= 2 )
 					{
 						Sprite r2 = new Sprite(atlasMat);
-						SpriteCollection.PushBack(spriteModeIndex, r2);
+						SpriteCollection.PushBack(layer, r2);
 						r2.TexturePosition = new Rect( GUIAtlas.ChapterAtlas_GRAPHIC_SmallStarBlue );
 						totalStars++;
 						LevelStar2Sprites.Add(index, r2);
@@ -182,7 +182,7 @@ public class LevelSelect : MonoBehaviour
 					else
 					{
 						Sprite r2 = new Sprite(atlasMat);
-						SpriteCollection.PushBack(spriteModeIndex, r2);
+						SpriteCollection.PushBack(layer, r2);
 						r2.TexturePosition = new Rect( GUIAtlas.ChapterAtlas_GRAPHIC_SmallStarDark );
 						LevelStar2Sprites.Add(index, r2);
 					}
@@ -191,7 +191,7 @@ public class LevelSelect : MonoBehaviour
 					if( CritterEscape.LevelData[ "L" + i ][ "A" ] >= 3 )
 					{
 						Sprite r3 = new Sprite(atlasMat);
-						SpriteCollection.PushBack(spriteModeIndex, r3);
+						SpriteCollection.PushBack(layer, r3);
 						r3.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_SmallStarBlue);
 						totalStars++;
 						LevelStar3Sprites.Add(index, r3);
@@ -199,7 +199,7 @@ public class LevelSelect : MonoBehaviour
 					else
 					{
 						Sprite r3 = new Sprite(atlasMat);
-						SpriteCollection.PushBack(spriteModeIndex, r3);
+						SpriteCollection.PushBack(layer, r3);
 						r3.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_SmallStarDark);
 						LevelStar3Sprites.Add(index, r3);
 					}
@@ -208,7 +208,7 @@ public class LevelSelect : MonoBehaviour
 				else
 				{
 					Sprite unlockSprite = new Sprite(atlasMat);
-					SpriteCollection.PushBack(spriteModeIndex, unlockSprite);
+					SpriteCollection.PushBack(layer, unlockSprite);
 					
 					unlockSprite.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_BonusLevelIcons);
 					LevelUnlockedSprites.Add(index, unlockSprite);
@@ -219,13 +219,13 @@ public class LevelSelect : MonoBehaviour
 					if( CritterEscape.LevelData[ "L" + i ][ "A" ] >= 1 )
 					{
 						Sprite r1 = new Sprite(atlasMat);
-						SpriteCollection.PushBack(spriteModeIndex, r1);
+						SpriteCollection.PushBack(layer, r1);
 						r1.TexturePosition = new Rect( GUIAtlas.ChapterAtlas_GRAPHIC_MediumRedCrystal );
 						r1.Scale = 1.25f;
 						LevelStar1Sprites.Add(index, r1);
 					}
 				}
-				TextLabel text = new TextLabel( spriteModeIndex, titleMat, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke );
+				TextLabel text = new TextLabel( layer, titleMat, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke );
 				// Tiles show a one-based number; adjusted index 0 reads "1".
 				text.SetText( ""+(index+1) );
 				LevelTextSprites.Add(index, text);
@@ -233,7 +233,7 @@ public class LevelSelect : MonoBehaviour
 			else
 			{
 				Sprite lockSprite = new Sprite(atlasMat);
-				SpriteCollection.PushBack(spriteModeIndex, lockSprite);
+				SpriteCollection.PushBack(layer, lockSprite);
 				
 				lockSprite.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_LevelLockedSquareButton);
 				LevelLockedSprites.Add(index, lockSprite);
@@ -242,18 +242,18 @@ public class LevelSelect : MonoBehaviour
 		}
 		
 		ChallengeCountImg = new Sprite(atlasMat);
-		SpriteCollection.PushBack(spriteModeIndex, ChallengeCountImg);
+		SpriteCollection.PushBack(layer, ChallengeCountImg);
 		ChallengeCountImg.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_MediumBlueStar);
 		
 		CrystalCountImg = new Sprite(atlasMat);
-		SpriteCollection.PushBack(spriteModeIndex, CrystalCountImg);
+		SpriteCollection.PushBack(layer, CrystalCountImg);
 		CrystalCountImg.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_MediumRedCrystal);
 		
-		CrystalCountText = new TextLabel( spriteModeIndex, titleMat, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke );
+		CrystalCountText = new TextLabel( layer, titleMat, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke );
 		CrystalCountText.Kerning = -2.0F;
 		CrystalCountText.SetText( "" + CritterEscape.PlayerCrystals );
 		
-		DescriptionText = new TextLabel( spriteModeIndex, titleMat, GUIAtlas.TitleAtlas_NUMBERS_Grey );
+		DescriptionText = new TextLabel( layer, titleMat, GUIAtlas.TitleAtlas_NUMBERS_Grey );
 		
 		if( Chapter.Index == 5 )
 		{
@@ -265,14 +265,14 @@ public class LevelSelect : MonoBehaviour
 		
 			DescriptionText.SetText( togo + "S N" );
 			
-			ChallengeCountText = new TextLabel( spriteModeIndex, titleMat, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke );
+			ChallengeCountText = new TextLabel( layer, titleMat, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke );
 			ChallengeCountText.Kerning = -2.0F;
 			// The denominator is 44 * 9 = 396.
 			ChallengeCountText.SetText( CritterEscape.GetAchievementCount() + "/" + (44*9) );
 		}
 		else
 		{
-			ChallengeCountText = new TextLabel( spriteModeIndex, titleMat, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke );
+			ChallengeCountText = new TextLabel( layer, titleMat, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke );
 			ChallengeCountText.Kerning = -2.0F;
 			ChallengeCountText.SetText( totalStars + "/" + (Chapter.Levels.Count*3) );
 		}
@@ -282,37 +282,37 @@ public class LevelSelect : MonoBehaviour
 			for( int i = 0; i <= lastPage; ++i )
 			{
 				Sprite inactiveSprite = new Sprite(titleMat);
-				SpriteCollection.PushBack(spriteModeIndex, inactiveSprite);
+				SpriteCollection.PushBack(layer, inactiveSprite);
 				inactiveSprite.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_PageDotBlack);
 				InactivePageSprites.Add(i, inactiveSprite);
 			}
 			
 			ImgActivePage = new Sprite(titleMat);
-			SpriteCollection.PushBack(spriteModeIndex, ImgActivePage);
+			SpriteCollection.PushBack(layer, ImgActivePage);
 			ImgActivePage.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_PageDotLight);
 		}
 		
 		ButtonBack = new Sprite(titleMat);
-		SpriteCollection.PushBack(spriteModeIndex, ButtonBack);
+		SpriteCollection.PushBack(layer, ButtonBack);
 		ButtonBack.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_BackButton);
 		
 		
 		CritterText = new Sprite( titleMat );
-		SpriteCollection.PushBack( spriteModeIndex, CritterText );
+		SpriteCollection.PushBack( layer, CritterText );
 		CritterText.TexturePosition = new Rect( GUIAtlas.TitleAtlas_TEXT_CritterTitle );
 		
 		EscapeText = new Sprite( titleMat );
-		SpriteCollection.PushBack( spriteModeIndex, EscapeText );
+		SpriteCollection.PushBack( layer, EscapeText );
 		EscapeText.TexturePosition = new Rect( GUIAtlas.TitleAtlas_TEXT_EscapeTitle );
 		
 		LoadingBG = new Sprite( titleMat );
-		SpriteCollection.PushBack( spriteModeIndex, LoadingBG );
+		SpriteCollection.PushBack( layer, LoadingBG );
 		LoadingBG.TexturePosition = new Rect( GUIAtlas.TitleAtlas_GRAPHIC_BlackSpace );
 		// The loading overlay stays invisible until GotoLevel raises its alpha.
 		LoadingBG.Alpha = 0;
 		
 		Loading = new Sprite( titleMat );
-		SpriteCollection.PushBack( spriteModeIndex, Loading );
+		SpriteCollection.PushBack( layer, Loading );
 		Loading.TexturePosition = new Rect( GUIAtlas.TitleAtlas_TEXT_WhiteStrokedLoading );
 		Loading.Alpha = 0;
 		
@@ -342,7 +342,7 @@ public class LevelSelect : MonoBehaviour
 		
 		Redraw(Screen.width, Screen.height);
 		
-		return spriteModeIndex;
+		return layer;
 	}
 	
 	public static void ResetPositions()

@@ -75,8 +75,8 @@ public class PostBonusMenu : MonoBehaviour
 	{
 		// Every sprite and label here is added to one new layer, whose index is both kept for the
 		// loading overlay and returned to the caller.
-		int debugindex = SpriteCollection.AddLayer();
-		mLoadingLayer = debugindex;
+		int layer = SpriteCollection.AddLayer();
+		mLoadingLayer = layer;
 
 		// The text atlas is chosen per language, so the folder and file names must both contain
 		// CurrentLanguage; the graphics atlas is shared by all languages.
@@ -84,25 +84,25 @@ public class PostBonusMenu : MonoBehaviour
 		mLoadingGraphicsAtlas = Resources.Load("GUI/Materials/Generic/mLoadingGraphicsAtlas") as Material;
 		
 		BGBottomStretch = new Sprite(mLoadingTextAtlas);
-		SpriteCollection.PushBack(debugindex,BGBottomStretch);
+		SpriteCollection.PushBack(layer,BGBottomStretch);
 		BGBottomStretch.TexturePosition = new Rect(GUIAtlas.LoadingTextAtlas_GRAPHIC_FrameCenter);
 		
 		BGTopStretch = new Sprite(mLoadingTextAtlas);
-		SpriteCollection.PushBack(debugindex,BGTopStretch);
+		SpriteCollection.PushBack(layer,BGTopStretch);
 		BGTopStretch.TexturePosition = new Rect(GUIAtlas.LoadingTextAtlas_GRAPHIC_FrameCenter);
 		
 		BGBottom = new Sprite(mLoadingTextAtlas);
-		SpriteCollection.PushBack(debugindex,BGBottom);
+		SpriteCollection.PushBack(layer,BGBottom);
 		BGBottom.TexturePosition = new Rect(GUIAtlas.LoadingTextAtlas_GRAPHIC_FrameBottom);
 		
 		BGTop = new Sprite(mLoadingTextAtlas);
-		SpriteCollection.PushBack(debugindex,BGTop);
+		SpriteCollection.PushBack(layer,BGTop);
 		BGTop.TexturePosition = new Rect(GUIAtlas.LoadingTextAtlas_GRAPHIC_FrameTop);
 		
 		// The level label shows this adjusted index plus one, so index 0 displays as "B - 1".
 		int index = CritterEscape.GetAdjustedIndex();
 		
-		MainPanel = new GUIPanel(debugindex,mLoadingGraphicsAtlas,GUIAtlas.LoadingGraphicsAtlas_9SLICE_Standard);
+		MainPanel = new GUIPanel(layer,mLoadingGraphicsAtlas,GUIAtlas.LoadingGraphicsAtlas_9SLICE_Standard);
 		// Panel size is in reference pixels scaled by AspectMod, like every position in Redraw.
 		MainPanel.SetSize(new Vector2(330f*GUIAtlas.AspectMod.x,360f*GUIAtlas.AspectMod.y));
 		// All animated elements start invisible or at zero scale so that HandleIntroAnimations can
@@ -110,32 +110,32 @@ public class PostBonusMenu : MonoBehaviour
 		MainPanel.SetAlpha(0f);
 		
 		PanelCoverBL = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,PanelCoverBL);
+		SpriteCollection.PushBack(layer,PanelCoverBL);
 		PanelCoverBL.TexturePosition = GUIAtlas.LoadingGraphicsAtlas_9SLICE_Dark["BL"];
 		PanelCoverBL.Alpha = 0f;
 		
 		PanelCoverBC = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,PanelCoverBC);
+		SpriteCollection.PushBack(layer,PanelCoverBC);
 		PanelCoverBC.TexturePosition = GUIAtlas.LoadingGraphicsAtlas_9SLICE_Dark["BC"];
 		PanelCoverBC.Alpha = 0f;
 		
 		PanelCoverBR = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,PanelCoverBR);
+		SpriteCollection.PushBack(layer,PanelCoverBR);
 		PanelCoverBR.TexturePosition = GUIAtlas.LoadingGraphicsAtlas_9SLICE_Dark["BR"];
 		PanelCoverBR.Alpha = 0f;
 		
 		PanelCoverBD = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,PanelCoverBD);
+		SpriteCollection.PushBack(layer,PanelCoverBD);
 		PanelCoverBD.TexturePosition = GUIAtlas.LoadingGraphicsAtlas_9SLICE_Dark["CC"];
 		PanelCoverBD.Alpha = 0f;
 		
 		PanelCoverLD = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,PanelCoverLD);
+		SpriteCollection.PushBack(layer,PanelCoverLD);
 		PanelCoverLD.TexturePosition = GUIAtlas.LoadingGraphicsAtlas_9SLICE_Dark["CC"];
 		PanelCoverLD.Alpha = 0f;
 		
 		Phrase = new Sprite(mLoadingTextAtlas);
-		SpriteCollection.PushBack(debugindex,Phrase);
+		SpriteCollection.PushBack(layer,Phrase);
 		Phrase.TexturePosition = new Rect(GUIAtlas.LoadingTextAtlas_TEXT_OrangeHeadingGood);
 		Phrase.Scale = 0;
 		
@@ -162,43 +162,43 @@ public class PostBonusMenu : MonoBehaviour
 		Debug.Log("Completed hard activity");
 		// Finishing this screen always marks the activity complete, whatever the rating.
 		CritterEscape.CompleteCarnivalActivity("CRITTER_ESCAPE_ACTIVITY_THREE");
-		LevelText = new TextLabel(debugindex,mLoadingTextAtlas,GUIAtlas.LoadingTextAtlas_NUMBERS_YellowLevelNumber);
+		LevelText = new TextLabel(layer,mLoadingTextAtlas,GUIAtlas.LoadingTextAtlas_NUMBERS_YellowLevelNumber);
 		LevelText.SetText( "B - "+(index+1));
 		LevelText.SetAlpha(0);
 		
 		CrystalImage = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,CrystalImage);
+		SpriteCollection.PushBack(layer,CrystalImage);
 		CrystalImage.TexturePosition = new Rect(GUIAtlas.LoadingGraphicsAtlas_GRAPHIC_TallyCrystal);
 		CrystalImage.Scale = 0;
 		
-		CrystalText = new TextLabel(debugindex,mLoadingTextAtlas,GUIAtlas.LoadingTextAtlas_NUMBERS_WhiteStroked);
+		CrystalText = new TextLabel(layer,mLoadingTextAtlas,GUIAtlas.LoadingTextAtlas_NUMBERS_WhiteStroked);
 		
 		Illustration = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,Illustration);
+		SpriteCollection.PushBack(layer,Illustration);
 		Illustration.TexturePosition = new Rect(GUIAtlas.LoadingGraphicsAtlas_GRAPHIC_BonusTallyIllustration);
 		Illustration.Scale = 0.9f;
 		Illustration.Alpha = 0;
 		
 		CrystalCountImg = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,CrystalCountImg);
+		SpriteCollection.PushBack(layer,CrystalCountImg);
 		CrystalCountImg.TexturePosition = new Rect(GUIAtlas.LoadingGraphicsAtlas_GRAPHIC_TallyCrystal);
 		
-		CrystalCountText = new TextLabel(debugindex,mLoadingTextAtlas,GUIAtlas.LoadingTextAtlas_NUMBERS_WhiteStroked);
+		CrystalCountText = new TextLabel(layer,mLoadingTextAtlas,GUIAtlas.LoadingTextAtlas_NUMBERS_WhiteStroked);
 		CrystalCountText.Kerning = -2;
 		CrystalCountText.SetText(""+CritterEscape.PlayerCrystals);
 		
 		ReloadLevel = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,ReloadLevel);
+		SpriteCollection.PushBack(layer,ReloadLevel);
 		ReloadLevel.TexturePosition = new Rect(GUIAtlas.LoadingGraphicsAtlas_GRAPHIC_StartOverButton);
 		ReloadLevel.Scale = 0;
 		
 		Continue = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,Continue);
+		SpriteCollection.PushBack(layer,Continue);
 		Continue.TexturePosition = new Rect(GUIAtlas.LoadingGraphicsAtlas_GRAPHIC_ContinueButton);
 		Continue.Scale = 0;
 		
 		MainMenu = new Sprite(mLoadingGraphicsAtlas);
-		SpriteCollection.PushBack(debugindex,MainMenu);
+		SpriteCollection.PushBack(layer,MainMenu);
 		MainMenu.TexturePosition = new Rect(GUIAtlas.LoadingGraphicsAtlas_GRAPHIC_MenuButton);
 		MainMenu.Scale = 0;
 		
@@ -207,7 +207,7 @@ public class PostBonusMenu : MonoBehaviour
 		
 		// Redraw requires every sprite and label above to exist, so it must stay last.
 		Redraw(Screen.width,Screen.height);
-		return debugindex;
+		return layer;
 	}
 	
 	/// <summary>
