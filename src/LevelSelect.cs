@@ -359,8 +359,8 @@ public class LevelSelect : MonoBehaviour
 		float w = screenWidth;
 		float h = screenHeight;
 		
-		float width = w * 0.5f;
-		float height = h * 0.5f;
+		float centerX = w * 0.5f;
+		float centerY = h * 0.5f;
 		
 		float ax = GUIAtlas.AspectMod.x;
 		float ay = GUIAtlas.AspectMod.y;
@@ -372,9 +372,9 @@ public class LevelSelect : MonoBehaviour
 		Background.ScreenPosition = new Rect(0, 0, screenWidth, screenHeight);
 		
 		LoadingBG.ScreenPosition = new Rect(0, 0, screenWidth, screenHeight );
-		Loading.ScreenPosition = new Rect(width - Loading.TexturePosition.width*GUIAtlas.AspectMod.x*0.5f, height - Loading.TexturePosition.height*GUIAtlas.AspectMod.y*0.5f, Loading.TexturePosition.width*GUIAtlas.AspectMod.x, Loading.TexturePosition.height*GUIAtlas.AspectMod.y );
+		Loading.ScreenPosition = new Rect(centerX - Loading.TexturePosition.width*GUIAtlas.AspectMod.x*0.5f, centerY - Loading.TexturePosition.height*GUIAtlas.AspectMod.y*0.5f, Loading.TexturePosition.width*GUIAtlas.AspectMod.x, Loading.TexturePosition.height*GUIAtlas.AspectMod.y );
 		
-		Name.ScreenPosition = new Rect(width - Name.TexturePosition.width*GUIAtlas.AspectMod.x*0.5f, height - 165*GUIAtlas.AspectY - Name.TexturePosition.height*GUIAtlas.AspectMod.y*0.5f, Name.TexturePosition.width*GUIAtlas.AspectMod.x, Name.TexturePosition.height*GUIAtlas.AspectMod.y);
+		Name.ScreenPosition = new Rect(centerX - Name.TexturePosition.width*GUIAtlas.AspectMod.x*0.5f, centerY - 165*GUIAtlas.AspectY - Name.TexturePosition.height*GUIAtlas.AspectMod.y*0.5f, Name.TexturePosition.width*GUIAtlas.AspectMod.x, Name.TexturePosition.height*GUIAtlas.AspectMod.y);
 		
 		CrystalCountImg.ScreenPosition = new Rect(w - 30*ax - CrystalCountImg.TexturePosition.width*ax*0.5f, h - 30*ay - CrystalCountImg.TexturePosition.height*ay*0.5f, CrystalCountImg.TexturePosition.width*ax, CrystalCountImg.TexturePosition.height*ay );
 		CrystalCountText.SetPosition(new Rect(CrystalCountImg.ScreenPosition.x - (CrystalCountText.TotalWidth+10 )*ax,h - 26*ay - (CrystalCountText.TotalHeight)*ay*0.5f, 0, 0 ) );
@@ -384,13 +384,13 @@ public class LevelSelect : MonoBehaviour
 		
 		if( Chapter.Index == 5 )
 		{
-			DescriptionText.SetPosition(new Rect(width - (DescriptionText.TotalWidth-10)*0.5f*GUIAtlas.AspectMod.x,h - 65*GUIAtlas.AspectY - DescriptionText.TotalHeight*GUIAtlas.AspectMod.y*0.5f, 0, 0 ) );
+			DescriptionText.SetPosition(new Rect(centerX - (DescriptionText.TotalWidth-10)*0.5f*GUIAtlas.AspectMod.x,h - 65*GUIAtlas.AspectY - DescriptionText.TotalHeight*GUIAtlas.AspectMod.y*0.5f, 0, 0 ) );
 		}
 		
 		ButtonBack.ScreenPosition = new Rect( (65-ButtonBack.TexturePosition.width*0.5f)*ax, 15*ay, ButtonBack.TexturePosition.width*ax, ButtonBack.TexturePosition.height*ay);
 		
-		CritterText.ScreenPosition = new Rect( width-((CritterText.TexturePosition.width*0.8f+6)*ax), 20*ay, CritterText.TexturePosition.width*0.8f*ax, CritterText.TexturePosition.height*0.8f*ay);
-		EscapeText.ScreenPosition = new Rect( width+6*ax, 26*ay, EscapeText.TexturePosition.width*0.8f*ax, EscapeText.TexturePosition.height*0.8f*ay);
+		CritterText.ScreenPosition = new Rect( centerX-((CritterText.TexturePosition.width*0.8f+6)*ax), 20*ay, CritterText.TexturePosition.width*0.8f*ax, CritterText.TexturePosition.height*0.8f*ay);
+		EscapeText.ScreenPosition = new Rect( centerX+6*ax, 26*ay, EscapeText.TexturePosition.width*0.8f*ax, EscapeText.TexturePosition.height*0.8f*ay);
 		
 		
 		foreach( LevelData level in Chapter.Levels )
@@ -450,14 +450,14 @@ public class LevelSelect : MonoBehaviour
 				for( int i = 0; i <= lastPage; ++i )
 				{
 					// Dots are 40 units apart, centred on the screen middle.
-					InactivePageSprites[i].ScreenPosition = new Rect( width-(i-lastPage*0.5f)*40*GUIAtlas.AspectMod.x - 12*GUIAtlas.AspectMod.x, height + 220*GUIAtlas.AspectY, 24*GUIAtlas.AspectMod.x, 24*GUIAtlas.AspectMod.y);
+					InactivePageSprites[i].ScreenPosition = new Rect( centerX-(i-lastPage*0.5f)*40*GUIAtlas.AspectMod.x - 12*GUIAtlas.AspectMod.x, centerY + 220*GUIAtlas.AspectY, 24*GUIAtlas.AspectMod.x, 24*GUIAtlas.AspectMod.y);
 				}
-				ImgActivePage.ScreenPosition = new Rect( width -(lastPage*0.5f-activePage)*40*GUIAtlas.AspectMod.x - 12*GUIAtlas.AspectMod.x, height + 220*GUIAtlas.AspectY, 24*GUIAtlas.AspectMod.x, 26*GUIAtlas.AspectMod.y);
+				ImgActivePage.ScreenPosition = new Rect( centerX -(lastPage*0.5f-activePage)*40*GUIAtlas.AspectMod.x - 12*GUIAtlas.AspectMod.x, centerY + 220*GUIAtlas.AspectY, 24*GUIAtlas.AspectMod.x, 26*GUIAtlas.AspectMod.y);
 			}
 			
 			if( activePage > 0 )
 			{
-				ArrowLeft.ScreenPosition = new Rect( 40*GUIAtlas.AspectMod.x, height + 25*GUIAtlas.AspectY, ArrowLeft.TexturePosition.width*GUIAtlas.AspectMod.x, ArrowLeft.TexturePosition.height*GUIAtlas.AspectMod.y);
+				ArrowLeft.ScreenPosition = new Rect( 40*GUIAtlas.AspectMod.x, centerY + 25*GUIAtlas.AspectY, ArrowLeft.TexturePosition.width*GUIAtlas.AspectMod.x, ArrowLeft.TexturePosition.height*GUIAtlas.AspectMod.y);
 			}
 			else
 			{
@@ -468,7 +468,7 @@ public class LevelSelect : MonoBehaviour
 			
 			if( activePage < lastPage )
 			{
-				ArrowRight.ScreenPosition = new Rect( w-80*GUIAtlas.AspectMod.x, height + 25*GUIAtlas.AspectY, ArrowRight.TexturePosition.width*GUIAtlas.AspectMod.x, ArrowRight.TexturePosition.height*GUIAtlas.AspectMod.y);
+				ArrowRight.ScreenPosition = new Rect( w-80*GUIAtlas.AspectMod.x, centerY + 25*GUIAtlas.AspectY, ArrowRight.TexturePosition.width*GUIAtlas.AspectMod.x, ArrowRight.TexturePosition.height*GUIAtlas.AspectMod.y);
 			}
 			else
 			{
