@@ -20,7 +20,7 @@ public class ChapterSelectMenuChapter : MonoBehaviour
 	public GameObject	UnlockedPanel = null;
 	public GameObject	LockedPanel = null;
 
-	private bool animed = false;
+	private bool animated = false;
 
 	void Awake()
 	{
@@ -63,7 +63,7 @@ public class ChapterSelectMenuChapter : MonoBehaviour
 	/// </summary>
 	public void Unlock( Action completionHandler)
 	{
-		if ( animed == false)
+		if ( animated == false)
 			StartCoroutine( Unlock_routine( completionHandler));
 		else if ( completionHandler != null )
 			completionHandler();
@@ -74,7 +74,7 @@ public class ChapterSelectMenuChapter : MonoBehaviour
 	/// </summary>
 	private IEnumerator Unlock_routine( Action completionHandler)
 	{
-		animed = true;
+		animated = true;
 
 		LeanTween.shakePosition( gameObject, 3, 1, false);
 

@@ -101,16 +101,16 @@ public class CostumeCritter : MonoBehaviour {
             // Instantiate with a null prefab throws before the null check is reached, so a missing
             // tally prefab ends this method here. The swapped-in helmet keeps the old helmet's
             // name, pose and parent, and becomes the new Helmet reference for later calls.
-            var g = Instantiate(Resources.Load<GameObject>(string.Format("Costumes/Prefabs/tally_{0}", id)));
+            var newHelmet = Instantiate(Resources.Load<GameObject>(string.Format("Costumes/Prefabs/tally_{0}", id)));
 
-            if (g != null)
+            if (newHelmet != null)
             {
-                g.transform.position = Helmet.transform.position;
-                g.transform.rotation = Helmet.transform.rotation;
-                g.transform.parent = Helmet.transform.parent;
-                g.name = Helmet.name;
+                newHelmet.transform.position = Helmet.transform.position;
+                newHelmet.transform.rotation = Helmet.transform.rotation;
+                newHelmet.transform.parent = Helmet.transform.parent;
+                newHelmet.name = Helmet.name;
                 Destroy(Helmet.gameObject);
-                Helmet = g;
+                Helmet = newHelmet;
             }
             
         }

@@ -212,20 +212,20 @@ public class TallyIntro : MonoBehaviour, PostLevel_BaseScript
 
 		if (this.Helmet != null)
 		{
-			GameObject c = Instantiate(Resources.Load<GameObject>("Costumes/Prefabs/tally_" + id));
+			GameObject newHelmet = Instantiate(Resources.Load<GameObject>("Costumes/Prefabs/tally_" + id));
 
-			if (c != null)
+			if (newHelmet != null)
 			{
-				c.transform.position = this.Helmet.transform.position;
-				c.transform.rotation = this.Helmet.transform.rotation;
+				newHelmet.transform.position = this.Helmet.transform.position;
+				newHelmet.transform.rotation = this.Helmet.transform.rotation;
 
-				c.transform.parent = this.Helmet.transform.parent;
+				newHelmet.transform.parent = this.Helmet.transform.parent;
 				// The new helmet takes the old name and place, and the Helmet field now points to
 				// it.
-				c.name = this.Helmet.name;
+				newHelmet.name = this.Helmet.name;
 
 				GameObject.Destroy(this.Helmet.gameObject);
-				this.Helmet = c;
+				this.Helmet = newHelmet;
 			}
 		}
 	}
