@@ -93,7 +93,7 @@ public class GameCenterController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Creates a GameController object on demand; returns true once an instance exists.
+	/// Creates a GameCenterController object on demand; returns true once an instance exists.
 	/// </summary>
 	public static bool GameCenterControllerSingleton()
     {

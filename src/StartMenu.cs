@@ -119,11 +119,9 @@ public class StartMenu : MonoBehaviour
 		ButtonGearAnimateOut = false;
 		
 		// Made whether or not it is shown: this call and Redraw both place it.
-		{
-			IntroBG = new Sprite (mat);
-			SpriteCollection.PushBack (layer, IntroBG);
-			IntroBG.TexturePosition = new Rect (GUIAtlas.TitleAtlas_GRAPHIC_WhiteSpace);
-		}
+		IntroBG = new Sprite (mat);
+		SpriteCollection.PushBack (layer, IntroBG);
+		IntroBG.TexturePosition = new Rect (GUIAtlas.TitleAtlas_GRAPHIC_WhiteSpace);
 		
 		// When UseIntroBG is false the background is kept, but hidden.
 		if (UseIntroBG)
