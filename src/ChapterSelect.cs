@@ -263,9 +263,9 @@ public class ChapterSelect : MonoBehaviour {
     public static int Setup() {
 
         HasTouched = false;
-        Material mTavernBGAtlas = Resources.Load("GUI/Materials/Backgrounds/mStoreBG") as Material;
+        Material mStoreBG = Resources.Load("GUI/Materials/Backgrounds/mStoreBG") as Material;
         Material mChapterSelectAtlas = Resources.Load("GUI/Materials/Generic/mChapterAtlas") as Material;
-        Material mSocialAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mLiteAtlas_" + CritterEscape.CurrentLanguage) as Material;
+        Material mLiteAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mLiteAtlas_" + CritterEscape.CurrentLanguage) as Material;
         mTitleAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mTitleAtlas_" + CritterEscape.CurrentLanguage) as Material;
 
         isLoadingLevel = false;
@@ -290,7 +290,7 @@ public class ChapterSelect : MonoBehaviour {
         lastChapter = -1;
         int lastChapterChallengeCount = 0;
         foreach (ZoneData z in CritterEscape.Zones) {
-            Sprite curBG = new Sprite(mTavernBGAtlas);
+            Sprite curBG = new Sprite(mStoreBG);
             SpriteCollection.PushBack(layer, curBG);
             curBG.TexturePosition = new Rect(0, 0, 1024f, 1024f);
             ZoneBGSprites.Add(z.Index, curBG);
@@ -384,7 +384,7 @@ public class ChapterSelect : MonoBehaviour {
 
                     Sprite curChapterIconLogo;
                     if (c.Index == 2 || c.Index == 3) {
-                        curChapterIconLogo = new Sprite(mSocialAtlas);
+                        curChapterIconLogo = new Sprite(mLiteAtlas);
                     }
                     else {
                         curChapterIconLogo = new Sprite(mChapterSelectAtlas);
@@ -510,20 +510,20 @@ public class ChapterSelect : MonoBehaviour {
         }
 
         // Facebook Like Button Sprite
-        Material mLiteAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mSocialAtlas_" + CritterEscape.CurrentLanguage) as Material;
-        FacebookLikeButton = new Sprite(mLiteAtlas);
+        Material mSocialAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mSocialAtlas_" + CritterEscape.CurrentLanguage) as Material;
+        FacebookLikeButton = new Sprite(mSocialAtlas);
         SpriteCollection.PushBack(layer, FacebookLikeButton);
         FacebookLikeButton.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Graphic_FacebookLikeButton);
 
-        FreeCrystalsAmount = new Sprite(mLiteAtlas);
+        FreeCrystalsAmount = new Sprite(mSocialAtlas);
         SpriteCollection.PushBack(layer, FreeCrystalsAmount);
         FreeCrystalsAmount.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Text_Crystalsxfifty);
 
-        GetFreeCrystals = new Sprite(mLiteAtlas);
+        GetFreeCrystals = new Sprite(mSocialAtlas);
         SpriteCollection.PushBack(layer, GetFreeCrystals);
         GetFreeCrystals.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Text_GetFreeCrystals);
 
-        LikeUs = new Sprite(mLiteAtlas);
+        LikeUs = new Sprite(mSocialAtlas);
         SpriteCollection.PushBack(layer, LikeUs);
         LikeUs.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Text_LikeUs);
 
