@@ -115,7 +115,7 @@ public class ChapterSelect : MonoBehaviour {
     public static float activePage;
 
     /// <summary>
-    /// The last chapter played by the player.
+    /// The page index of the last chapter (the chapter count less one).
     /// </summary>
     public static float lastChapter;
 
@@ -874,7 +874,7 @@ public class ChapterSelect : MonoBehaviour {
     }
 
     /// <summary>
-    /// Closes the scene and destroys this GameObject.
+    /// Closes the screen by destroying this component.
     /// </summary>
 	public static void Close() {
         if (Instance != null) {
