@@ -115,7 +115,7 @@ public class ChapterSelect : MonoBehaviour {
     public static float activePage;
 
     /// <summary>
-    /// The last chapter played by the player.
+    /// The page index of the last chapter (the chapter count less one).
     /// </summary>
     public static float lastChapter;
 
@@ -263,15 +263,15 @@ public class ChapterSelect : MonoBehaviour {
     public static int Setup() {
 
         HasTouched = false;
-        Material mTavernBGAtlas = Resources.Load("GUI/Materials/Backgrounds/mStoreBG") as Material;
+        Material mStoreBG = Resources.Load("GUI/Materials/Backgrounds/mStoreBG") as Material;
         Material mChapterSelectAtlas = Resources.Load("GUI/Materials/Generic/mChapterAtlas") as Material;
-        Material mSocialAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mLiteAtlas_" + CritterEscape.CurrentLanguage) as Material;
+        Material mLiteAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mLiteAtlas_" + CritterEscape.CurrentLanguage) as Material;
         mTitleAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mTitleAtlas_" + CritterEscape.CurrentLanguage) as Material;
 
         isLoadingLevel = false;
 
-        int layout = SpriteCollection.AddLayer();
-        mLoadingLayer = layout;
+        int layer = SpriteCollection.AddLayer();
+        mLoadingLayer = layer;
 
         ZoneBGSprites = new Dictionary<int, Sprite>();
         ChapterCtnrSprites = new Dictionary<int, Sprite>();
@@ -290,8 +290,8 @@ public class ChapterSelect : MonoBehaviour {
         lastChapter = -1;
         int lastChapterChallengeCount = 0;
         foreach (ZoneData z in CritterEscape.Zones) {
-            Sprite curBG = new Sprite(mTavernBGAtlas);
-            SpriteCollection.PushBack(layout, curBG);
+            Sprite curBG = new Sprite(mStoreBG);
+            SpriteCollection.PushBack(layer, curBG);
             curBG.TexturePosition = new Rect(0, 0, 1024f, 1024f);
             ZoneBGSprites.Add(z.Index, curBG);
             foreach (ChapterData c in z.Chapters) {
@@ -299,36 +299,36 @@ public class ChapterSelect : MonoBehaviour {
                     ChapterLocks.Add(c.Index, false);
 
                     GH_BG = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_BG);
+                    SpriteCollection.PushBack(layer, GH_BG);
 
                     GH_P1 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_P1);
+                    SpriteCollection.PushBack(layer, GH_P1);
                     GH_P1.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_BrokenGrassHill1);
 
                     GH_P2 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_P2);
+                    SpriteCollection.PushBack(layer, GH_P2);
                     GH_P2.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_BrokenGrassHill2);
 
                     GH_P3 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_P3);
+                    SpriteCollection.PushBack(layer, GH_P3);
                     GH_P3.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_BrokenGrassHill3);
 
                     GH_I1 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_I1);
+                    SpriteCollection.PushBack(layer, GH_I1);
 
                     GH_I2 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_I2);
+                    SpriteCollection.PushBack(layer, GH_I2);
                     GH_I2.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_TeddyBearDimmed);
 
                     GH_I3 = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, GH_I3);
+                    SpriteCollection.PushBack(layer, GH_I3);
                     GH_I3.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_CrayonDimmed);
 
                     Sprite curChapterNameCtnr = new Sprite(mTitleAtlas);
-                    SpriteCollection.PushBack(layout, curChapterNameCtnr);
+                    SpriteCollection.PushBack(layer, curChapterNameCtnr);
                     ChapterNameSprites.Add(c.Index, curChapterNameCtnr);
 
-                    TextLabel curChapterNameTxt = new TextLabel(layout, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
+                    TextLabel curChapterNameTxt = new TextLabel(layer, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
                     ChapterTextSprites.Add(c.Index, curChapterNameTxt);
 
                     if (CritterEscape.GHP1 && CritterEscape.GHP2 && CritterEscape.GHP3) {
@@ -378,36 +378,36 @@ public class ChapterSelect : MonoBehaviour {
                 }
                 else {
                     Sprite curChapterIconBG = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, curChapterIconBG);
+                    SpriteCollection.PushBack(layer, curChapterIconBG);
                     curChapterIconBG.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_ChapterIconBG);
                     ChapterCtnrSprites.Add(c.Index, curChapterIconBG);
 
                     Sprite curChapterIconLogo;
                     if (c.Index == 2 || c.Index == 3) {
-                        curChapterIconLogo = new Sprite(mSocialAtlas);
+                        curChapterIconLogo = new Sprite(mLiteAtlas);
                     }
                     else {
                         curChapterIconLogo = new Sprite(mChapterSelectAtlas);
                     }
-                    SpriteCollection.PushBack(layout, curChapterIconLogo);
+                    SpriteCollection.PushBack(layer, curChapterIconLogo);
                     curChapterIconLogo.TexturePosition = new Rect(c.guiLogoRect);
                     ChapterLogoSprites.Add(c.Index, curChapterIconLogo);
 
                     Sprite curChapterCBar = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, curChapterCBar);
+                    SpriteCollection.PushBack(layer, curChapterCBar);
                     curChapterCBar.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_ChapterCompletionPanel);
                     ChapterCBarSprites.Add(c.Index, curChapterCBar);
 
                     Sprite curChapterNameCtnr = new Sprite(mTitleAtlas);
-                    SpriteCollection.PushBack(layout, curChapterNameCtnr);
+                    SpriteCollection.PushBack(layer, curChapterNameCtnr);
                     curChapterNameCtnr.TexturePosition = new Rect(c.guiTextRect);
                     ChapterNameSprites.Add(c.Index, curChapterNameCtnr);
 
-                    TextLabel curChapterNameTxt = new TextLabel(layout, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
+                    TextLabel curChapterNameTxt = new TextLabel(layer, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
                     ChapterTextSprites.Add(c.Index, curChapterNameTxt);
 
                     Sprite curChapterStar = new Sprite(mChapterSelectAtlas);
-                    SpriteCollection.PushBack(layout, curChapterStar);
+                    SpriteCollection.PushBack(layer, curChapterStar);
                     curChapterStar.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_MediumBlueStar);
                     ChapterStarSprites.Add(c.Index, curChapterStar);
 
@@ -438,22 +438,22 @@ public class ChapterSelect : MonoBehaviour {
                     ChapterLocks.Add(c.Index, isLocked);
 
                     if (isLocked) {
-                        GUIPanel curChapterModal = new GUIPanel(layout, mChapterSelectAtlas, GUIAtlas.ChapterAtlas_9SLICE_ChapterLockedDimmer);
+                        GUIPanel curChapterModal = new GUIPanel(layer, mChapterSelectAtlas, GUIAtlas.ChapterAtlas_9SLICE_ChapterLockedDimmer);
                         curChapterModal.SetSize(new Vector2(GUIAtlas.AspectMod.x * 314f, GUIAtlas.AspectMod.y * 316f));
                         ChapterModals.Add(c.Index, curChapterModal);
 
                         Sprite curLeftChain = new Sprite(mChapterSelectAtlas);
-                        SpriteCollection.PushBack(layout, curLeftChain);
+                        SpriteCollection.PushBack(layer, curLeftChain);
                         curLeftChain.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_LockedChapterChainLeft);
                         LeftChainSprites.Add(c.Index, curLeftChain);
 
                         Sprite curRightChain = new Sprite(mChapterSelectAtlas);
-                        SpriteCollection.PushBack(layout, curRightChain);
+                        SpriteCollection.PushBack(layer, curRightChain);
                         curRightChain.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_LockedChapterChainRight);
                         RightChainSprites.Add(c.Index, curRightChain);
 
                         Sprite curChapterLock = new Sprite(mChapterSelectAtlas);
-                        SpriteCollection.PushBack(layout, curChapterLock);
+                        SpriteCollection.PushBack(layer, curChapterLock);
                         curChapterLock.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_LevelLockedSquareButton);
                         ChapterLockSprites.Add(c.Index, curChapterLock);
 
@@ -503,78 +503,78 @@ public class ChapterSelect : MonoBehaviour {
         foreach (ZoneData z in CritterEscape.Zones) {
             foreach (ChapterData c in z.Chapters) {
                 Sprite curInactivePageDot = new Sprite(mTitleAtlas);
-                SpriteCollection.PushBack(layout, curInactivePageDot);
+                SpriteCollection.PushBack(layer, curInactivePageDot);
                 curInactivePageDot.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_PageDotBlack);
                 InactivePageSprites.Add(c.Index, curInactivePageDot);
             }
         }
 
         // Facebook Like Button Sprite
-        Material mLiteAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mSocialAtlas_" + CritterEscape.CurrentLanguage) as Material;
-        FacebookLikeButton = new Sprite(mLiteAtlas);
-        SpriteCollection.PushBack(layout, FacebookLikeButton);
+        Material mSocialAtlas = Resources.Load("GUI/Materials/" + CritterEscape.CurrentLanguage + "/mSocialAtlas_" + CritterEscape.CurrentLanguage) as Material;
+        FacebookLikeButton = new Sprite(mSocialAtlas);
+        SpriteCollection.PushBack(layer, FacebookLikeButton);
         FacebookLikeButton.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Graphic_FacebookLikeButton);
 
-        FreeCrystalsAmount = new Sprite(mLiteAtlas);
-        SpriteCollection.PushBack(layout, FreeCrystalsAmount);
+        FreeCrystalsAmount = new Sprite(mSocialAtlas);
+        SpriteCollection.PushBack(layer, FreeCrystalsAmount);
         FreeCrystalsAmount.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Text_Crystalsxfifty);
 
-        GetFreeCrystals = new Sprite(mLiteAtlas);
-        SpriteCollection.PushBack(layout, GetFreeCrystals);
+        GetFreeCrystals = new Sprite(mSocialAtlas);
+        SpriteCollection.PushBack(layer, GetFreeCrystals);
         GetFreeCrystals.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Text_GetFreeCrystals);
 
-        LikeUs = new Sprite(mLiteAtlas);
-        SpriteCollection.PushBack(layout, LikeUs);
+        LikeUs = new Sprite(mSocialAtlas);
+        SpriteCollection.PushBack(layer, LikeUs);
         LikeUs.TexturePosition = new Rect(GUIAtlas.SocialAtlas_Text_LikeUs);
 
         // Facebook Inactive Page Dot Sprite
         Sprite curFacebookInactivePageDot = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, curFacebookInactivePageDot);
+        SpriteCollection.PushBack(layer, curFacebookInactivePageDot);
         curFacebookInactivePageDot.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_PageDotBlack);
         InactivePageSprites.Add(-1, curFacebookInactivePageDot);
 
         // Chapter Level Count
         ChallengeCountImg = new Sprite(mChapterSelectAtlas);
-        SpriteCollection.PushBack(layout, ChallengeCountImg);
+        SpriteCollection.PushBack(layer, ChallengeCountImg);
         ChallengeCountImg.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_MediumBlueStar);
-        ChallengeCountText = new TextLabel(layout, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
+        ChallengeCountText = new TextLabel(layer, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
         ChallengeCountText.Kerning = -2f;
         ChallengeCountText.SetText(lastChapterChallengeCount + "/396");
 
         CrystalCountImg = new Sprite(mChapterSelectAtlas);
-        SpriteCollection.PushBack(layout, CrystalCountImg);
+        SpriteCollection.PushBack(layer, CrystalCountImg);
         CrystalCountImg.TexturePosition = new Rect(GUIAtlas.ChapterAtlas_GRAPHIC_MediumRedCrystal);
-        CrystalCountText = new TextLabel(layout, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
+        CrystalCountText = new TextLabel(layer, mTitleAtlas, GUIAtlas.TitleAtlas_NUMBERS_WhiteStroke);
         CrystalCountText.Kerning = -2f;
         CrystalCountText.SetText(CritterEscape.PlayerCrystals.ToString());
 
         // Buttons
         ButtonBack = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, ButtonBack);
+        SpriteCollection.PushBack(layer, ButtonBack);
         ButtonBack.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_BackButton);
 
         // image
         ImgActivePage = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, ImgActivePage);
+        SpriteCollection.PushBack(layer, ImgActivePage);
         ImgActivePage.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_PageDotLight);
 
         // Logos
         CritterText = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, CritterText);
+        SpriteCollection.PushBack(layer, CritterText);
         CritterText.TexturePosition = new Rect(GUIAtlas.TitleAtlas_TEXT_CritterTitle);
 
         EscapeText = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, EscapeText);
+        SpriteCollection.PushBack(layer, EscapeText);
         EscapeText.TexturePosition = new Rect(GUIAtlas.TitleAtlas_TEXT_EscapeTitle);
 
         // Loading Panel and Text
         LoadingBG = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, LoadingBG);
+        SpriteCollection.PushBack(layer, LoadingBG);
         LoadingBG.TexturePosition = new Rect(GUIAtlas.TitleAtlas_GRAPHIC_BlackSpace);
         LoadingBG.Alpha = 0f;
 
         Loading = new Sprite(mTitleAtlas);
-        SpriteCollection.PushBack(layout, Loading);
+        SpriteCollection.PushBack(layer, Loading);
         Loading.TexturePosition = new Rect(GUIAtlas.TitleAtlas_TEXT_WhiteStrokedLoading);
         Loading.Alpha = 0f;
 
@@ -592,7 +592,7 @@ public class ChapterSelect : MonoBehaviour {
 
         Redraw(Screen.width, Screen.height);
 
-        return layout;
+        return layer;
     }
 
     /// <summary>
@@ -615,8 +615,8 @@ public class ChapterSelect : MonoBehaviour {
     /// The new screen height
     /// </param>
     public static void Redraw(int screenWidth, int screenHeight) {
-        float width = (float)screenWidth;
-        float height = (float)screenHeight;
+        float width = screenWidth;
+        float height = screenHeight;
         float zoneX = width * 0.5f;
         float zoneY = height * 0.5f;
         float zoneInc = width * dMod;
@@ -679,8 +679,8 @@ public class ChapterSelect : MonoBehaviour {
                     ChapterCtnrSprites[c.Index].ScreenPosition = new Rect(
                         TouchX + (zoneInc * c.Index) + zoneX - ChapterCtnrSprites[c.Index].TexturePosition.width * modX * 0.5f,
                         zoneY - (ChapterCtnrSprites[c.Index].TexturePosition.height - 45f) * modY * 0.5f,
-                        (float)(345) * modX,
-                        (float)(345) * modY);
+                        345f * modX,
+                        345f * modY);
                     if (c.Index == 0) {
                         ChapterLogoSprites[c.Index].ScreenPosition = new Rect(
                             TouchX + (zoneInc * c.Index) + zoneX - (c.guiLogoRect.width * 0.5f - 4f) * modX,
@@ -769,7 +769,7 @@ public class ChapterSelect : MonoBehaviour {
                 }
 
                 InactivePageSprites[c.Index].ScreenPosition = new Rect(
-                    zoneX + (((float)c.Index - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
+                    zoneX + ((c.Index - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
                     zoneY + 220f * GUIAtlas.AspectY,
                     24f * modX,
                     24f * modY);
@@ -785,7 +785,7 @@ public class ChapterSelect : MonoBehaviour {
 
         // Facebook Inactive Page Dot Sprite
         InactivePageSprites[-1].ScreenPosition = new Rect(
-            zoneX + (((float)-1 - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
+            zoneX + ((-1f - (lastChapter * 0.5f) + 0.5f) * 40f * modX) - 12f * modX,
             zoneY + 220f * GUIAtlas.AspectY,
             24f * modX,
             24f * modY);
@@ -840,7 +840,7 @@ public class ChapterSelect : MonoBehaviour {
 
         // Active Page
         ImgActivePage.ScreenPosition = new Rect(
-            zoneX - (((float)lastChapter * 0.5f) - (float)(activePage) - 0.5f) * 40f * modX - 12f * modX,
+            zoneX - ((lastChapter * 0.5f) - activePage - 0.5f) * 40f * modX - 12f * modX,
             zoneY + 220f * GUIAtlas.AspectY,
             24f * modX,
             26f * modY);
@@ -874,7 +874,7 @@ public class ChapterSelect : MonoBehaviour {
     }
 
     /// <summary>
-    /// Closes the scene and destroys this GameObject.
+    /// Closes the screen by destroying this component.
     /// </summary>
 	public static void Close() {
         if (Instance != null) {

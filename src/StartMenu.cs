@@ -119,11 +119,9 @@ public class StartMenu : MonoBehaviour
 		ButtonGearAnimateOut = false;
 		
 		// Made whether or not it is shown: this call and Redraw both place it.
-		{
-			IntroBG = new Sprite (mat);
-			SpriteCollection.PushBack (layer, IntroBG);
-			IntroBG.TexturePosition = new Rect (GUIAtlas.TitleAtlas_GRAPHIC_WhiteSpace);
-		}
+		IntroBG = new Sprite (mat);
+		SpriteCollection.PushBack (layer, IntroBG);
+		IntroBG.TexturePosition = new Rect (GUIAtlas.TitleAtlas_GRAPHIC_WhiteSpace);
 		
 		// When UseIntroBG is false the background is kept, but hidden.
 		if (UseIntroBG)
@@ -153,8 +151,8 @@ public class StartMenu : MonoBehaviour
 	public static void Redraw (int screenWidth, int screenHeight)
 	{
 		
-		float width = (float)screenWidth;
-		float height = (float)screenHeight;
+		float width = screenWidth;
+		float height = screenHeight;
 		float centerX = width * 0.5f;
 		float centerY = height * 0.5f;
 		
