@@ -523,7 +523,7 @@ public class Initializer : MonoBehaviour
     void OnLogin(Norvelia.Accounts.AuthenticationResponseModel response)
     {
         Log("Login Response returned with status [{0}]", response.Status.ToString());
-        if (response.Status == Norvelia.Manager.ResponseTypes.Success)
+        if (response.Status == Norvelia.Manager.ResponseTypes.SUCCESS)
         {
             if (cachedLogin != null)
             {
@@ -550,7 +550,7 @@ public class Initializer : MonoBehaviour
     void OnLogout(Norvelia.Manager.ResponseTypes response)
     {
         Log("Logout Response returned with status [{0}]", response.ToString());
-        if (response == Norvelia.Manager.ResponseTypes.Success)
+        if (response == Norvelia.Manager.ResponseTypes.SUCCESS)
         {
             cachedAccount = null;
             Norvelia.Data.Utils.DeleteLocal("login", OnLoginInfoDeleted);

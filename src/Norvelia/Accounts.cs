@@ -90,7 +90,7 @@ namespace Norvelia
             }
         }
         /// <summary>
-        /// A custom identifier is sent under the Guest method, so only a module typed Guest
+        /// A custom identifier is sent under the Custom method, so only a module typed Custom
         /// receives it.
         /// </summary>
         public static void Create(string customIdentifier, Action<AuthenticationResponseModel> responseHandler)
@@ -106,14 +106,14 @@ namespace Norvelia
 
             foreach (IAccounts module in Accounts.Utils.GetModules())
             {
-                if (module.Type != AuthenticationMethods.Guest) { continue; }
+                if (module.Type != AuthenticationMethods.Custom) { continue; }
 
                 module.Create(new CreateUserModel()
                 {
                     AuthenticationInfo = new AuthenticationModel()
                     {
                         Id = customIdentifier,
-                        Method = (int)AuthenticationMethods.Guest,
+                        Method = (int)AuthenticationMethods.Custom,
                         Platform = (int)Manager.GetPlatform(),
 
                         Latitude = Manager.User_Location_Latitude,
@@ -179,12 +179,12 @@ namespace Norvelia
 
             foreach (IAccounts module in Accounts.Utils.GetModules())
             {
-                if (module.Type != AuthenticationMethods.Guest) { continue; }
+                if (module.Type != AuthenticationMethods.Custom) { continue; }
 
                 module.Login(new AuthenticationModel()
                 {
                     Id = customIdentifier,
-                    Method = (int)AuthenticationMethods.Guest,
+                    Method = (int)AuthenticationMethods.Custom,
                     Platform = (int)Manager.GetPlatform(),
 
                     Latitude = Manager.User_Location_Latitude,
@@ -248,12 +248,12 @@ namespace Norvelia
 
             foreach (IAccounts module in Accounts.Utils.GetModules())
             {
-                if (module.Type != AuthenticationMethods.Guest) { continue; }
+                if (module.Type != AuthenticationMethods.Custom) { continue; }
 
                 module.Bind(new AuthenticationModel()
                 {
                     Id = customIdentifier,
-                    Method = (int)AuthenticationMethods.Guest,
+                    Method = (int)AuthenticationMethods.Custom,
                     Platform = (int)Manager.GetPlatform()
                 }, responseHandler);
             }

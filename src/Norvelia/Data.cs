@@ -50,7 +50,7 @@ namespace Norvelia
             // either way and need no separate error path.
             Manager.ResponseTypes result = Manager.Validate();
 
-            if (result != Manager.ResponseTypes.Success)
+            if (result != Manager.ResponseTypes.SUCCESS)
             {
                 if (responseHandler != null)
                     responseHandler(container, null);
@@ -89,7 +89,7 @@ namespace Norvelia
             // On a failed validation the handler gets false and no module is asked to save.
             Manager.ResponseTypes result = Manager.Validate();
 
-            if (result != Manager.ResponseTypes.Success)
+            if (result != Manager.ResponseTypes.SUCCESS)
             {
                 if (responseHandler != null)
                     responseHandler(container, false);
@@ -123,7 +123,7 @@ namespace Norvelia
             // On a failed validation the handler gets false and no module is asked to delete.
             Manager.ResponseTypes result = Manager.Validate();
 
-            if (result != Manager.ResponseTypes.Success)
+            if (result != Manager.ResponseTypes.SUCCESS)
             {
                 if (responseHandler != null)
                     responseHandler(container, false);
@@ -279,7 +279,7 @@ namespace Norvelia
                 // than to a caller-supplied mask.
                 Manager.ResponseTypes result = Manager.Validate();
 
-                if (result != Manager.ResponseTypes.Success)
+                if (result != Manager.ResponseTypes.SUCCESS)
                 {
                     if (responseHandler != null)
                         responseHandler(container, null);
@@ -313,7 +313,7 @@ namespace Norvelia
                 // validation reports false.
                 Manager.ResponseTypes result = Manager.Validate();
 
-                if (result != Manager.ResponseTypes.Success)
+                if (result != Manager.ResponseTypes.SUCCESS)
                 {
                     if (responseHandler != null)
                         responseHandler(container, false);
@@ -345,7 +345,7 @@ namespace Norvelia
                 // validation reports false.
                 Manager.ResponseTypes result = Manager.Validate();
 
-                if (result != Manager.ResponseTypes.Success)
+                if (result != Manager.ResponseTypes.SUCCESS)
                 {
                     if (responseHandler != null)
                         responseHandler(container, false);
@@ -383,7 +383,7 @@ namespace Norvelia
 				// another user's data can be read, while the mask still selects the media.
 				Manager.ResponseTypes result = Manager.Validate();
 
-                if (result != Manager.ResponseTypes.Success)
+                if (result != Manager.ResponseTypes.SUCCESS)
                 {
 					if (responseHandler != null)
 						responseHandler(container, null);
@@ -418,7 +418,7 @@ namespace Norvelia
 				// module whose bit is in the mask.
 				Manager.ResponseTypes result = Manager.Validate();
 
-                if (result != Manager.ResponseTypes.Success)
+                if (result != Manager.ResponseTypes.SUCCESS)
                 {
 					if (responseHandler != null)
 						responseHandler(container, null);
@@ -446,7 +446,7 @@ namespace Norvelia
             {
                 Manager.ResponseTypes result = Manager.Validate();
 
-                if (result != Manager.ResponseTypes.Success)
+                if (result != Manager.ResponseTypes.SUCCESS)
                 {
                     if (responseHandler != null)
                         responseHandler(container, false);
@@ -552,7 +552,7 @@ namespace Norvelia
                 Manager.ResponseTypes result = Manager.Validate(Manager.ValidationOptions.Required,
                     Manager.ValidationOptions.Required);
 
-                if (result != Manager.ResponseTypes.Success)
+                if (result != Manager.ResponseTypes.SUCCESS)
                 {
                     if (responseHandler != null)
                         responseHandler(container, -1);
@@ -591,7 +591,7 @@ namespace Norvelia
                 Manager.ResponseTypes result = Manager.Validate(Manager.ValidationOptions.Required,
                     Manager.ValidationOptions.Required);
 
-                if (result != Manager.ResponseTypes.Success)
+                if (result != Manager.ResponseTypes.SUCCESS)
                 {
                     if (responseHandler != null)
                         responseHandler(models);
@@ -627,7 +627,7 @@ namespace Norvelia
                 Manager.ResponseTypes result = Manager.Validate(Manager.ValidationOptions.Required, 
                     Manager.ValidationOptions.Optional);
 
-                if (result != Manager.ResponseTypes.Success)
+                if (result != Manager.ResponseTypes.SUCCESS)
                 {
 					if (responseHandler != null)
 						responseHandler(container, -1);
@@ -660,7 +660,7 @@ namespace Norvelia
 				Manager.ResponseTypes result = Manager.Validate(Manager.ValidationOptions.Required,
 					Manager.ValidationOptions.Optional);
 
-				if (result != Manager.ResponseTypes.Success)
+				if (result != Manager.ResponseTypes.SUCCESS)
 				{
 					if (responseHandler != null)
 						responseHandler(models);

@@ -68,7 +68,7 @@ namespace Norvelia
                 Manager.ValidationOptions.Required,
                 Manager.ValidationOptions.Required);
 
-            if (result != Manager.ResponseTypes.Success)
+            if (result != Manager.ResponseTypes.SUCCESS)
             {
                 UnityEngine.Debug.LogErrorFormat("Unable to join a group. Result [{0}]", result.ToString());
                 return;
@@ -125,7 +125,7 @@ namespace Norvelia
                 Manager.ValidationOptions.Required,
                 Manager.ValidationOptions.Required);
 
-            if (result != Manager.ResponseTypes.Success)
+            if (result != Manager.ResponseTypes.SUCCESS)
             {
                 UnityEngine.Debug.LogErrorFormat("Unable to leave a group. Result [{0}]", result.ToString());
                 return;
@@ -171,7 +171,7 @@ namespace Norvelia
                 Manager.ValidationOptions.Required,
                 Manager.ValidationOptions.Required);
 
-            if (result != Manager.ResponseTypes.Success)
+            if (result != Manager.ResponseTypes.SUCCESS)
             {
                 UnityEngine.Debug.LogErrorFormat("Unable to send message to group. Result [{0}]", result.ToString());
                 return;

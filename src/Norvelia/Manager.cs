@@ -21,7 +21,6 @@ namespace Norvelia
         public enum ResponseTypes
         {
             SUCCESS = 0,
-            Success = SUCCESS,
             FAILED_SERVER_ERROR = 1,
             FAILED_BAD_DATA = 2,
             FAILED_INVALID_EMAIL = 3,

@@ -2,19 +2,13 @@ namespace Norvelia.Core.Shared.Models
 {
     /// <summary>
     /// How an account signs in. Sent as an int (AuthenticationModel.Method, SessionModel.Bindings).
-    /// The SDK's files spell the members three ways (facade: Email/Device/Guest, modules:
-    /// EMAIL/DEVICE/CUSTOM, sample: Custom); each spelling is an alias of one value, so every
-    /// spelling reaches the module that serves it. 0 means "not set".
+    /// 0 means "not set".
     /// </summary>
     public enum AuthenticationMethods
     {
         Device = 1,
-        DEVICE = Device,
         Email = 2,
-        EMAIL = Email,
         Custom = 3,
-        CUSTOM = Custom,
-        Guest = Custom,
         Facebook = 4
     }
 

@@ -6,13 +6,13 @@ using Norvelia.Core.Shared.Models;
 namespace Norvelia.Core.Client.Modules.Accounts {
 	/// <summary>
 	/// Account operations for custom-id authentication. Each call sends one backend op and reports
-	/// through the callback; results are tagged CUSTOM.
+	/// through the callback; results are tagged Custom.
 	/// </summary>
 	public class CustomAccount : IAccounts {
 		#region IAccounts implementation
 		AuthenticationMethods IAccounts.Type {
 			get {
-				return AuthenticationMethods.CUSTOM;
+				return AuthenticationMethods.Custom;
 			}
 		}
 
@@ -29,7 +29,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.CUSTOM
+					Method = AuthenticationMethods.Custom
 				};
 				
 				if (!success) {
@@ -73,7 +73,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.CUSTOM
+					Method = AuthenticationMethods.Custom
 				};
 				
 				if (!success) {
@@ -126,7 +126,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.CUSTOM
+					Method = AuthenticationMethods.Custom
 				};
 				
 				if (!success) {
@@ -145,7 +145,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 				}
 				result.Status = Norvelia.Manager.ResponseTypes.SUCCESS;
 				// Records the new binding locally so callers see it without reloading the session.
-				Manager.activeSession.Bindings.Add((int)AuthenticationMethods.CUSTOM);
+				Manager.activeSession.Bindings.Add((int)AuthenticationMethods.Custom);
 				if (responseHandler != null) {
 					responseHandler(result);
 				}
@@ -153,7 +153,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 		}
 		
 		/// <summary>
-		/// The info argument is ignored; the request always names the CUSTOM method and current
+		/// The info argument is ignored; the request always names the Custom method and current
 		/// platform.
 		/// </summary>
 		public void Unbind (AuthenticationModel info, Action<Norvelia.Accounts.AuthenticationResponseModel> responseHandler)
@@ -166,14 +166,14 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 				UserId = session.Id,
 				Token = session.SessionToken,
 				Data = Manager.Serialize(new AuthenticationModel { 
-					Method = (int)AuthenticationMethods.CUSTOM,
+					Method = (int)AuthenticationMethods.Custom,
 					Platform = (int)Manager.GetPlatform()
 				})
 			};
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.CUSTOM
+					Method = AuthenticationMethods.Custom
 				};
 				
 				// Any failure reports FAILED_BAD_DATA, and the local bindings list stays
@@ -182,16 +182,16 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 					Debug.LogErrorFormat("Failed to unbind account. Error [{0}]", response);
 					if (responseHandler != null) {
 						responseHandler(new Norvelia.Accounts.AuthenticationResponseModel {
-							Method = AuthenticationMethods.CUSTOM,
+							Method = AuthenticationMethods.Custom,
 							Status = Norvelia.Manager.ResponseTypes.FAILED_BAD_DATA
 						});
 					}
 					return;
 				}
-				Manager.activeSession.Bindings.Remove((int)AuthenticationMethods.CUSTOM);
+				Manager.activeSession.Bindings.Remove((int)AuthenticationMethods.Custom);
 				if (responseHandler != null) {
 					responseHandler(new Norvelia.Accounts.AuthenticationResponseModel {
-						Method = AuthenticationMethods.CUSTOM,
+						Method = AuthenticationMethods.Custom,
 						Status = Norvelia.Manager.ResponseTypes.SUCCESS
 					});
 				}

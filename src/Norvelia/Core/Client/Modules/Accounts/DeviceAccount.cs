@@ -13,7 +13,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 		#region IAccounts implementation
 		AuthenticationMethods IAccounts.Type {
 			get {
-				return AuthenticationMethods.DEVICE;
+				return AuthenticationMethods.Device;
 			}
 		}
 		
@@ -26,7 +26,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 				info = new CreateUserModel{
 					AuthenticationInfo = new AuthenticationModel{
 						Id = SystemInfo.deviceUniqueIdentifier,
-						Method = (int)AuthenticationMethods.DEVICE,
+						Method = (int)AuthenticationMethods.Device,
 						Platform = (int)Manager.GetPlatform(),
 						Latitude  = Manager.User_Location_Latitude,
 						Longitude = Manager.User_Location_Longitude
@@ -43,7 +43,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.DEVICE
+					Method = AuthenticationMethods.Device
 				};
 				
 				if (!success) {
@@ -83,7 +83,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			if(info == null){
 				info = new AuthenticationModel{
 						Id = SystemInfo.deviceUniqueIdentifier,
-						Method = (int)AuthenticationMethods.DEVICE,
+						Method = (int)AuthenticationMethods.Device,
 						Platform = (int)Manager.GetPlatform(),
 						Latitude  = Manager.User_Location_Latitude,
 						Longitude = Manager.User_Location_Longitude
@@ -98,7 +98,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.DEVICE
+					Method = AuthenticationMethods.Device
 				};
 				
 				if (!success) {
@@ -133,7 +133,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			if(info == null){
 				info = new AuthenticationModel{
 					Id = SystemInfo.deviceUniqueIdentifier,
-					Method = (int)AuthenticationMethods.DEVICE,
+					Method = (int)AuthenticationMethods.Device,
 					Platform = (int)Manager.GetPlatform(),
 					Latitude  = Manager.User_Location_Latitude,
 					Longitude = Manager.User_Location_Longitude
@@ -153,7 +153,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.DEVICE
+					Method = AuthenticationMethods.Device
 				};
 				
 				if (!success) {
@@ -172,7 +172,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 				}
 				result.Status = Norvelia.Manager.ResponseTypes.SUCCESS;
 				// Keeps the local bindings list in step with the server after a successful link.
-				Manager.activeSession.Bindings.Add((int)AuthenticationMethods.DEVICE);
+				Manager.activeSession.Bindings.Add((int)AuthenticationMethods.Device);
 				if (responseHandler != null) {
 					responseHandler(result);
 				}
@@ -180,7 +180,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 		}
 		
 		/// <summary>
-		/// The info argument is ignored; the request always names the DEVICE method and current
+		/// The info argument is ignored; the request always names the Device method and current
 		/// platform.
 		/// </summary>
 		public void Unbind (AuthenticationModel info, Action<Norvelia.Accounts.AuthenticationResponseModel> responseHandler)
@@ -193,14 +193,14 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 				UserId = session.Id,
 				Token = session.SessionToken,
 				Data = Manager.Serialize(new AuthenticationModel { 
-					Method = (int)AuthenticationMethods.DEVICE,
+					Method = (int)AuthenticationMethods.Device,
 					Platform = (int)Manager.GetPlatform()
 				})
 			};
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.DEVICE
+					Method = AuthenticationMethods.Device
 				};
 				
 				// Any failure reports FAILED_BAD_DATA, and the bindings list stays as it was.
@@ -208,17 +208,17 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 					Debug.LogErrorFormat("Failed to unbind account. Error [{0}]", response);
 					if (responseHandler != null) {
 						responseHandler(new Norvelia.Accounts.AuthenticationResponseModel {
-							Method = AuthenticationMethods.DEVICE,
+							Method = AuthenticationMethods.Device,
 							Status = Norvelia.Manager.ResponseTypes.FAILED_BAD_DATA
 						});
 					}
 					return;
 				}
-				// Removes the DEVICE binding locally only after the server confirms.
-				Manager.activeSession.Bindings.Remove((int)AuthenticationMethods.DEVICE);
+				// Removes the Device binding locally only after the server confirms.
+				Manager.activeSession.Bindings.Remove((int)AuthenticationMethods.Device);
 				if (responseHandler != null) {
 					responseHandler(new Norvelia.Accounts.AuthenticationResponseModel {
-						Method = AuthenticationMethods.DEVICE,
+						Method = AuthenticationMethods.Device,
 						Status = Norvelia.Manager.ResponseTypes.SUCCESS
 					});
 				}

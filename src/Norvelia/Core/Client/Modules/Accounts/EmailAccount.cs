@@ -6,13 +6,13 @@ using Manager = Norvelia.Core.Client.Modules.Manager;
 
 namespace Norvelia.Core.Client.Modules.Accounts {
 	/// <summary>
-	/// Account operations for e-mail and password. Results are tagged EMAIL.
+	/// Account operations for e-mail and password. Results are tagged Email.
 	/// </summary>
 	public class EmailAccount : IAccounts {
 		#region IAccounts implementation
 		AuthenticationMethods IAccounts.Type {
 			get {
-				return AuthenticationMethods.EMAIL;
+				return AuthenticationMethods.Email;
 			}
 		}
 
@@ -27,7 +27,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.EMAIL
+					Method = AuthenticationMethods.Email
 				};
 				
 				if (!success) {
@@ -75,7 +75,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.EMAIL
+					Method = AuthenticationMethods.Email
 				};
 				
 				// Login maps codes the same way as Create: 417 means a bad e-mail, 401 a bad
@@ -128,7 +128,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.EMAIL
+					Method = AuthenticationMethods.Email
 				};
 				
 				if (!success) {
@@ -146,8 +146,8 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 					return;
 				}
 				result.Status = Norvelia.Manager.ResponseTypes.SUCCESS;
-				// Adds the EMAIL binding locally after server success.
-				Manager.activeSession.Bindings.Add((int)AuthenticationMethods.EMAIL);
+				// Adds the Email binding locally after server success.
+				Manager.activeSession.Bindings.Add((int)AuthenticationMethods.Email);
 				if (responseHandler != null) {
 					responseHandler(result);
 				}
@@ -155,7 +155,7 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 		}
 		
 		/// <summary>
-		/// The info argument is ignored; the request always names the EMAIL method and current
+		/// The info argument is ignored; the request always names the Email method and current
 		/// platform.
 		/// </summary>
 		public void Unbind (AuthenticationModel info, Action<Norvelia.Accounts.AuthenticationResponseModel> responseHandler)
@@ -168,14 +168,14 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 				UserId = session.Id,
 				Token = session.SessionToken,
 				Data = Manager.Serialize(new AuthenticationModel { 
-					Method = (int)AuthenticationMethods.EMAIL,
+					Method = (int)AuthenticationMethods.Email,
 					Platform = (int)Manager.GetPlatform()
 				})
 			};
 			
 			Manager.SendWebOp(request, (success, response) => {
 				Norvelia.Accounts.AuthenticationResponseModel result = new Norvelia.Accounts.AuthenticationResponseModel {
-					Method = AuthenticationMethods.EMAIL
+					Method = AuthenticationMethods.Email
 				};
 				
 				// Any failure reports FAILED_BAD_DATA and leaves the bindings list alone.
@@ -183,16 +183,16 @@ namespace Norvelia.Core.Client.Modules.Accounts {
 					Debug.LogErrorFormat("Failed to unbind account. Error [{0}]", response);
 					if (responseHandler != null) {
 						responseHandler(new Norvelia.Accounts.AuthenticationResponseModel {
-							Method = AuthenticationMethods.EMAIL,
+							Method = AuthenticationMethods.Email,
 							Status = Norvelia.Manager.ResponseTypes.FAILED_BAD_DATA
 						});
 					}
 					return;
 				}
-				Manager.activeSession.Bindings.Remove((int)AuthenticationMethods.EMAIL);
+				Manager.activeSession.Bindings.Remove((int)AuthenticationMethods.Email);
 				if (responseHandler != null) {
 					responseHandler(new Norvelia.Accounts.AuthenticationResponseModel {
-						Method = AuthenticationMethods.EMAIL,
+						Method = AuthenticationMethods.Email,
 						Status = Norvelia.Manager.ResponseTypes.SUCCESS
 					});
 				}
