@@ -205,8 +205,8 @@ public class HUD : MonoBehaviour {
 		int adjustedIndex = CritterEscape.GetAdjustedIndex();
 		LevelData ld = CritterEscape.Zones[CritterEscape.CurrentZone].Chapters[CritterEscape.CurrentChapter].Levels[adjustedIndex];
 		
-		float screenW = (float)screenWidth;
-		float screenH = (float)screenHeight;
+		float screenW = screenWidth;
+		float screenH = screenHeight;
 		
 		// --------------------------
 		// Built By Hand

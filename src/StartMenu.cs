@@ -145,7 +145,7 @@ public class StartMenu : MonoBehaviour
 	
 	/// <summary>
 	/// Every rect is the atlas size times the AspectMod factors, with offsets also scaled. For
-	/// example, Play is centred and raised by (h/2 + 90) * clampY above the centre line. Store and
+	/// example, Play is centred and raised by (h/2 + 90) * modY above the centre line. Store and
 	/// MoreMuck sit 15 scaled units in from the bottom corners.
 	/// </summary>
 	public static void Redraw (int screenWidth, int screenHeight)
@@ -156,8 +156,8 @@ public class StartMenu : MonoBehaviour
 		float centerX = width * 0.5f;
 		float centerY = height * 0.5f;
 		
-		float clampX = GUIAtlas.AspectMod.x;
-		float clampY = GUIAtlas.AspectMod.y;
+		float modX = GUIAtlas.AspectMod.x;
+		float modY = GUIAtlas.AspectMod.y;
 		
 		IntroBG.ScreenPosition = new Rect (0f, 0f, width, height);
 		
@@ -169,10 +169,10 @@ public class StartMenu : MonoBehaviour
 			// The badge sits 242 scaled units above the bottom edge plus its own height, which is
 			// 42 more than the gear button's 200. This places it just above the gear.
 			GearExclamation.ScreenPosition = new Rect (
-				centerX - ((GearExclamation.TexturePosition.width * 0.5f) + 1f) * clampX, 
-				height - (GearExclamation.TexturePosition.height + 242f) * clampY, 
-				GearExclamation.TexturePosition.width * clampX, 
-				GearExclamation.TexturePosition.height * clampY
+				centerX - ((GearExclamation.TexturePosition.width * 0.5f) + 1f) * modX, 
+				height - (GearExclamation.TexturePosition.height + 242f) * modY, 
+				GearExclamation.TexturePosition.width * modX, 
+				GearExclamation.TexturePosition.height * modY
 			);
 		
 			SelrolinGUIInterpolation.InterpolateGUI (GearExclamation, SelrolinGUIInterpolation.ModTypes.SCALE, SelrolinGUIInterpolation.InterpolationTypes.THUMP, 
@@ -183,73 +183,73 @@ public class StartMenu : MonoBehaviour
 		
 		
 		CritterText.ScreenPosition = new Rect (
-			centerX - (CritterText.TexturePosition.width + 20f) * clampX, 
-			25f * clampY, 
-			CritterText.TexturePosition.width * clampX, 
-			CritterText.TexturePosition.height * clampY
+			centerX - (CritterText.TexturePosition.width + 20f) * modX, 
+			25f * modY, 
+			CritterText.TexturePosition.width * modX, 
+			CritterText.TexturePosition.height * modY
 		);
 		
 		EscapeText.ScreenPosition = new Rect (
-			centerX + 20f * clampX, 
-			25f * clampY, 
-			EscapeText.TexturePosition.width * clampX, 
-			EscapeText.TexturePosition.height * clampY
+			centerX + 20f * modX, 
+			25f * modY, 
+			EscapeText.TexturePosition.width * modX, 
+			EscapeText.TexturePosition.height * modY
 		);
 		
 		ButtonPlay.ScreenPosition = new Rect (
-			centerX - ButtonPlay.TexturePosition.width * clampX * 0.5f, 
-			centerY - (ButtonPlay.TexturePosition.height * 0.5f + 90f) * clampY, 
-			ButtonPlay.TexturePosition.width * clampX, 
-			ButtonPlay.TexturePosition.height * clampY
+			centerX - ButtonPlay.TexturePosition.width * modX * 0.5f, 
+			centerY - (ButtonPlay.TexturePosition.height * 0.5f + 90f) * modY, 
+			ButtonPlay.TexturePosition.width * modX, 
+			ButtonPlay.TexturePosition.height * modY
 		);
 		
 		ButtonGear.ScreenPosition = new Rect (
-			centerX - ButtonGear.TexturePosition.width * 0.5f * clampX, 
-			height - (ButtonGear.TexturePosition.height + 200f) * clampY, 
-			ButtonGear.TexturePosition.width * clampX, 
-			ButtonGear.TexturePosition.height * clampY
+			centerX - ButtonGear.TexturePosition.width * 0.5f * modX, 
+			height - (ButtonGear.TexturePosition.height + 200f) * modY, 
+			ButtonGear.TexturePosition.width * modX, 
+			ButtonGear.TexturePosition.height * modY
 		);
 		
 		ButtonInfo.ScreenPosition = new Rect (
-			centerX - ButtonInfo.TexturePosition.width * 0.5f * clampX, 
-			height - (ButtonInfo.TexturePosition.height + 210f) * clampY, 
-			ButtonInfo.TexturePosition.width * clampX, 
-			ButtonInfo.TexturePosition.height * clampY
+			centerX - ButtonInfo.TexturePosition.width * 0.5f * modX, 
+			height - (ButtonInfo.TexturePosition.height + 210f) * modY, 
+			ButtonInfo.TexturePosition.width * modX, 
+			ButtonInfo.TexturePosition.height * modY
 		);
 		
 		ButtonMedia.ScreenPosition = new Rect (
-			centerX - ButtonMedia.TexturePosition.width * 0.5f * clampX, 
-			height - (ButtonMedia.TexturePosition.height + 210f) * clampY, 
-			ButtonMedia.TexturePosition.width * clampX, 
-			ButtonMedia.TexturePosition.height * clampY
+			centerX - ButtonMedia.TexturePosition.width * 0.5f * modX, 
+			height - (ButtonMedia.TexturePosition.height + 210f) * modY, 
+			ButtonMedia.TexturePosition.width * modX, 
+			ButtonMedia.TexturePosition.height * modY
 		);
 		
 		ButtonOptions.ScreenPosition = new Rect (
-			centerX - ButtonOptions.TexturePosition.width * 0.5f * clampX, 
-			height - (ButtonOptions.TexturePosition.height + 210f) * clampY, 
-			ButtonOptions.TexturePosition.width * clampX, 
-			ButtonOptions.TexturePosition.height * clampY
+			centerX - ButtonOptions.TexturePosition.width * 0.5f * modX, 
+			height - (ButtonOptions.TexturePosition.height + 210f) * modY, 
+			ButtonOptions.TexturePosition.width * modX, 
+			ButtonOptions.TexturePosition.height * modY
 		);
 		
 		ButtonCrystal.ScreenPosition = new Rect (
-			centerX - ButtonCrystal.TexturePosition.width * 0.5f * clampX, 
-			height - (ButtonCrystal.TexturePosition.height + 210f) * clampY, 
-			ButtonCrystal.TexturePosition.width * clampX, 
-			ButtonCrystal.TexturePosition.height * clampY
+			centerX - ButtonCrystal.TexturePosition.width * 0.5f * modX, 
+			height - (ButtonCrystal.TexturePosition.height + 210f) * modY, 
+			ButtonCrystal.TexturePosition.width * modX, 
+			ButtonCrystal.TexturePosition.height * modY
 		);
 		
 		ButtonStore.ScreenPosition = new Rect(
-			width - (ButtonStore.TexturePosition.width + 15f) * clampX,
-			height - (ButtonStore.TexturePosition.height + 15f) * clampY,
-			ButtonStore.TexturePosition.width * clampX,
-			ButtonStore.TexturePosition.height * clampY
+			width - (ButtonStore.TexturePosition.width + 15f) * modX,
+			height - (ButtonStore.TexturePosition.height + 15f) * modY,
+			ButtonStore.TexturePosition.width * modX,
+			ButtonStore.TexturePosition.height * modY
 			);
 		
 		ButtonMoreMuck.ScreenPosition = new Rect(
-			15f * clampX,
-			height - (ButtonMoreMuck.TexturePosition.height + 15f) * clampY,
-			ButtonMoreMuck.TexturePosition.width * clampX,
-			ButtonMoreMuck.TexturePosition.height * clampY
+			15f * modX,
+			height - (ButtonMoreMuck.TexturePosition.height + 15f) * modY,
+			ButtonMoreMuck.TexturePosition.width * modX,
+			ButtonMoreMuck.TexturePosition.height * modY
 			);
 		
 		if(CritterEscape.NewAdsExist)
@@ -261,11 +261,11 @@ public class StartMenu : MonoBehaviour
 	
 	public static void ShowAdExclamation()
 	{
-		float clampX = GUIAtlas.AspectMod.x;
-		float clampY = GUIAtlas.AspectMod.y;
+		float modX = GUIAtlas.AspectMod.x;
+		float modY = GUIAtlas.AspectMod.y;
 		float height = Screen.height;
 		IsShowingAdExclamation = true;
-		AdExclamation.ScreenPosition = new Rect(97f * clampX, height - 112f * clampY, AdExclamation.TexturePosition.width * clampX, AdExclamation.TexturePosition.height * clampY);
+		AdExclamation.ScreenPosition = new Rect(97f * modX, height - 112f * modY, AdExclamation.TexturePosition.width * modX, AdExclamation.TexturePosition.height * modY);
 		SelrolinGUIInterpolation.InterpolateGUI (AdExclamation, SelrolinGUIInterpolation.ModTypes.SCALE, SelrolinGUIInterpolation.InterpolationTypes.THUMP, 
 		    new Vector3(0f, 0f, 0f), 
 		    new Vector3(1f, 0f, 0f), 
@@ -538,8 +538,8 @@ public class StartMenu : MonoBehaviour
 		if (!isAnimatingGear)
 		{
 			isAnimatingGear = true;
-			float clampX = GUIAtlas.AspectMod.x;
-			float clampY = GUIAtlas.AspectMod.y;
+			float modX = GUIAtlas.AspectMod.x;
+			float modY = GUIAtlas.AspectMod.y;
 			
 			// The out and in branches use matching opposite offsets, for example Info moves +120
 			// then -120 in x, so the buttons come back to their Redraw spots. Changing one offset
@@ -553,10 +553,10 @@ public class StartMenu : MonoBehaviour
 				SelrolinGUIInterpolation.InterpolateGUI (ButtonCrystal, SelrolinGUIInterpolation.ModTypes.SCALE, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(1f, 0f, 0f), new Vector3(0.3f, 0f, 0f), 0.5f);
 				SelrolinGUIInterpolation.InterpolateGUI (ButtonOptions, SelrolinGUIInterpolation.ModTypes.SCALE, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(1f, 0f, 0f), new Vector3(0.3f, 0f, 0f), 0.5f);
 				
-				SelrolinGUIInterpolation.InterpolateGUI (ButtonInfo, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(120f * clampX, -5f * clampY, 0f), 0.5f);
-				SelrolinGUIInterpolation.InterpolateGUI (ButtonMedia, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(-120f * clampX, -5f * clampY, 0f), 0.5f);
-				SelrolinGUIInterpolation.InterpolateGUI (ButtonCrystal, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(-235f * clampX, -10f * clampY, 0f), 0.5f);
-				SelrolinGUIInterpolation.InterpolateGUI (ButtonOptions, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(0f * clampX, -120f * clampY, 0f), 0.5f);
+				SelrolinGUIInterpolation.InterpolateGUI (ButtonInfo, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(120f * modX, -5f * modY, 0f), 0.5f);
+				SelrolinGUIInterpolation.InterpolateGUI (ButtonMedia, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(-120f * modX, -5f * modY, 0f), 0.5f);
+				SelrolinGUIInterpolation.InterpolateGUI (ButtonCrystal, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(-235f * modX, -10f * modY, 0f), 0.5f);
+				SelrolinGUIInterpolation.InterpolateGUI (ButtonOptions, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(0f * modX, -120f * modY, 0f), 0.5f);
 			}
 			else
 			{
@@ -566,10 +566,10 @@ public class StartMenu : MonoBehaviour
 				SelrolinGUIInterpolation.InterpolateGUI (ButtonCrystal, SelrolinGUIInterpolation.ModTypes.SCALE, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0.3f, 0f, 0f), new Vector3(1f, 0f, 0f), 0.5f);
 				SelrolinGUIInterpolation.InterpolateGUI (ButtonOptions, SelrolinGUIInterpolation.ModTypes.SCALE, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0.3f, 0f, 0f), new Vector3(1f, 0f, 0f), 0.5f);
 				
-				SelrolinGUIInterpolation.InterpolateGUI (ButtonInfo, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(-120f * clampX, 5f * clampY, 0f), 0.5f);
-				SelrolinGUIInterpolation.InterpolateGUI (ButtonMedia, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(120f * clampX, 5f * clampY, 0f), 0.5f);
-				SelrolinGUIInterpolation.InterpolateGUI (ButtonCrystal, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(235f * clampX, 10f * clampY, 0f), 0.5f);
-				SelrolinGUIInterpolation.InterpolateGUI (ButtonOptions, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(0f * clampX, 120f * clampY, 0f), 0.5f);
+				SelrolinGUIInterpolation.InterpolateGUI (ButtonInfo, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(-120f * modX, 5f * modY, 0f), 0.5f);
+				SelrolinGUIInterpolation.InterpolateGUI (ButtonMedia, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(120f * modX, 5f * modY, 0f), 0.5f);
+				SelrolinGUIInterpolation.InterpolateGUI (ButtonCrystal, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(235f * modX, 10f * modY, 0f), 0.5f);
+				SelrolinGUIInterpolation.InterpolateGUI (ButtonOptions, SelrolinGUIInterpolation.ModTypes.POSITION, SelrolinGUIInterpolation.InterpolationTypes.EASEOUT, new Vector3(0f, 0f, 0f), new Vector3(0f * modX, 120f * modY, 0f), 0.5f);
 			}
 			
 			CritterEscape.PlaySound (CritterEscape.sClick, Vector3.zero);
